@@ -6,6 +6,10 @@ public class FPCollision
 		public const int SIDE_LEFT = 2;
 		public const int SIDE_RIGHT = 3;
 		public const int SIDE_BOTTOM = 4;
+		public const int PLATFORM_TOP = SIDE_TOP;
+		public const int PLATFORM_LEFT = SIDE_LEFT;
+		public const int PLATFORM_RIGHT = SIDE_RIGHT;
+		public const int PLATFORM_BOTTOM = SIDE_BOTTOM;
 		
 		public FPCollision()
 		{

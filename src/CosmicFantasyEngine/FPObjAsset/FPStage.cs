@@ -546,7 +546,7 @@ public class FPStage : MonoBehaviour
 
 	#region ObjectControl
 
-	public static int RegisterObjectType (GameObject objectRef, string objName, int tempBufferSize)
+	public static int RegisterObjectType (GameObject objectRef, string objName, int tempBufferSize = 0)
 	{
 		if (objRegisterTimer > 1)
 		{

@@ -135,7 +135,7 @@ public class ProtoPincer : FPBase360Enemy {
 	}
 
 	// Use this for initialization
-	override protected void Start () {
+	protected void Start () {
 		start.x = transform.position.x;
 		start.y = transform.position.y;
 		startHealth = health;
@@ -245,14 +245,14 @@ public class ProtoPincer : FPBase360Enemy {
 
 				if (flashing == false) {
 					for (int i = 0; i < GetComponentsInChildren <Renderer> ().Length; i++) {
-						GetComponentsInChildren <Renderer> () [0].material = FPResources.material [(int)Material.WHITEN];
+						GetComponentsInChildren <Renderer> () [0].material = FPResources.material [FPResources.MATERIAL_FLASH];
 					}
 					flashing = true;
 				}
 			} else {
 				if (flashing == true) {
 					for (int i = 0; i < GetComponentsInChildren <Renderer> ().Length; i++) {
-						GetComponentsInChildren <Renderer> () [0].material = FPResources.material [(int)Material.UNLIT];
+						GetComponentsInChildren <Renderer> () [0].material = FPResources.material [FPResources.MATERIAL_DEFAULT];
 					}
 					flashing = false;
 				}

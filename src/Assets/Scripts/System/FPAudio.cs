@@ -59,6 +59,18 @@ public class FPAudio : MonoBehaviour
 	[HideInInspector]
 	public static int currentJingle = 0;
 
+	public static class MenuSfx
+	{
+		public const int MENU_CONFIRM_1 = SFX_PAUSE;
+	}
+
+	// Jingle ids: CLEAR is the stage-complete jingle; SPEEDGATE has no clip of its own.
+	public enum AUD_JINGLE
+	{
+		CLEAR = JINGLE_STAGE_COMPLETE,
+		SPEEDGATE = 4
+	}
+
 	[Header("SFX List")]
 	public AudioClip[] sfxList; // Loaded SFXs sample to be played
 

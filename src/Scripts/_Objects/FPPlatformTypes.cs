@@ -1,0 +1,7 @@
+// Paths of FPMovingPlatform.
+public enum FPPlatformTypes
+{
+	LINEAR,
+	CIRCULAR,
+	PENDULUM
+}

@@ -1,0 +1,58 @@
+// Stand-in for UnityEngine's AudioSource (Unity is not here): no sound is made; it keeps the play state the scripts
+// read back. A clip plays for clip.length / pitch seconds of unscaled time (for ever when looping).
+namespace UnityEngine
+{
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f, pitch = 1f;
+		public bool loop, playOnAwake = true;
+		// Name of the last clip given to PlayOneShot (for the host and tests), and how many one-shots were played.
+		public string lastOneShot;
+		public int oneShotCount;
+
+		bool playing, paused;
+		float startTime;   // Time.unscaledTime at which position 0 of the clip would have played
+		float pausedAt;    // playback position (seconds of unscaled time) kept by Pause
+
+		float Rate => pitch > 0f ? pitch : 1f;
+		float Duration => clip == null ? 0f : clip.length / Rate;
+
+		public bool isPlaying
+		{
+			get
+			{
+				if (!playing || paused) return false;
+				if (!loop && Animator.OnFrames((double)Time.unscaledTime - startTime, 1f) >= Duration) playing = false;
+				return playing;
+			}
+		}
+
+		public void Play()
+		{
+			if (clip == null) { playing = false; return; }
+			playing = true; paused = false; startTime = Time.unscaledTime;
+		}
+
+		public void PlayOneShot(AudioClip oneShot)
+		{
+			if (oneShot == null) return;
+			lastOneShot = oneShot.name;
+			oneShotCount++;
+		}
+
+		public void Stop() { playing = false; paused = false; }
+
+		public void Pause()
+		{
+			if (!isPlaying) return;
+			paused = true; pausedAt = Time.unscaledTime - startTime;
+		}
+
+		public void UnPause()
+		{
+			if (!paused) return;
+			paused = false; startTime = Time.unscaledTime - pausedAt;
+		}
+	}
+}

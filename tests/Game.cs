@@ -1,0 +1,54 @@
+// Runs the host as a new run of the program would: a fresh engine, the game's statics back to their start values,
+// its own save folder; then feeds it command lines and keeps what it printed.
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+class Game
+{
+	public readonly StringWriter output = new StringWriter();
+	public static readonly string saveFolder = Path.Combine(Path.GetTempPath(), "fp-tests-" + Environment.ProcessId);
+
+	// keepSaves: a second run on the same machine (the prefs and save files of the run before stay).
+	public Game(string scene = "MainMenu", bool keepSaves = false, params string[] placements)
+	{
+		if (!keepSaves && Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", saveFolder);
+		Engine.Reset();
+		foreach (var type in typeof(FPStage).Assembly.GetTypes().Concat(typeof(InputControl).Assembly.GetTypes()))
+			ResetStatics(type);
+		Host.Start(new[] { scene }.Concat(placements).ToArray(), output);
+	}
+
+	static void ResetStatics(Type type)
+	{
+		if (type.IsGenericTypeDefinition || type.Namespace == "UnityEngine" || type.Namespace?.StartsWith("System") == true) return;
+		foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		type.TypeInitializer?.Invoke(null, null);
+	}
+
+	// Host commands: "N KEY ...", "ls", "? NAME". Returns what this command printed.
+	public string Run(params string[] lines)
+	{
+		int start = output.GetStringBuilder().Length;
+		foreach (var line in lines) Host.Command(line, output);
+		return output.ToString().Substring(start);
+	}
+
+	// Runs frames until the condition holds (at most limit frames); false if it never did.
+	public bool Until(Func<bool> condition, int limit = 600, params string[] keys)
+	{
+		for (int i = 0; i < limit; i++)
+		{
+			if (condition()) return true;
+			Run("1 " + string.Join(" ", keys));
+		}
+		return condition();
+	}
+
+	public static T Find<T>(string name) where T : Component => GameObject.Find(name)?.GetComponent<T>();
+	public static T One<T>() where T : Component => (T)UnityEngine.Object.FindObjectsOfType(typeof(T)).FirstOrDefault();
+}
