@@ -16,6 +16,8 @@ static partial class Scenes
 		Engine.SetExecutionOrder(typeof(FPSaveManager), -200);
 		Engine.SetExecutionOrder(typeof(FPStage), -100);
 		Scene("MainMenu", MainMenu);
+		Scene("Stage", Stage);
+		extraObjects = placements;
 	}
 
 	static void Scene(string name, Action build) => Engine.RegisterScene(name, () =>
@@ -97,4 +99,10 @@ static partial class Menus
 		controls.GetComponent<MenuControls>().settingsMenu = settings.GetComponent<MenuSettings>();
 		continueScreen.GetComponent<MenuContinue>().mainMenu = main;
 	}
+}
+
+static partial class Menus
+{
+	// A settings menu of its own for the pause menu (its sourceMenu stays null: Back reopens the pause menu).
+	public static GameObject PauseSettings() => Settings();
 }

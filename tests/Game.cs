@@ -27,7 +27,13 @@ class Game
 		if (type.IsGenericTypeDefinition || type.Namespace == "UnityEngine" || type.Namespace?.StartsWith("System") == true) return;
 		foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-		type.TypeInitializer?.Invoke(null, null);
+		if (type.TypeInitializer == null) return;
+		// ConstructorInfo.Invoke does not run a type initializer again on .NET 10: call it from IL instead.
+		var rerun = new System.Reflection.Emit.DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+		var il = rerun.GetILGenerator();
+		il.Emit(System.Reflection.Emit.OpCodes.Call, type.TypeInitializer);
+		il.Emit(System.Reflection.Emit.OpCodes.Ret);
+		rerun.CreateDelegate<Action>()();
 	}
 
 	// Host commands: "N KEY ...", "ls", "? NAME". Returns what this command printed.

@@ -1,4 +1,4 @@
-// The MenuVersionNotes prefab (placeholder: to be filled with the fields the script reads).
+// The MenuVersionNotes prefab: the notes and the cursor whose select animation paces the way on.
 using UnityEngine;
 using static Build;
 
@@ -7,7 +7,10 @@ static partial class Menus
 	static GameObject VersionNotes()
 	{
 		var menu = Prefab("MenuVersionNotes");
-		Add<MenuVersionNotes>(menu);
+		Text(menu, "Notes", "Demo version. Some stages and features are not finished yet.").transform.localPosition = new Vector3(320, -160, 0);
+		var cursor = Cursor(menu);
+		cursor.transform.localPosition = new Vector3(300, -300, 0);
+		Add<MenuVersionNotes>(menu, v => v.cursor = cursor);
 		return menu;
 	}
 }
