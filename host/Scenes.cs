@@ -104,5 +104,11 @@ static partial class Menus
 static partial class Menus
 {
 	// A settings menu of its own for the pause menu (its sourceMenu stays null: Back reopens the pause menu).
-	public static GameObject PauseSettings() => Settings();
+	public static GameObject PauseSettings()
+	{
+		var menu = Settings().GetComponent<MenuSettings>();
+		menu.controlsMenu = Controls().GetComponent<MenuControls>();
+		menu.controlsMenu.settingsMenu = menu;
+		return menu.gameObject;
+	}
 }

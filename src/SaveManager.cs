@@ -53,6 +53,7 @@ public class FPSaveManager : MonoBehaviour
         //Hide cursor.
         Cursor.visible = false;
 
+        if (timeRecord == null) LoadFromFile(0); //Read slot 0 once per run; arrays the file lacks are made below.
         if (timeRecord == null)
         {
             timeRecord = new int[20];

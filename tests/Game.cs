@@ -17,7 +17,7 @@ class Game
 		if (!keepSaves && Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", saveFolder);
 		Engine.Reset();
-		foreach (var type in typeof(FPStage).Assembly.GetTypes().Concat(typeof(InputControl).Assembly.GetTypes()))
+		foreach (var type in typeof(InputControl).Assembly.GetTypes().Concat(typeof(FPStage).Assembly.GetTypes()))
 			ResetStatics(type);
 		Host.Start(new[] { scene }.Concat(placements).ToArray(), output);
 	}

@@ -196,6 +196,7 @@ public class FPResultsMenu : MonoBehaviour {
 					objectList[6].GetComponent<SpriteRenderer>().enabled = false;
 				else	// Set record to new crystal count
 					FPSaveManager.crystalRecord[FPStage.currentStage.stageID] = stageCrystalCount;
+				FPSaveManager.SaveToFile(0);	// Keep the records across runs
 				
 				animationStep++;
 			}
