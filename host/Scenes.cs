@@ -59,10 +59,8 @@ static partial class Scenes
 			m.menuList = new[] { Menus.splash, Menus.continueScreen, Menus.main, Menus.main };
 			m.menuMusicList = new[] { null, Clip("bgmContinue"), Clip("bgmMenu"), null };
 		});
-		// Sparkles that the menus spawn through FPStage.
-		var sparkle = SpriteObject(null, "Sparkle");
-		Add<Animator>(sparkle);
-		Add<Sparkle>(sparkle);
+		// The pools of what the menus spawn through FPStage (sparkles; the continue screen's punches).
+		foreach (var type in new[] { "Sparkle", "HitSpark", "ItemCrystal" }) Place(type, -500, 500);
 	}
 }
 
