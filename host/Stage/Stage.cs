@@ -27,6 +27,7 @@ static partial class Scenes
 	static void Stage()
 	{
 		Common(FPTransitionTypes.TITLECARD, Clip("bgmStage"));
+		StageCamera();
 		Add<FPStage>(Child(null, "Stage"), s =>
 		{
 			s.stageName = "Test Stage";

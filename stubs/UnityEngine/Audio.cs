@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's AudioSource (Unity is not here): no sound is made; it keeps the play state the scripts
-// read back. A clip plays for clip.length / pitch seconds of unscaled time (for ever when looping).
+// read back. A clip plays for clip.length / pitch seconds of unscaled time (for ever when looping). As in Unity, a
+// one-shot counts as playing (isPlaying) until it ends, and Pause, UnPause and Stop act on one-shots too.
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
@@ -14,6 +15,7 @@ namespace UnityEngine
 		bool playing, paused;
 		float startTime;   // Time.unscaledTime at which position 0 of the clip would have played
 		float pausedAt;    // playback position (seconds of unscaled time) kept by Pause
+		float shotStart, shotLength, shotPausedAt;   // the one-shot that ends last: its start and length
 
 		float Rate => pitch > 0f ? pitch : 1f;
 		float Duration => clip == null ? 0f : clip.length / Rate;
@@ -22,9 +24,9 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!playing || paused) return false;
-				if (!loop && Animator.OnFrames((double)Time.unscaledTime - startTime, 1f) >= Duration) playing = false;
-				return playing;
+				if (paused) return false;
+				if (playing && !loop && Animator.OnFrames((double)Time.unscaledTime - startTime, 1f) >= Duration) playing = false;
+				return playing || ShotLeft() > 0f;
 			}
 		}
 
@@ -39,20 +41,25 @@ namespace UnityEngine
 			if (oneShot == null) return;
 			lastOneShot = oneShot.name;
 			oneShotCount++;
+			float length = oneShot.length / Rate;
+			if (!paused && length > ShotLeft()) { shotStart = Time.unscaledTime; shotLength = length; }
 		}
 
-		public void Stop() { playing = false; paused = false; }
+		// Seconds left of the one-shots (unscaled time).
+		float ShotLeft() => (float)(shotLength - Animator.OnFrames((double)Time.unscaledTime - shotStart, 1f));
+
+		public void Stop() { playing = false; paused = false; shotLength = 0f; }
 
 		public void Pause()
 		{
 			if (!isPlaying) return;
-			paused = true; pausedAt = Time.unscaledTime - startTime;
+			paused = true; pausedAt = Time.unscaledTime - startTime; shotPausedAt = Time.unscaledTime - shotStart;
 		}
 
 		public void UnPause()
 		{
 			if (!paused) return;
-			paused = false; startTime = Time.unscaledTime - pausedAt;
+			paused = false; startTime = Time.unscaledTime - pausedAt; shotStart = Time.unscaledTime - shotPausedAt;
 		}
 	}
 }
