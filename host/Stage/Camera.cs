@@ -16,17 +16,18 @@ static partial class Scenes
 		var camera = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
 		camera.renderTarget = new RenderTexture { name = "Stage Render Target" };
 		camera.enableFallingKO = true;
+		// The stage plane comes first: BGScrollTrigger scrolls the planes after it.
 		camera.parallaxLayers = new[]
 		{
+			// The plane the player, the terrain and the stage objects are on (layer 8): it moves with the camera.
+			new ParallaxLayer { layerDepth = 0, layerMask = StageLayerIDs.FG_PLANE, xSize = StageEnd, ySize = StageDepth,
+				xFactor = 1, yFactor = 1, zoomFactor = 1 },
 			// The furthest plane (it clears the screen): a sky that scrolls slowly and repeats every 640 pixels.
 			new ParallaxLayer { layerDepth = 2, layerMask = (StageLayerIDs)(1 << SkyLayer), xSize = 640, ySize = 360,
 				wrapX = true, xFactor = 0.125f, yFactor = 0.125f, zoomFactor = 0.25f },
 			// Hills between, at half speed, repeating every 1280 pixels.
 			new ParallaxLayer { layerDepth = 1, layerMask = (StageLayerIDs)(1 << BackgroundLayer), xSize = 1280, ySize = 360,
 				wrapX = true, xFactor = 0.5f, yFactor = 0.5f, zoomFactor = 0.5f },
-			// The plane the player, the terrain and the stage objects are on (layer 8): it moves with the camera.
-			new ParallaxLayer { layerDepth = 0, layerMask = StageLayerIDs.FG_PLANE, xSize = StageEnd, ySize = StageDepth,
-				xFactor = 1, yFactor = 1, zoomFactor = 1 },
 		};
 	}
 }

@@ -1,4 +1,18 @@
-// The player prefabs, one per FPCharacterID (placeholder: to be filled with the values a prefab holds).
+// The player prefabs, one per FPCharacterID in the order FPStage.playerList is indexed (LILAC, CAROL, MILLA, NEERA), plus
+// bike Carol (BIKECAROL), which is not in the list: it is Carol's swapCharacter and Carol is its swapCharacter (the
+// swap copies the physics stats, sfxJump/Skid/Idle/Move and swapCharacter from it; see State_Carol_JumpDiscWarp).
+// The values are picked to play as the code intends (no prefab is in the repo):
+// - motion: the values FPPlayer.Action_SetWaterFlag(false) restores (acceleration 0.110625, airAceleration twice that,
+//   topSpeed 7.5, jumpStrength 10.5, jumpRelease 4.5) are the ones every on-foot character uses, and 0.110625 is the
+//   deceleration Milla's LateUpdate restores; gravity -0.375 is what FPChildSprite and Lilac's Cyclone (+0.225) assume.
+//   So a jump held rises about 150 px (over the 64 px ledge and onto the platform 108 px up), a tap about 40 px.
+// - size: 24 x 64 (halfHeight 32: the spawn point and checkpoints sit 32 above the floor, Dust and IceFloor spawn 32
+//   below the centre); walls are sensed 8 px below the centre, above the 12 px that the foot sensors step up.
+// - collisionSensors keeps the 14 sensors of its initializer: FPSensor is not serializable, so no prefab sets it.
+// - hit boxes: hbTouch (what items, enemies and shots touch) and hbHurt (drawn only) on; hbAttack is off, as
+//   SetPlayerAnimation leaves it: only the attack clips' curves turn it on.
+using System;
+using System.Linq;
 using UnityEngine;
 using static Build;
 
@@ -6,15 +20,142 @@ static class Players
 {
 	public static FPPlayer[] Build()
 	{
-		var list = new FPPlayer[4];
-		for (int i = 0; i < list.Length; i++)
+		var carol = Player(FPCharacterID.CAROL, "Carol", p =>
 		{
-			var g = Prefab("Player " + (FPCharacterID)i);
-			g.layer = Scenes.TerrainLayer;
-			Add<SpriteRenderer>(g);
-			Add<Animator>(g);
-			list[i] = Add<FPPlayer>(g, p => p.characterID = (FPCharacterID)i);
-		}
-		return list;
+			p.childSprite = ChildSprite("Carol Tail", -4, -8);
+			p.energyRecoverRate = 0.5f;
+			p.idlePoses = 3;
+			p.hbAttack = Box(0, 20, 32, -20, false);
+			Bike(p);   // the bike sounds and parts are on Carol too: her Start and State_KO read her own fields
+		});
+		var bike = Player(FPCharacterID.BIKECAROL, "Bike Carol", p =>
+		{
+			p.childSprite = carol.childSprite;   // hidden on the bike (FPPlayer.Start), shown again when she steps off
+			p.topSpeed = 12;
+			p.acceleration = 0.1875f;
+			p.airAceleration = 0.1875f;
+			p.deceleration = 0.046875f;
+			p.skidDeceleration = 0.375f;
+			p.skidThreshold = 6;
+			p.gravityStrength = -0.45f;
+			p.jumpStrength = 10;
+			p.climbingSpeed = 6;
+			p.energyRecoverRate = 0.5f;
+			p.hbAttack = Box(0, 20, 40, -28, false);
+			Bike(p);
+		});
+		carol.swapCharacter = bike;
+		bike.swapCharacter = carol;
+
+		return new[]
+		{
+			Player(FPCharacterID.LILAC, "Lilac", p =>
+			{
+				p.childSprite = ChildSprite("Lilac Hair", 0, 8);   // her LateUpdate and moves turn it unchecked
+				p.energyRecoverRate = 0.4f;
+				p.idlePoses = 4;
+				p.hbAttack = Box(0, 24, 48, -24, false);
+			}),
+			carol,
+			Player(FPCharacterID.MILLA, "Milla", p =>
+			{
+				p.childSprite = ChildSprite("Milla Ears", 0, 16);   // her guard sets childAnimator.speed unchecked
+				p.halfWidth = 10;
+				p.energyRecoverRate = 0.3f;
+				p.idlePoses = 3;
+				p.hbTouch = Box(-10, 20, 10, -32);
+				p.hbHurt = Box(-8, 16, 8, -28);
+				p.hbAttack = Box(0, 20, 32, -20, false);
+			}),
+			Player(FPCharacterID.NEERA, "Neera", p =>   // no child sprite: every use of hers is null-checked
+			{
+				p.energyRecoverRate = 0.3f;
+				p.idlePoses = 3;
+				p.hbAttack = Box(0, 24, 48, -24, false);
+			}),
+		};
 	}
+
+	// What the five share; set gives each its differences.
+	static FPPlayer Player(FPCharacterID id, string name, Action<FPPlayer> set)
+	{
+		var g = Prefab("Player " + name);
+		g.layer = Scenes.TerrainLayer;   // FPBaseObject casts against its own layer
+		Add<SpriteRenderer>(g, r => r.sprite = Sprite(name));
+		Add<Animator>(g);
+		return Add<FPPlayer>(g, p =>
+		{
+			p.characterID = id;
+			p.faction = "Player";
+			p.direction = FPDirection.FACING_RIGHT;
+			p.useRotation = true;    // the sprite follows groundAngle
+			p.useScaling = true;     // scale.x = -1 faces left
+			p.activationMode = FPActivationMode.ALWAYS_ACTIVE;
+
+			p.topSpeed = 7.5f;
+			p.acceleration = 0.110625f;
+			p.airAceleration = 0.22125f;
+			p.deceleration = 0.110625f;
+			p.skidDeceleration = 0.5f;
+			p.skidThreshold = 4;
+			p.gravityStrength = -0.375f;
+			p.gravityAngle = 0;
+			p.jumpStrength = 10.5f;
+			p.jumpRelease = 4.5f;
+			p.climbingSpeed = 3;
+			p.fightStanceTime = 120;
+			p.idlePoses = 3;
+
+			p.halfWidth = 12;
+			p.halfHeight = 32;
+			p.wallOffset = -8;
+			p.hbTouch = Box(-12, 24, 12, -32);
+			p.hbHurt = Box(-10, 20, 10, -28);
+			p.hbAttack = Box(0, 24, 40, -24, false);
+
+			p.lives = 2;
+			p.extraLifeCost = 100;   // crystals count down to the next life
+			p.crystals = 100;
+			p.health = 7;            // life petals
+			p.healthMax = 7;
+			p.energy = 100;
+			p.energyRecoverRate = 0.4f;
+			p.powerups = new FPPowerup[0];
+
+			Sounds(p, name);
+			set(p);
+		});
+	}
+
+	// Every sound of the prefab is a placeholder named after the character and the field ("Lilac sfxJump"), and every
+	// voice array holds two ("Lilac vaHit 0", "Lilac vaHit 1"): the code indexes each array at random, so none is empty.
+	static void Sounds(FPPlayer p, string name)
+	{
+		foreach (var f in typeof(FPPlayer).GetFields().Where(f => !f.IsStatic))
+			if (f.FieldType == typeof(AudioClip)) f.SetValue(p, Clip(name + " " + f.Name));
+			else if (f.FieldType == typeof(AudioClip[])) f.SetValue(p, Clips(name + " " + f.Name, 2));
+		p.bgmResults = Clip("bgmResults " + name, 10);
+	}
+
+	// The bike's engine sounds, the parts it bursts into on a KO, and where its exhaust and boost burst come out.
+	static void Bike(FPPlayer p)
+	{
+		p.sfxIdle = Clip("Bike sfxIdle");
+		p.sfxMove = Clip("Bike sfxMove");
+		p.debrisSprites = Sprites("Bike Debris", 4);
+		p.effectSpawnX = -28;
+		p.effectSpawnY = -20;
+	}
+
+	// A prefab of a part drawn over the player (hair, tail, ears) that follows it: FPPlayer.Start instantiates it.
+	static FPChildSprite ChildSprite(string name, float x, float y)
+	{
+		var g = Prefab(name);
+		Add<SpriteRenderer>(g, r => r.sprite = Sprite(name));
+		Add<Animator>(g);
+		return Add<FPChildSprite>(g, c => { c.xOffset = x; c.yOffset = y; c.zOffset = 0.1f; });
+	}
+
+	public static FPHitBox Box(float left, float top, float right, float bottom, bool enabled = true) =>
+		new FPHitBox { left = left, top = top, right = right, bottom = bottom, enabled = enabled, visible = true };
 }

@@ -247,9 +247,11 @@ namespace UnityEngine
 			}
 		}
 
+		// As in Unity, a behaviour enabled or activated during the phase (by another's Update) is called from the next one.
 		static void RunUpdates(bool late)
 		{
-			Snapshot();
+			frameList.Clear();
+			foreach (var b in behaviours) if (b.started && Live(b)) frameList.Add(b);
 			foreach (var b in frameList)
 			{
 				var message = late ? b.lateUpdateMsg : b.updateMsg;
