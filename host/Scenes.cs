@@ -47,6 +47,14 @@ static partial class Scenes
 		var fader = SpriteObject(null, "Screen Transition");
 		Add<FPScreenTransition>(fader, t => { t.transitionType = transition; t.transitionSpeed = 0.05f; t.sceneToLoad = ""; });
 		Add<FPCamera>(Child(null, "Stage Camera"), c => c.parallaxLayers = new ParallaxLayer[0]);
+		// The ice block sprites FPResources loads for frozen enemies.
+		foreach (var ice in new[] { "IceBlock", "IceBlockBack" })
+		{
+			var prefab = Prefab(ice);
+			Add<SpriteRenderer>(prefab, r => r.sprite = Sprite(ice));
+			Add<FPChildSprite>(prefab);
+			Resources.Register(ice, prefab);
+		}
 	}
 
 	static void MainMenu()

@@ -21,7 +21,7 @@ static partial class Scenes
 		"Glass", "GuardFlash", "Heart", "CrystalBonus", "BoostExplosion", "BoostFlame", "BoostFlameTrail", "CarolSpin",
 		"HitSpark", "HitBlock", "ShieldHit", "Shade", "ShadeTrail", "LinePulse", "InvincibilityStar", "IceFloor",
 		"BoostFireball", "CarolJumpDisc", "MillaShield", "MillaCube", "MillaMasterCube", "NeeraFreeze", "ProjectileBasic",
-		"ItemCrystal", "ItemPetal", "ItemStarCard"
+		"ItemCrystal", "ItemPetal", "ItemStarCard", "MacerBall", "PellerBomb", "MeteorRoller"
 	};
 
 	static void Stage()

@@ -149,8 +149,8 @@ public class Keon : FPBase360Enemy {
 		spriteRenderer = GetComponent<SpriteRenderer>();
 
 		base.Start();
-		MeteorRoller.classID = FPStage.RegisterObjectType(this.gameObject, this.GetType().Name);
-		objectID = MeteorRoller.classID;
+		classID = FPStage.RegisterObjectType(this.gameObject, this.GetType().Name);
+		objectID = classID;
 	}
     
     // Update is called once per frame
