@@ -21,7 +21,8 @@ static partial class Scenes
 		"Glass", "GuardFlash", "Heart", "CrystalBonus", "BoostExplosion", "BoostFlame", "BoostFlameTrail", "CarolSpin",
 		"HitSpark", "HitBlock", "ShieldHit", "Shade", "ShadeTrail", "LinePulse", "InvincibilityStar", "IceFloor",
 		"BoostFireball", "CarolJumpDisc", "MillaShield", "MillaCube", "MillaMasterCube", "NeeraFreeze", "ProjectileBasic",
-		"ItemCrystal", "ItemPetal", "ItemStarCard", "MacerBall", "PellerBomb", "MeteorRoller"
+		"ItemCrystal", "ItemPetal", "ItemStarCard", "MacerBall", "PellerBomb", "MeteorRoller",
+		"ShieldOrb", "SpeedGateTag", "SmallShockwave", "FPBreakable", "ProtoPincerBall"
 	};
 
 	static void Stage()

@@ -7,8 +7,9 @@ public class FPCollision
 		public const int SIDE_RIGHT = 3;
 		public const int SIDE_BOTTOM = 4;
 		public const int PLATFORM_TOP = SIDE_TOP;
-		public const int PLATFORM_LEFT = SIDE_LEFT;
-		public const int PLATFORM_RIGHT = SIDE_RIGHT;
+		// The way a solid platform is pushed: right by something on its left side.
+		public const int PLATFORM_LEFT = SIDE_RIGHT;
+		public const int PLATFORM_RIGHT = SIDE_LEFT;
 		public const int PLATFORM_BOTTOM = SIDE_BOTTOM;
 		
 		public FPCollision()

@@ -114,10 +114,10 @@ public class ItemPetal : FPBaseObject
             }
 
             FPAudio.PlaySfx (sfxPetalGet2);
-            FPStage.DestroyStageObject (this);
+            FPStage.CreateStageObject (Heart.classID, position.x + Random.Range (-24.0f, 24.0f), position.y + Random.Range (-24.0f, 24.0f));
+            FPStage.CreateStageObject (Heart.classID, position.x + Random.Range (-24.0f, 24.0f), position.y + Random.Range (-24.0f, 24.0f));
 
-            FPStage.CreateStageObject (Heart.classID, position.x + Random.Range (-24.0f, 24.0f), position.y + Random.Range (-24.0f, 24.0f));
-            FPStage.CreateStageObject (Heart.classID, position.x + Random.Range (-24.0f, 24.0f), position.y + Random.Range (-24.0f, 24.0f));
+            FPStage.DestroyStageObject (this);
         }
     }
 
