@@ -12,19 +12,13 @@ public class EnemyTests : IDisposable
 	static FPPlayer player;
 	static StringWriter errors;
 
-	// Pools the enemies spawn from that are not in Scenes.pooled yet (the Stage's own ones come first when they are).
-	static readonly string[] pools = { "MacerBall@-500,500", "PellerBomb@-500,500", "Warning@-500,500", "ChargeBeam@-500,500" };
-
 	// The Stage with these objects, and the player in control at the spawn (x 100, on the floor): the title card is
 	// cut short, since it is not what is tested here.
 	static void Stage(params string[] placements)
 	{
 		errors = new StringWriter();
 		Console.SetError(errors);
-		game = new Game("Stage", placements: placements.Concat(pools).ToArray());
-		// Warning has no template yet: its prefab holds the LineRenderer it draws with.
-		foreach (Warning w in UnityEngine.Object.FindObjectsOfType(typeof(Warning)))
-			if (!w.GetComponent<LineRenderer>()) w.gameObject.AddComponent<LineRenderer>();
+		game = new Game("Stage", placements: placements);
 		Assert.True(game.Until(() => FPStage.objectsRegistered, 30));
 		game.Run("1");
 		player = Game.Find<FPPlayer>("Player 1");

@@ -22,7 +22,8 @@ static partial class Scenes
 		"HitSpark", "HitBlock", "ShieldHit", "Shade", "ShadeTrail", "LinePulse", "InvincibilityStar", "IceFloor",
 		"BoostFireball", "CarolJumpDisc", "MillaShield", "MillaCube", "MillaMasterCube", "NeeraFreeze", "ProjectileBasic",
 		"ItemCrystal", "ItemPetal", "ItemStarCard", "MacerBall", "PellerBomb", "MeteorRoller",
-		"ShieldOrb", "SpeedGateTag", "SmallShockwave", "FPBreakable", "ProtoPincerBall"
+		"ShieldOrb", "SpeedGateTag", "SmallShockwave", "FPBreakable", "ProtoPincerBall",
+		"StingerBomb", "Warning", "ChargeBeam", "DelaySpark"
 	};
 
 	static void Stage()

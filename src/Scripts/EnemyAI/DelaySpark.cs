@@ -66,8 +66,8 @@ public class DelaySpark : FPBaseObject {
 				tempAttack.animator = tempAttack.GetComponent<Animator>();
     			tempAttack.animator.runtimeAnimatorController = tempAttack.animatorController;
 
-				tempAttack.velocity.x = Mathf.Cos(launchAngle + 80f + (Mathf.Deg2Rad * (launchCount * -40))) * launchSpeed;
-				tempAttack.velocity.y = Mathf.Sin(launchAngle + 80f + (Mathf.Deg2Rad * (launchCount * -40))) * launchSpeed;
+				tempAttack.velocity.x = Mathf.Cos(launchAngle + (Mathf.Deg2Rad * 80f) + (Mathf.Deg2Rad * (launchCount * -40))) * launchSpeed;
+				tempAttack.velocity.y = Mathf.Sin(launchAngle + (Mathf.Deg2Rad * 80f) + (Mathf.Deg2Rad * (launchCount * -40))) * launchSpeed;
 				tempAttack.explodeType = FPExplodeType.WHITEBURST;
 
 				tempAttack.parentObject = this;

@@ -245,14 +245,14 @@ public class ProtoPincer : FPBase360Enemy {
 
 				if (flashing == false) {
 					for (int i = 0; i < GetComponentsInChildren <Renderer> ().Length; i++) {
-						GetComponentsInChildren <Renderer> () [0].material = FPResources.material [FPResources.MATERIAL_FLASH];
+						GetComponentsInChildren <Renderer> () [i].material = FPResources.material [FPResources.MATERIAL_FLASH];
 					}
 					flashing = true;
 				}
 			} else {
 				if (flashing == true) {
 					for (int i = 0; i < GetComponentsInChildren <Renderer> ().Length; i++) {
-						GetComponentsInChildren <Renderer> () [0].material = FPResources.material [FPResources.MATERIAL_DEFAULT];
+						GetComponentsInChildren <Renderer> () [i].material = FPResources.material [FPResources.MATERIAL_DEFAULT];
 					}
 					flashing = false;
 				}
