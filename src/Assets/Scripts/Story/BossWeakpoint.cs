@@ -10,7 +10,7 @@ public class BossWeakpoint : FPBaseEnemy
 	void Start()
 	{
 		base.Start();
-		boss = transform.parent.GetComponentInParent<FPBase360Enemy>();
+		boss = GetComponentInParent<FPBase360Enemy>();
 	}
 
 	void Update()
