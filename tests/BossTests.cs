@@ -8,21 +8,12 @@ using Xunit;
 
 public class BossTests : IDisposable
 {
-	readonly TextWriter stderr = Console.Error;
-	readonly StringWriter errors = new StringWriter();
 	Game game;
 	FPPlayer player;
 
-	public BossTests() => Console.SetError(errors);
-
 	// No exception from what is tested here.
-	public void Dispose()
-	{
-		Console.SetError(stderr);
-		foreach (var type in new[] { "ProtoPincer", "TriggerJoy", "BossWeakpoint", "FPBossHud", "BossExplosion", "BossAlertBar",
-			"BossAlertText", "Warning", "ProjectileBasic", "StingerBomb", "SmallShockwave", "ChargeBeam", "DelaySpark" })
-			Assert.DoesNotContain("Exception in " + type + ".", errors.ToString());
-	}
+	public void Dispose() => Game.NoExceptionsFrom("ProtoPincer", "TriggerJoy", "BossWeakpoint", "FPBossHud", "BossExplosion",
+		"BossAlertBar", "BossAlertText", "Warning", "ProjectileBasic", "StingerBomb", "SmallShockwave", "ChargeBeam", "DelaySpark");
 
 	// The Stage with these objects and this character, in control at the spawn (x 100, on the floor): the title card is
 	// cut short, since it is not what is tested here.
@@ -30,12 +21,7 @@ public class BossTests : IDisposable
 	{
 		game = new Game("Stage", placements: placements);
 		FPSaveManager.character = character;
-		Assert.True(game.Until(() => FPStage.objectsRegistered, 30));
-		game.Run("1");
-		player = Game.Find<FPPlayer>("Player 1");
-		foreach (FPScreenTransition t in UnityEngine.Object.FindObjectsOfType(typeof(FPScreenTransition))) t.enabled = false;
-		player.inputMethod = player.GetInputFromPlayer1;
-		player.invincibilityTime = 0;
+		player = game.InControl();
 	}
 
 	// One frame of an attack animation (a small attack box on a point of the world, with this power), and the next frame,

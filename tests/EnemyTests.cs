@@ -5,30 +5,19 @@
 using UnityEngine;
 using Xunit;
 
-public class EnemyTests : IDisposable
+public class EnemyTests
 {
-	static readonly TextWriter stderr = Console.Error;
 	static Game game;
 	static FPPlayer player;
-	static StringWriter errors;
 
 	// The Stage with these objects, and the player in control at the spawn (x 100, on the floor): the title card is
 	// cut short, since it is not what is tested here.
 	static void Stage(params string[] placements)
 	{
-		errors = new StringWriter();
-		Console.SetError(errors);
 		game = new Game("Stage", placements: placements);
-		Assert.True(game.Until(() => FPStage.objectsRegistered, 30));
-		game.Run("1");
-		player = Game.Find<FPPlayer>("Player 1");
-		foreach (FPScreenTransition t in UnityEngine.Object.FindObjectsOfType(typeof(FPScreenTransition))) t.enabled = false;
-		player.inputMethod = player.GetInputFromPlayer1;
-		player.invincibilityTime = 0;
+		player = game.InControl();
 		Assert.True(game.Until(() => State(player) == "State_Ground", 60));   // placed at its start
 	}
-
-	public void Dispose() => Console.SetError(stderr);
 
 	// What one frame of an attack animation does: an attack box around a point of the world, and the attack's stats.
 	static void Attack(Vector2 at, float power, float knockbackX = 0)
@@ -49,9 +38,6 @@ public class EnemyTests : IDisposable
 
 	static List<T> Active<T>() where T : FPBaseObject => UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>()
 		.Where(o => o.gameObject.activeInHierarchy && o.position.x > -400).ToList();
-
-	static void NoExceptionsFrom(params string[] types) =>
-		Assert.DoesNotContain(errors.ToString().Split('\n'), l => types.Any(t => l.StartsWith("Exception in " + t + ".")));
 
 	[Fact]
 	public void DamageCheckTellsAHitABlockAKillAndAFreeze()
@@ -113,7 +99,7 @@ public class EnemyTests : IDisposable
 			Assert.StartsWith(FPResources.material[FPResources.MATERIAL_FLASH].name, render.material.name);   // an instance of it
 			FPStage.DestroyStageObject(move);
 		}
-		NoExceptionsFrom("Turretus");
+		Game.NoExceptionsFrom("Turretus");
 	}
 
 	[Fact]
@@ -135,7 +121,7 @@ public class EnemyTests : IDisposable
 		Assert.True(Active<Debris>().Count >= debris + 4);
 		Assert.Equal(crystals + 3, Active<ItemCrystal>().Count);
 		Assert.NotEmpty(Active<Explosion>());
-		NoExceptionsFrom("Turretus");
+		Game.NoExceptionsFrom("Turretus");
 	}
 
 	[Fact]
@@ -165,7 +151,7 @@ public class EnemyTests : IDisposable
 		Assert.True(Active<Glass>().Count >= glass + 8);
 		game.Run("1");
 		Assert.True(spy.iceBlock == null);   // destroyed
-		NoExceptionsFrom("SpyTurretus");
+		Game.NoExceptionsFrom("SpyTurretus");
 	}
 
 	[Fact]
@@ -200,7 +186,7 @@ public class EnemyTests : IDisposable
 			return player.health < 7;
 		}, 400), type + " did not hurt the player");
 		Assert.True(fired);
-		NoExceptionsFrom(type);
+		Game.NoExceptionsFrom(type);
 	}
 
 	// Hazards: they go through the states of their script and hurt the player at the spawn by contact (or with what
@@ -229,7 +215,7 @@ public class EnemyTests : IDisposable
 		}, 600);
 		Assert.True(player.health < 7, type + " did not hurt the player");
 		Assert.Subset(seen, states.Split(' ').ToHashSet());
-		NoExceptionsFrom(watched);
+		Game.NoExceptionsFrom(watched);
 	}
 
 	[Fact]
@@ -252,7 +238,7 @@ public class EnemyTests : IDisposable
 		game.Run("1");
 		Assert.Equal("State_Death", State(cocoon));
 		Assert.True(game.Until(() => !cocoon.gameObject.activeSelf && segments.All(s => !s.gameObject.activeSelf), 300));
-		NoExceptionsFrom("Cocoon", "CocoonSegment");
+		Game.NoExceptionsFrom("Cocoon", "CocoonSegment");
 	}
 
 	[Fact]
@@ -264,7 +250,7 @@ public class EnemyTests : IDisposable
 		bool walked = false;
 		Assert.True(game.Until(() => (walked |= flamingo.position.x != 400) && Active<ChargeBeam>().Any(), 200));
 		Assert.True(game.Until(() => flamingo.direction == FPDirection.FACING_RIGHT, 300));
-		NoExceptionsFrom("Flamingo");
+		Game.NoExceptionsFrom("Flamingo");
 	}
 
 	[Fact]
@@ -277,7 +263,7 @@ public class EnemyTests : IDisposable
 		Assert.True(game.Until(() => render.enabled && box.enabled, 180));
 		Assert.True(game.Until(() => !render.enabled && !box.enabled, 180));
 		Assert.True(game.Until(() => render.enabled && box.enabled, 180));
-		NoExceptionsFrom("Saga");
+		Game.NoExceptionsFrom("Saga");
 	}
 
 	[Fact]
@@ -298,7 +284,7 @@ public class EnemyTests : IDisposable
 		player.hbAttack.enabled = false;
 		player.position = new Vector2(640, -288);   // near the LineCutter under the other block
 		Assert.True(game.Until(() => State(cut) == "State_Inactive", 200));
-		NoExceptionsFrom("PlantBlock", "PlantBlockFallTrigger", "LineCutter");
+		Game.NoExceptionsFrom("PlantBlock", "PlantBlockFallTrigger", "LineCutter");
 	}
 
 	[Fact]
@@ -320,6 +306,6 @@ public class EnemyTests : IDisposable
 		Attack(new Vector2(160, -288), 3, 6);
 		game.Run("1");
 		Assert.Equal(crystals, Active<ItemCrystal>().Count);
-		NoExceptionsFrom("LargeBell");
+		Game.NoExceptionsFrom("LargeBell");
 	}
 }

@@ -9,6 +9,8 @@ using Xunit;
 class Game
 {
 	public readonly StringWriter output = new StringWriter();
+	// What went to stderr during the last run: the engine prints "Exception in Type.Method: ..." for a script that threw.
+	public static StringWriter errors = new StringWriter();
 	public static readonly string saveFolder = Path.Combine(Path.GetTempPath(), "fp-tests-" + Environment.ProcessId);
 
 	// keepSaves: a second run on the same machine (the prefs and save files of the run before stay).
@@ -16,6 +18,8 @@ class Game
 	{
 		if (!keepSaves && Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", saveFolder);
+		errors = new StringWriter();
+		Console.SetError(errors);
 		Engine.Reset();
 		foreach (var type in typeof(InputControl).Assembly.GetTypes().Concat(typeof(FPStage).Assembly.GetTypes()))
 			ResetStatics(type);
@@ -53,6 +57,22 @@ class Game
 			Run("1 " + string.Join(" ", keys));
 		}
 		return condition();
+	}
+
+	// None of these scripts threw during the last run.
+	public static void NoExceptionsFrom(params string[] types) =>
+		Assert.DoesNotContain(errors.ToString().Split('\n'), l => types.Any(t => l.StartsWith("Exception in " + t + ".")));
+
+	// Player 1 in control at the spawn at once: the title card is cut short, where it is not what is tested.
+	public FPPlayer InControl()
+	{
+		Assert.True(Until(() => FPStage.objectsRegistered, 30));
+		Run("1");
+		var player = Find<FPPlayer>("Player 1");
+		foreach (FPScreenTransition t in UnityEngine.Object.FindObjectsOfType(typeof(FPScreenTransition))) t.enabled = false;
+		player.inputMethod = player.GetInputFromPlayer1;
+		player.invincibilityTime = 0;
+		return player;
 	}
 
 	public static T Find<T>(string name) where T : Component => GameObject.Find(name)?.GetComponent<T>();

@@ -10,17 +10,8 @@ public class GimmickTests : IDisposable
 	FPPlayer p;
 	string[] types = new string[0];
 	(FPBaseObject o, float x)[] placed;
-	readonly TextWriter stderr = Console.Error;
-	readonly StringWriter errors = new StringWriter();
-
-	public GimmickTests() => Console.SetError(errors);
-
 	// No placed object threw ("Exception in Type.Method: ..." is what the engine prints for a script).
-	public void Dispose()
-	{
-		Console.SetError(stderr);
-		Assert.DoesNotContain(errors.ToString().Split('\n'), l => types.Any(t => l.StartsWith("Exception in " + t + ".")));
-	}
+	public void Dispose() => Game.NoExceptionsFrom(types);
 
 	// The stage with the objects placed; setup gives them what a scene would set on them before the first frame.
 	// Returns when Player 1 has the controls.

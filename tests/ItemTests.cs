@@ -13,17 +13,8 @@ public class ItemTests : IDisposable
 	Game game;
 	FPPlayer player;
 	AudioSource sfx, jingle;
-	readonly TextWriter stderr = Console.Error;
-	readonly StringWriter errors = new StringWriter();
-
-	public ItemTests() => Console.SetError(errors);
-
 	// And none of these scripts threw ("Exception in Type.Method: ..." is what the engine prints).
-	public void Dispose()
-	{
-		Console.SetError(stderr);
-		Assert.DoesNotContain(errors.ToString().Split('\n'), l => scripts.Any(s => l.StartsWith("Exception in " + s + ".")));
-	}
+	public void Dispose() => Game.NoExceptionsFrom(scripts);
 
 	// The stage with the objects placed, once Player 1 stands on the floor with the controls in hand.
 	void Stage(params string[] placements) => Stage(FPCharacterID.LILAC, placements);

@@ -4,17 +4,8 @@ using Xunit;
 
 public class MenuBootTests : IDisposable
 {
-	readonly TextWriter stderr = Console.Error;
-	readonly StringWriter errors = new StringWriter();
-
-	public MenuBootTests() => Console.SetError(errors);
-
-	public void Dispose()
-	{
-		Console.SetError(stderr);
-		foreach (var menu in new[] { "MenuSplashScreen", "MenuTitleScreen", "MenuVersionNotes", "MenuDemoMain", "MenuCursor", "MenuText" })
-			Assert.DoesNotContain("Exception in " + menu + ".", errors.ToString());
-	}
+	public void Dispose() =>
+		Game.NoExceptionsFrom("MenuSplashScreen", "MenuTitleScreen", "MenuVersionNotes", "MenuDemoMain", "MenuCursor", "MenuText");
 
 	static string Music() => GameObject.Find("Audio").GetComponentsInChildren<AudioSource>()[0].clip?.name;
 

@@ -85,12 +85,8 @@ public class MenuSelectTests
 		FPStage.checkpointPos = new Vector2(1600, -288);
 		game.Run("60", "1 UpArrow", "1");   // from Continue (too dear yet) up to Punch
 		int price = Game.One<MenuContinue>().priceRestart;
-		var errors = new StringWriter();
-		var stderr = Console.Error;
-		Console.SetError(errors);   // a punch spawns its spark and crystal from the stage's pools: no exception
-		try { for (int i = 0; i < 60 && FPSaveManager.totalCrystals <= price; i++) game.Run("1 Z", "12"); }
-		finally { Console.SetError(stderr); }
-		Assert.DoesNotContain("Exception in MenuContinue", errors.ToString());
+		for (int i = 0; i < 60 && FPSaveManager.totalCrystals <= price; i++) game.Run("1 Z", "12");
+		Game.NoExceptionsFrom("MenuContinue");   // a punch spawns its spark and crystal from the stage's pools
 		int crystals = FPSaveManager.totalCrystals;
 		Assert.True(crystals > price);
 		string output = game.Run("60", "1 DownArrow", "1", "1 Z", "1", "120");

@@ -7,10 +7,6 @@ using Xunit;
 
 public class MenuSettingsTests
 {
-	readonly StringWriter errors = new StringWriter();
-
-	public MenuSettingsTests() => Console.SetError(errors);
-
 	// A run past boot with only this menu open (the menu spawned at boot is removed: menus share FPStage.menuInput).
 	static Game Open(Func<GameObject> menu, bool keepSaves = false)
 	{
@@ -29,7 +25,7 @@ public class MenuSettingsTests
 		for (int i = 0; i < times; i++) game.Run("1 " + key, "1");
 	}
 
-	void NoMenuExceptions() => Assert.DoesNotMatch(@"Exception in (MenuSettings|MenuControls|MenuCursor|MenuText)\.", errors.ToString());
+	static void NoMenuExceptions() => Game.NoExceptionsFrom("MenuSettings", "MenuControls", "MenuCursor", "MenuText");
 
 	[Fact]
 	public void SettingsChangedThenBackAreThereInANewRun()

@@ -5,20 +5,10 @@ using Xunit;
 
 public class PlayerTests : IDisposable
 {
-	readonly TextWriter stderr = Console.Error;
-	readonly StringWriter errors = new StringWriter();
-
-	public PlayerTests() => Console.SetError(errors);
-
 	// No exception from the player or from what its moves spawn.
-	public void Dispose()
-	{
-		Console.SetError(stderr);
-		foreach (var type in new[] { "FPPlayer", "FPChildSprite", "BoostFireball", "BoostExplosion", "BoostFlame", "BoostFlameTrail",
-			"CarolSpin", "CarolJumpDisc", "MillaShield", "MillaCube", "MillaMasterCube", "NeeraFreeze", "ProjectileBasic", "IceFloor",
-			"GuardFlash", "Dust", "ShieldHit" })
-			Assert.DoesNotContain("Exception in " + type + ".", errors.ToString());
-	}
+	public void Dispose() => Game.NoExceptionsFrom("FPPlayer", "FPChildSprite", "BoostFireball", "BoostExplosion", "BoostFlame",
+		"BoostFlameTrail", "CarolSpin", "CarolJumpDisc", "MillaShield", "MillaCube", "MillaMasterCube", "NeeraFreeze", "ProjectileBasic",
+		"IceFloor", "GuardFlash", "Dust", "ShieldHit");
 
 	// A new run of the Stage with this character and loadout (PlayerSpawnPoint reads them on the first frame), played
 	// until the title card hands Player 1 its input.

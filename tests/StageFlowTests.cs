@@ -6,19 +6,9 @@ using Xunit;
 
 public class StageFlowTests : IDisposable
 {
-	readonly TextWriter stderr = Console.Error;
-	readonly StringWriter errors = new StringWriter();
-
-	public StageFlowTests() => Console.SetError(errors);
-
 	// None of the stage's HUD, menus, transition, goal or checkpoint objects may throw.
-	public void Dispose()
-	{
-		Console.SetError(stderr);
-		foreach (var type in new[] { "FPHudMaster", "FPHudDigit", "FPPauseMenu", "FPScreenTransition", "Ready", "ItemStarCard",
-			"FPResultsMenu", "FPCheckpoint", "CrystalBonus", "MenuSettings", "MenuCursor", "MenuText" })
-			Assert.DoesNotContain("Exception in " + type + ".", errors.ToString());
-	}
+	public void Dispose() => Game.NoExceptionsFrom("FPHudMaster", "FPHudDigit", "FPPauseMenu", "FPScreenTransition", "Ready",
+		"ItemStarCard", "FPResultsMenu", "FPCheckpoint", "CrystalBonus", "MenuSettings", "MenuCursor", "MenuText");
 
 	static FPPlayer Player() => Game.Find<FPPlayer>("Player 1");
 	static FPPauseMenu Pause() => Game.One<FPPauseMenu>();
