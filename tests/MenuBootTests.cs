@@ -74,4 +74,20 @@ public class MenuBootTests : IDisposable
 		Assert.True(game.Until(done, 200));
 		if (option < 2) Assert.True(game.Until(() => Game.One<MenuDemoMain>() == null, 60));
 	}
+
+	// Menus read FPStage.menuInput: a held direction counts as a press on its first frame, then every 16 frames.
+	[Fact]
+	public void AHeldDirectionRepeatsEvery16Frames()
+	{
+		var game = new Game();
+		game.Run("30");
+		int presses = 0;
+		for (int i = 0; i < 40; i++)
+		{
+			game.Run("1 DownArrow");
+			if (FPStage.menuInput.down) presses++;
+		}
+		Assert.Equal(3, presses);
+		Assert.True(FPStage.menuInput.downHold);
+	}
 }
