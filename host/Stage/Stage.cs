@@ -1,6 +1,7 @@
 // The "Stage" scene, as a stage scene file would hold it: the stage, the player spawn, camera, HUD, pause menu,
-// terrain (a floor with a ledge, a one-way platform, a pit and walls), a checkpoint, the goal, and one instance of
-// each pooled object type. Extra objects come from the command line: TYPE@X,Y places one object of class TYPE.
+// terrain (a floor with a ledge, a one-way platform, a pit and walls), a checkpoint, a few items, gimmicks and enemies
+// past the pit, the goal, and one instance of each pooled object type. Extra objects come from the command line:
+// TYPE@X,Y places one object of class TYPE.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -46,6 +47,13 @@ static partial class Scenes
 		Terrain();
 		foreach (var type in pooled) Place(type, -500, 500);
 		Place("FPCheckpoint", 1600, FloorTop + 32);
+		// A few items, gimmicks and enemies past the pit.
+		foreach (float x in new[] { 2600f, 2640f, 2680f }) Place("ItemCrystal", x, FloorTop + 32);
+		Place("ItemBox", 2800, FloorTop + 24);
+		Place("Spring", 3000, FloorTop + 8);
+		Place("Turretus", 3300, FloorTop + 16);
+		Place("WoodHopper", 3500, FloorTop + 16);
+		Place("ItemPetal", 3650, FloorTop + 32);
 		Place("ItemStarCard", 3800, FloorTop + 48);
 		foreach (var arg in extraObjects)
 		{
