@@ -10,7 +10,6 @@ namespace UnityEngine
 		public bool loop, playOnAwake = true;
 		// Name of the last clip given to PlayOneShot (for the host and tests), and how many one-shots were played.
 		public string lastOneShot;
-		public int oneShotCount;
 
 		bool playing, paused;
 		float startTime;   // Time.unscaledTime at which position 0 of the clip would have played
@@ -40,7 +39,6 @@ namespace UnityEngine
 		{
 			if (oneShot == null) return;
 			lastOneShot = oneShot.name;
-			oneShotCount++;
 			float length = oneShot.length / Rate;
 			if (!paused && length > ShotLeft()) { shotStart = Time.unscaledTime; shotLength = length; }
 		}

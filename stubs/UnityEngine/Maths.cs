@@ -195,7 +195,6 @@ namespace UnityEngine
 		static System.Random rng = new System.Random();
 
 		// Reseeds the generator (the host uses it for repeatable runs).
-		public static void InitState(int seed) { rng = new System.Random(seed); }
 
 		// A float in [min, max], both ends included.
 		public static float Range(float min, float max) => min + (max - min) * (float)(rng.Next(0, 0x1000001) / (double)0x1000000);

@@ -77,14 +77,6 @@ namespace UnityEngine
 	{
 		public Rect rect = new Rect(0f, 0f, 32f, 32f);
 		public Bounds bounds = new Bounds(new Vector3(0f, 0f, 0f), new Vector3(32f, 32f, 0f));
-
-		public static Sprite Create(string name, float width = 32f, float height = 32f)
-		{
-			var s = new Sprite { name = name };
-			s.rect = new Rect(0f, 0f, width, height);
-			s.bounds = new Bounds(new Vector3(0f, 0f, 0f), new Vector3(width, height, 0f));
-			return s;
-		}
 	}
 
 	public class RenderTexture : Object { }

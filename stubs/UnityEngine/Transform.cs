@@ -34,8 +34,6 @@ namespace UnityEngine
 
 		// Setting the parent keeps the world position, rotation and scale, as Unity's parent setter does.
 		public Transform parent { get => parentT; set => SetParent(value); }
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 
 		internal Transform root { get { var t = this; while (!(t.parentT is null)) t = t.parentT; return t; } }
 		internal Vector3 lossyScale => parentT is null ? localScl : Mul(parentT.lossyScale, localScl);
