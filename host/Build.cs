@@ -24,6 +24,10 @@ static class Build
 		return c;
 	}
 
+	// A hit box relative to its object's position (FPCollision), on and drawn unless told otherwise.
+	public static FPHitBox HitBox(float left, float top, float right, float bottom, bool enabled = true) =>
+		new FPHitBox { left = left, top = top, right = right, bottom = bottom, enabled = enabled, visible = true };
+
 	public static Sprite Sprite(string name) => new Sprite { name = name };
 
 	public static Sprite[] Sprites(string name, int count)

@@ -4,7 +4,7 @@
 //   leaves when it blows up (a BossExplosion prefab it Instantiates);
 // - the boss alert bar and text, the warning brackets (Warning), and the hazards StingerBomb, SmallShockwave,
 //   ChargeBeam and DelaySpark. ProjectileBasic's template is in PlayerTemplates.cs, ClipEnd in EffectTemplates.cs, and
-//   Enemy, EnemyBox and EnemyPart (what every enemy prefab holds) in EnemyTemplates.cs.
+//   Enemy and EnemyPart (what every enemy prefab holds) in EnemyTemplates.cs.
 // The object given is the one Scenes.Place makes (SpriteRenderer, Animator, layer 8).
 using System.Linq;
 using UnityEngine;
@@ -23,11 +23,11 @@ static partial class Templates
 	static void ProtoPincer(GameObject g)
 	{
 		Arena(g.transform.position, -320 - 160, 320 + 160);
-		Enemy<global::ProtoPincer>(g, 200, EnemyBox(-40, 52, 40, 28, false), p =>
+		Enemy<global::ProtoPincer>(g, 200, HitBox(-40, 52, 40, 28, false), p =>
 		{
 			p.activationMode = FPActivationMode.X_RANGE;
 			p.activationRange = new Vector2(480, 320);
-			p.hbAttack = EnemyBox(-60, 60, 60, -60);
+			p.hbAttack = HitBox(-60, 60, 60, -60);
 			p.leftBoundary = -320;
 			p.rightBoundary = 320;
 			p.desperationAttackHealth = 50;
@@ -53,7 +53,7 @@ static partial class Templates
 		{
 			t.activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			t.direction = FPDirection.FACING_RIGHT;
-			t.walkRange = EnemyBox(-480, 0, 480, -168);
+			t.walkRange = HitBox(-480, 0, 480, -168);
 			t.desperationAttackHealth = 60;
 			t.activationPoint = new[] { new Vector2(at.x + 600, at.y), new Vector2(at.x + 1200, at.y) };
 			t.childTorso = SpriteObject(g, "TriggerJoy Torso", 0, 40);
@@ -93,7 +93,7 @@ static partial class Templates
 		{
 			w.health = health;
 			w.faction = "Enemy";
-			w.hbWeakpoint = EnemyBox(-16, 16, 16, -16);
+			w.hbWeakpoint = HitBox(-16, 16, 16, -16);
 			w.allowFloatPositions = true;
 			w.activationMode = FPActivationMode.ALWAYS_ACTIVE;
 		});
@@ -132,7 +132,7 @@ static partial class Templates
 	static void StingerBomb(GameObject g) => Add<global::StingerBomb>(g, b =>
 	{
 		b.gravityStrength = -0.5f;
-		b.hbTouch = EnemyBox(-8, 8, 8, -8);
+		b.hbTouch = HitBox(-8, 8, 8, -8);
 		b.chargeSprite = EnemyPart("StingerBomb Charge", 0, 0, -0.01f);
 		HazardSounds(b, 64);
 	});
@@ -140,7 +140,7 @@ static partial class Templates
 	// A spark of a shock wave 13 px under its bomb's centre, reaching the player's feet on the floor (0.5 damage);
 	// gone when its clip ends.
 	static void SmallShockwave(GameObject g) =>
-		ClipEnd.Add(Add<global::SmallShockwave>(g, s => s.hbTouch = EnemyBox(-12, 24, 12, -8)), "SmallShockwave", "animationFinished");
+		ClipEnd.Add(Add<global::SmallShockwave>(g, s => s.hbTouch = HitBox(-12, 24, 12, -8)), "SmallShockwave", "animationFinished");
 
 	// An orb that shrinks for 20 frames, then a beam (additive material) that grows 100 px long from it along its angle
 	// and flies on at `speed` (1 damage), gone after 200 frames.
@@ -148,7 +148,7 @@ static partial class Templates
 	{
 		b.useScaling = true;
 		b.speed = 8;
-		b.hbTouch = EnemyBox(-8, 8, 8, -8);
+		b.hbTouch = HitBox(-8, 8, 8, -8);
 		HazardSounds(b, 0);
 	});
 
@@ -161,7 +161,7 @@ static partial class Templates
 		d.faction = "Enemy";
 		d.launchDelay = 60;
 		d.launchSpeed = 6;
-		d.hbTouch = EnemyBox(-12, 12, 12, -12);
+		d.hbTouch = HitBox(-12, 12, 12, -12);
 		d.childAnimator = new RuntimeAnimatorController { name = "DelaySpark Shot" };
 		HazardSounds(d, 64);
 	});

@@ -7,9 +7,6 @@ using static Build;
 
 static partial class Templates
 {
-	static FPHitBox EffectHitBox(float left, float top, float right, float bottom) =>
-		new FPHitBox { left = left, top = top, right = right, bottom = bottom, enabled = true };
-
 	// The effects that play one clip and go back to their pool when the clip sets their "finished" flag.
 	static void Sparkle(GameObject g) => ClipEnd.Add(Add<global::Sparkle>(g), "Sparkle", "sparkleFinished");
 	static void WhiteBurst(GameObject g) => ClipEnd.Add(Add<global::WhiteBurst>(g), "WhiteBurst", "animationFinished");
@@ -36,7 +33,7 @@ static partial class Templates
 		var child = Add<FPChildSprite>(puff);
 		ClipEnd.Add(Add<global::Explosion>(g, e =>
 		{
-			e.hbTouch = EffectHitBox(-32, 32, 32, -32);
+			e.hbTouch = HitBox(-32, 32, 32, -32);
 			e.childParticles = new[] { child, child, child, child };
 		}), "Explosion", "animationFinished");
 	}
@@ -45,7 +42,7 @@ static partial class Templates
 	static void Debris(GameObject g) => Add<global::Debris>(g, d =>
 	{
 		d.gravityStrength = -0.7f;
-		d.hbTouch = EffectHitBox(-8, 8, 8, -8);
+		d.hbTouch = HitBox(-8, 8, 8, -8);
 		d.debrisSprite = Sprite("Debris");
 		d.playSound = true;
 		d.sfxDebris = Clips("sfxDebris", 3);   // it picks index 1 or 2
@@ -55,7 +52,7 @@ static partial class Templates
 	static void Glass(GameObject g) => Add<global::Glass>(g, d =>
 	{
 		d.gravityStrength = -0.7f;
-		d.hbTouch = EffectHitBox(-8, 8, 8, -8);
+		d.hbTouch = HitBox(-8, 8, 8, -8);
 		d.debrisSprite = Sprite("Glass");
 	});
 

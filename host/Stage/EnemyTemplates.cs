@@ -16,9 +16,6 @@ using static Build;
 
 static partial class Templates
 {
-	static FPHitBox EnemyBox(float left, float top, float right, float bottom, bool enabled = true) =>
-		new FPHitBox { left = left, top = top, right = right, bottom = bottom, enabled = enabled, visible = true };
-
 	// The script with what every enemy prefab holds, then set for the rest. size: halfWidth, halfHeight of the
 	// FPBase360 ones (their terrain sensors).
 	static T Enemy<T>(GameObject g, float health, FPHitBox weakpoint, Action<T> set = null, FPHitBox block = default,
@@ -69,14 +66,14 @@ static partial class Templates
 	// ---------- Turrets: they face the player and fire ProjectileBasic shots ----------
 
 	// On the floor: every 100 frames a shot 32 px ahead, 16 px up.
-	static void Turretus(GameObject g) => Enemy<global::Turretus>(g, 6, EnemyBox(-16, 16, 16, -16), t =>
+	static void Turretus(GameObject g) => Enemy<global::Turretus>(g, 6, HitBox(-16, 16, 16, -16), t =>
 	{
 		t.shotVelocityX = 7;
 		t.shotVelocityY = 0;
 	});
 
 	// Hovers (a figure eight 64 px wide) and fires two shots when the player is within 250 px and 20 px of its height.
-	static void SpyTurretus(GameObject g) => Enemy<global::SpyTurretus>(g, 6, EnemyBox(-16, 16, 16, -16), t =>
+	static void SpyTurretus(GameObject g) => Enemy<global::SpyTurretus>(g, 6, HitBox(-16, 16, 16, -16), t =>
 	{
 		t.patrolWidth = 64;
 		t.patrolHeight = 16;
@@ -88,17 +85,17 @@ static partial class Templates
 
 	// A tower on the floor (64 high): it turns every 50 frames and fires three shots; the head is its weak point, the
 	// armoured base blocks.
-	static void TowerCannon(GameObject g) => Enemy<global::TowerCannon>(g, 10, EnemyBox(-16, 32, 16, 0), t =>
+	static void TowerCannon(GameObject g) => Enemy<global::TowerCannon>(g, 10, HitBox(-16, 32, 16, 0), t =>
 	{
 		t.shotVelocityX = 7;
 		t.shotVelocityY = 0;
 		t.shotsToFire = 3;
-	}, EnemyBox(-20, 0, 20, -32), 16, 32);
+	}, HitBox(-20, 0, 20, -32), 16, 32);
 
 	// A flame turret: every 90 frames it sprays shots along its angle and the opposite way for 45 frames. The head is
 	// hit, the base (a child sprite below it) blocks. Placed 32 px over the floor: its head bobs down 10 px as it fires
 	// and a shot closer than 12 px to the floor bursts at once.
-	static void Torcher(GameObject g) => Enemy<global::Torcher>(g, 8, EnemyBox(-14, 14, 14, -6), t =>
+	static void Torcher(GameObject g) => Enemy<global::Torcher>(g, 8, HitBox(-14, 14, 14, -6), t =>
 	{
 		t.shotVelocityX = 6;
 		t.baseSprite = EnemyPart("Torcher Base", 0, -8);
@@ -106,17 +103,17 @@ static partial class Templates
 		t.headFrames = Sprites("Torcher Head", 4);
 		t.baseFrames = Sprites("Torcher Base", 4);
 		t.gunFrames = Sprites("Torcher Gun", 2);
-	}, EnemyBox(-18, -6, 18, -16));
+	}, HitBox(-18, -6, 18, -16));
 
 	// Bobs on its jet pack; its turret (above it, then below) lobs shots that fall (shotGravity) and burst after 60.
-	static void BlastCone(GameObject g) => Enemy<global::BlastCone>(g, 8, EnemyBox(-16, 16, 16, -16), b =>
+	static void BlastCone(GameObject g) => Enemy<global::BlastCone>(g, 8, HitBox(-16, 16, 16, -16), b =>
 	{
 		b.jetpackSprite = EnemyPart("BlastCone Jetpack", 0, 0, 0.01f);
 		b.turretSprite = EnemyPart("BlastCone Turret", 0, 84);
 	});
 
 	// Flies to and fro over flyRange with four body segments trailing, and breathes shots down ahead of it.
-	static void DrakeFly(GameObject g) => Enemy<global::DrakeFly>(g, 10, EnemyBox(-16, 16, 16, -16), d =>
+	static void DrakeFly(GameObject g) => Enemy<global::DrakeFly>(g, 10, HitBox(-16, 16, 16, -16), d =>
 	{
 		d.flySpeed = 2;
 		d.flyHeight = 16;
@@ -132,7 +129,7 @@ static partial class Templates
 	// 100 px over the floor): a step of 180 degrees every walkFrequency frames moves it 72 px, between minStep and
 	// maxStep; it turns to face the player, and every stepsBeforeShooting steps fires a ChargeBeam from a foot. The
 	// body is hit, the legs block.
-	static void Flamingo(GameObject g) => Enemy<global::Flamingo>(g, 30, EnemyBox(-24, 16, 24, -16), f =>
+	static void Flamingo(GameObject g) => Enemy<global::Flamingo>(g, 30, HitBox(-24, 16, 24, -16), f =>
 	{
 		f.walkSpeed = 6;
 		f.walkFrequency = 30;
@@ -151,17 +148,17 @@ static partial class Templates
 		f.backLegSpriteD = EnemyPart("Flamingo Back Foot", 0, 0, 0.01f);
 		f.frontLegSpriteDFrames = Sprites("Flamingo Front Foot", 3);
 		f.backLegSpriteDFrames = Sprites("Flamingo Back Foot", 3);
-	}, EnemyBox(-20, -16, 20, -90));
+	}, HitBox(-20, -16, 20, -90));
 
 	// ---------- Hazards that hurt on contact ----------
 
 	// Hangs under its anchor (where it is placed) by four segments (28 px each) and swings; its body hurts (0.5).
-	static void Cocoon(GameObject g) => Enemy<global::Cocoon>(g, 8, EnemyBox(-16, 16, 16, -24), c =>
+	static void Cocoon(GameObject g) => Enemy<global::Cocoon>(g, 8, HitBox(-16, 16, 16, -24), c =>
 	{
 		c.segments = 4;
 		c.swingIntensity = 30;
 		c.swingSpeed = 2;
-		c.hbAttack = EnemyBox(-14, 14, 14, -22);
+		c.hbAttack = HitBox(-14, 14, 14, -22);
 		var segment = Prefab("CocoonSegment");
 		segment.layer = Scenes.TerrainLayer;
 		Add<SpriteRenderer>(segment, r => r.sprite = Sprite("CocoonSegment"));
@@ -171,19 +168,19 @@ static partial class Templates
 	});
 
 	// A link of a Cocoon's chain (Cocoon instantiates them from its pfSegment; they register their own pool of 128).
-	static void CocoonSegment(GameObject g) => Enemy<global::CocoonSegment>(g, 3, EnemyBox(-10, 10, 10, -10),
+	static void CocoonSegment(GameObject g) => Enemy<global::CocoonSegment>(g, 3, HitBox(-10, 10, 10, -10),
 		s => s.destroyedSprite = Sprite("CocoonSegment Destroyed"));
 
 	// Hops toward the player (12 up, 5 across), lands, opens and lashes its tongue 160 px ahead (0.5).
-	static void WoodHopper(GameObject g) => Enemy<global::WoodHopper>(g, 6, EnemyBox(-16, 16, 16, -16), w =>
+	static void WoodHopper(GameObject g) => Enemy<global::WoodHopper>(g, 6, HitBox(-16, 16, 16, -16), w =>
 	{
 		w.tongueSprite = EnemyPart("WoodHopper Tongue");
 		w.tongueSpriteFrames = Sprites("WoodHopper Tongue", 3);
-		w.hbAttack = EnemyBox(0, 8, 10, -8, false);   // its right edge follows the tongue
+		w.hbAttack = HitBox(0, 8, 10, -8, false);   // its right edge follows the tongue
 	}, default, 16, 16);
 
 	// Levitates and swings a ball on a chain (two LineRenderers) about 94 px below it; the ball hurts (0.5).
-	static void Pendurum(GameObject g) => Enemy<global::Pendurum>(g, 8, EnemyBox(-16, 16, 16, -16), p =>
+	static void Pendurum(GameObject g) => Enemy<global::Pendurum>(g, 8, HitBox(-16, 16, 16, -16), p =>
 	{
 		p.patrolWidth = 48;
 		p.patrolHeight = 8;
@@ -206,21 +203,21 @@ static partial class Templates
 
 	// A ghost patrolling 64 px each way with eight orbs; every 100 frames the orbs snap in pairs around the player
 	// (48 and 96 px above and below it) and fire four lasers (1 damage) that sweep through the player.
-	static void Traumagotcha(GameObject g) => Enemy<global::Traumagotcha>(g, 10, EnemyBox(-20, 20, 20, -20), t =>
+	static void Traumagotcha(GameObject g) => Enemy<global::Traumagotcha>(g, 10, HitBox(-20, 20, 20, -20), t =>
 	{
 		t.patrolWidth = 64;
 		t.patrolHeight = 16;
 		t.childOrb = EnemyParts("Traumagotcha Orb", 8);
 		t.childLaser = EnemyParts("Traumagotcha Laser", 4);
 		t.targetCoordinates = new[] { new Vector2(0, 48), new Vector2(0, -48), new Vector2(0, 96), new Vector2(0, -96) };
-		t.hbLaser = t.targetCoordinates.Select(c => EnemyBox(-60, 10, 60, -10, false)).ToArray();
+		t.hbLaser = t.targetCoordinates.Select(c => HitBox(-60, 10, 60, -10, false)).ToArray();
 		t.orbSpriteOff = Sprite("Traumagotcha Orb Off");
 		t.orbSpriteOn = Sprite("Traumagotcha Orb On");
 	});
 
 	// Swings a spiked ball (a MacerBall held on three chain links: it hurts, 1) and throws it as a bouncing MacerBall
 	// that bursts after shotDuration frames.
-	static void Macer(GameObject g) => Enemy<global::Macer>(g, 12, EnemyBox(-16, 16, 16, -16), m =>
+	static void Macer(GameObject g) => Enemy<global::Macer>(g, 12, HitBox(-16, 16, 16, -16), m =>
 	{
 		m.shotVelocityX = 7;
 		m.shotVelocityY = 6;
@@ -237,26 +234,26 @@ static partial class Templates
 
 	// The thrown ball: it bounces 10 px/frame up off the floor, back off walls, hurts on its block box (1) and bursts
 	// into an Explosion when explodeTimer runs out. It cannot be killed: attacks only bounce off it (hbBlock).
-	static void MacerBall(GameObject g) => Enemy<global::MacerBall>(g, 5, EnemyBox(-12, 12, 12, -12, false), b =>
+	static void MacerBall(GameObject g) => Enemy<global::MacerBall>(g, 5, HitBox(-12, 12, 12, -12, false), b =>
 	{
 		b.explodeType = FPExplodeType.EXPLOSION;
 		b.gravityStrength = -0.375f;
 		b.soundRange = 64;
-	}, EnemyBox(-12, 12, 12, -12), 12, 12);
+	}, HitBox(-12, 12, 12, -12), 12, 12);
 
 	// Buried (its block box up) until the player comes within detectRange, then it bursts 64 px out of the ground,
 	// walks after the player, turns into a jump at walls, and hurts on contact (0.5).
-	static void Keon(GameObject g) => Enemy<global::Keon>(g, 4, EnemyBox(-12, 14, 12, -16), k =>
+	static void Keon(GameObject g) => Enemy<global::Keon>(g, 4, HitBox(-12, 14, 12, -16), k =>
 	{
 		k.detectRange = new Vector2(160, 96);
-		k.hbAttack = EnemyBox(-12, 12, 12, -16);
+		k.hbAttack = HitBox(-12, 12, 12, -16);
 		k.digSprite = Sprite("Keon Dig");
 		k.wallOffset = -4;
-	}, EnemyBox(-16, 8, 16, -16), 12, 16);
+	}, HitBox(-16, 8, 16, -16), 12, 16);
 
 	// Patrols 64 px each way; when the player is below it (48 px across) it drops spike first (0.5), lands, and opens
 	// its jaws (the two child halves) to bite (0.5) on both sides.
-	static void Jawdrop(GameObject g) => Enemy<global::Jawdrop>(g, 10, EnemyBox(-16, 16, 16, -16), j =>
+	static void Jawdrop(GameObject g) => Enemy<global::Jawdrop>(g, 10, HitBox(-16, 16, 16, -16), j =>
 	{
 		j.spriteFront = Sprite("Jawdrop Front");
 		j.spriteLeft = Sprite("Jawdrop Left");
@@ -268,12 +265,12 @@ static partial class Templates
 		j.patrolVelocity = 1;
 		j.triggerRangeX = 48;
 		j.triggerRangeY = 400;
-		j.hbAttack = EnemyBox(-64, 16, 64, -24, false);
-		j.hbSpike = EnemyBox(-16, -8, 16, -28, false);
-	}, EnemyBox(-20, 80, 20, 20), 20, 24);
+		j.hbAttack = HitBox(-64, 16, 64, -24, false);
+		j.hbSpike = HitBox(-16, -8, 16, -28, false);
+	}, HitBox(-20, 80, 20, 20), 20, 24);
 
 	// Flies 70 px over the player (2 px/frame) and every shootDelay frames drops a cluster of ten PellerBombs.
-	static void Peller(GameObject g) => Enemy<global::Peller>(g, 6, EnemyBox(-16, 16, 16, -16), p =>
+	static void Peller(GameObject g) => Enemy<global::Peller>(g, 6, HitBox(-16, 16, 16, -16), p =>
 	{
 		p.moveSpeed = 2;
 		p.shootDelay = 120;
@@ -287,7 +284,7 @@ static partial class Templates
 		b.explodeType = FPExplodeType.EXPLOSION;
 		b.gravityStrength = -0.375f;
 		b.ignoreTerrain = true;
-		b.hbTouch = EnemyBox(-12, 12, 12, -12, false);
+		b.hbTouch = HitBox(-12, 12, 12, -12, false);
 		b.soundRange = 64;
 		b.sfxBounce = Clip("PellerBomb sfxBounce");
 		b.sfxExplode = Clips("PellerBomb sfxExplode", 3);
@@ -297,19 +294,19 @@ static partial class Templates
 
 	// Placed where it lands: when the player comes within spawnRange it crashes down from 600 px up (warned), bounces,
 	// and rolls along the floor (4 px/frame) in flames (0.5) that water puts out.
-	static void MeteorRoller(GameObject g) => Enemy<global::MeteorRoller>(g, 10, EnemyBox(-24, 24, 24, -24, false), m =>
+	static void MeteorRoller(GameObject g) => Enemy<global::MeteorRoller>(g, 10, HitBox(-24, 24, 24, -24, false), m =>
 	{
 		m.flameSpriteA = EnemyPart("MeteorRoller Flame A", -30, 0, 0.01f);
 		m.flameSpriteB = EnemyPart("MeteorRoller Flame B", 0, 0, -0.01f);
 		m.spawnRange = new Vector2(240, 200);
 		m.crashVelocity = new Vector2(3, 6);
-		m.hbAttack = EnemyBox(-28, 24, 28, -24, false);
+		m.hbAttack = HitBox(-28, 24, 28, -24, false);
 	}, default, 24, 24);
 
 	// Hidden in the ground (placed pointing up, angle 90): when the player enters its range it digs out along
 	// targetAngle (turning every timeBeforeAngleChange), spins its saw blade (0.2 a hit, hit after hit) for 60 frames
 	// and retreats. The blade blocks; the face behind it is hit.
-	static void LineCutter(GameObject g) => Enemy<global::LineCutter>(g, 8, EnemyBox(-12, 12, 12, -12), l =>
+	static void LineCutter(GameObject g) => Enemy<global::LineCutter>(g, 8, HitBox(-12, 12, 12, -12), l =>
 	{
 		l.angle = 90;
 		l.detectionRange = new Vector2(96, 96);
@@ -321,7 +318,7 @@ static partial class Templates
 		l.faceSprite = EnemyPart("LineCutter Face", 0, 0, -0.01f);
 		l.tailSprites = EnemyParts("LineCutter Tail", 4);
 		l.digSprite = Sprite("LineCutter Dig");
-	}, EnemyBox(-20, 20, 20, -20));
+	}, HitBox(-20, 20, 20, -20));
 
 	// ---------- Others ----------
 
@@ -329,7 +326,7 @@ static partial class Templates
 	static void Saga(GameObject g)
 	{
 		SolidBox(g, 32, 32);
-		Enemy<global::Saga>(g, 3, EnemyBox(-16, 16, 16, -16));
+		Enemy<global::Saga>(g, 3, HitBox(-16, 16, 16, -16));
 	}
 
 	// A solid plant block that one hit (or a LineCutter's blade) bursts into leaves; with a fall trigger (the last
@@ -338,7 +335,7 @@ static partial class Templates
 	{
 		SolidBox(g, 32, 32);
 		var trigger = UnityEngine.Object.FindObjectsOfType(typeof(global::PlantBlockFallTrigger)).LastOrDefault();
-		Enemy<global::PlantBlock>(g, 1, EnemyBox(-16, 16, 16, -16), p =>
+		Enemy<global::PlantBlock>(g, 1, HitBox(-16, 16, 16, -16), p =>
 		{
 			p.leafSprite = Sprite("PlantBlock Leaf");
 			p.fallTrigger = (global::PlantBlockFallTrigger)trigger;
@@ -354,7 +351,7 @@ static partial class Templates
 
 	// Hangs from its pivot (where it is placed), the bell 80-160 px below it: hits swing it, the first releases its
 	// crystals there; it cannot be destroyed (its health is held at 0).
-	static void LargeBell(GameObject g) => Enemy<global::LargeBell>(g, 0, EnemyBox(-40, -80, 40, -160), b =>
+	static void LargeBell(GameObject g) => Enemy<global::LargeBell>(g, 0, HitBox(-40, -80, 40, -160), b =>
 	{
 		b.useRotation = true;
 		b.containsCrystals = true;

@@ -8,7 +8,6 @@
 using System.Linq;
 using UnityEngine;
 using static Build;
-using static Players;
 
 static partial class Templates
 {
@@ -71,7 +70,7 @@ static partial class Templates
 	// A ring that throws the player along its angle (0 = right, 90 = up) at 16 px/frame for 20 frames.
 	static void BoostRing(GameObject g) => GimmickTurned(Add<global::BoostRing>(g, r =>
 	{
-		r.hbTouch = Box(-24, 24, 24, -24);
+		r.hbTouch = HitBox(-24, 24, 24, -24);
 		r.launchSpeed = 16;
 		r.duration = 20;
 		r.sfxBoost = Clip("sfxBoost");
@@ -81,7 +80,7 @@ static partial class Templates
 	// rise at up to 6 px/frame; leaves blow up through it.
 	static void WindCollider(GameObject g) => Add<global::WindCollider>(g, w =>
 	{
-		w.hbTouch = Box(-96, 320, 96, 0);
+		w.hbTouch = HitBox(-96, 320, 96, 0);
 		w.pushSpeed = new Vector2(0, 6);
 		w.debrisSprites = Sprites("Wind Leaf", 3);
 	});
@@ -90,7 +89,7 @@ static partial class Templates
 	static void SpinningFlower(GameObject g) => Add<global::SpinningFlower>(g, f =>
 	{
 		f.useRotation = true;
-		f.hbTouch = Box(-24, 24, 24, -24);
+		f.hbTouch = HitBox(-24, 24, 24, -24);
 	});
 
 	// A tree with wires: a player flying past it faster than 2 px/frame is caught and swung round in a ball; jump lets
@@ -104,7 +103,7 @@ static partial class Templates
 		{
 			t.wireSprites = new[] { wire, wire, wire, wire };
 			t.leafSprite = Sprite("Leaf");
-			t.hbTouch = Box(-16, 160, 16, -32);
+			t.hbTouch = HitBox(-16, 160, 16, -32);
 		});
 	}
 
@@ -114,8 +113,8 @@ static partial class Templates
 	// the mouth is at floor level.
 	static void PipeTunnel(GameObject g) => Add<global::PipeTunnel>(g, p =>
 	{
-		p.hbPipeEntry = Box(-160, -32, -128, -96);
-		p.hbPipeExit = Box(48, 96, 80, 64);
+		p.hbPipeEntry = HitBox(-160, -32, -128, -96);
+		p.hbPipeExit = HitBox(48, 96, 80, 64);
 		p.entryAngle = 0;      // travel into the mouth: right
 		p.exitAngle = 270;     // travel out of the top: up (the code moves along exitAngle + 180)
 		p.curveRadius = 64;
@@ -127,7 +126,7 @@ static partial class Templates
 	// A 128 px square zone that moves whoever is in it 3 px/frame to the right (a conveyor, a current).
 	static void FPPusher(GameObject g) => Add<global::FPPusher>(g, p =>
 	{
-		p.hbTouch = Box(-64, 64, 64, -64);
+		p.hbTouch = HitBox(-64, 64, 64, -64);
 		p.pushVelocity = new Vector2(3, 0);
 	});
 
@@ -218,7 +217,7 @@ static partial class Templates
 		GimmickTerrain(g, "Terrain Solid", 64, 16);
 		Add<global::BoneFloor>(g, b =>
 		{
-			b.hbCollision = Box(-32, 16, 32, -8);
+			b.hbCollision = HitBox(-32, 16, 32, -8);
 			b.sfxBone = Clip("sfxBone");
 		});
 	}
@@ -237,7 +236,7 @@ static partial class Templates
 			c.parentObject = trigger;
 			c.targetCamera = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
 			c.fallDistance = -256;
-			c.hbSolid = Box(-32, 128, 32, -128);
+			c.hbSolid = HitBox(-32, 128, 32, -128);
 			c.giveWarning = Object.FindObjectsOfType(typeof(Warning)).Length > 0;
 			c.warningDuration = 60;
 			c.sfxAlarm = Clip("sfxAlarm");
@@ -276,7 +275,7 @@ static partial class Templates
 	// works its Drawbridge; it rises back when let go.
 	static void DrawbridgeLever(GameObject g) => Add<global::DrawbridgeLever>(g, l =>
 	{
-		l.barDimensions = Box(-24, 8, 24, -8);
+		l.barDimensions = HitBox(-24, 8, 24, -8);
 		l.sfxBar = Clip("sfxBar");
 	});
 
@@ -289,7 +288,7 @@ static partial class Templates
 		GimmickTurned(Add<global::FallingLog>(g, l =>
 		{
 			l.direction = FPDirection.FACING_RIGHT;
-			l.hbTouch = Box(0, 40, 192, -8);
+			l.hbTouch = HitBox(0, 40, 192, -8);
 			l.endAngle = 0;
 			l.sfxFall = Clip("sfxLogFall");
 			l.sfxSlam = Clip("sfxLogSlam");
@@ -309,7 +308,7 @@ static partial class Templates
 		Add<global::ProtoPincerBall>(g, b =>
 		{
 			b.childSprite = sprite.transform;
-			b.hbTouch = Box(-28, 28, 28, -28);
+			b.hbTouch = HitBox(-28, 28, 28, -28);
 			b.halfWidth = 24;
 			b.halfHeight = 24;
 			b.detectionRange = new Vector2(240, 160);
@@ -326,7 +325,7 @@ static partial class Templates
 		GimmickTerrain(g, "Terrain Solid", 64, 64);
 		Add<global::FPBreakable>(g, b =>
 		{
-			b.hbSolid = Box(-32, 32, 32, -32);
+			b.hbSolid = HitBox(-32, 32, 32, -32);
 			b.sfxBreak = Clip("sfxBreakable");
 			b.debrisSprites = Sprites("Breakable Debris", 4);
 		});
@@ -351,7 +350,7 @@ static partial class Templates
 	static void Bush(GameObject g) => Add<global::Bush>(g, b =>
 	{
 		b.useRotation = true;
-		b.hbTouch = Box(-32, 32, 32, -32);
+		b.hbTouch = HitBox(-32, 32, 32, -32);
 		b.leafSprite = Sprite("Leaf");
 		b.sfxBush = Clip("sfxBush");
 	});

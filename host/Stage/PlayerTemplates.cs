@@ -4,14 +4,13 @@
 // does what their clips' last frame does: it sets animationFinished, and the script gives the object back to its pool.
 using UnityEngine;
 using static Build;
-using static Players;
 
 static partial class Templates
 {
 	// Lilac's Dragon Boost with the wings (POWERUP_START): the fireballs that wave around her, then fly on and burst.
 	public static void BoostFireball(GameObject g) => Add<BoostFireball>(g, b =>
 	{
-		b.hbTouch = Box(-12, 12, 12, -12);
+		b.hbTouch = HitBox(-12, 12, 12, -12);
 		b.attackPower = 3;
 		b.waveHeight = 50;
 		b.sfxExplode = Clip("sfxBoostFireballExplode");
@@ -20,7 +19,7 @@ static partial class Templates
 	// The burst that ends a Dragon Boost (special pressed again): its own attack box.
 	public static void BoostExplosion(GameObject g) => ClipEnd.Add(Add<BoostExplosion>(g, b =>
 	{
-		b.hbAttack = Box(-48, 48, 48, -48);
+		b.hbAttack = HitBox(-48, 48, 48, -48);
 		b.attackPower = 4;
 	}), "BoostExplosion", "animationFinished");
 
@@ -51,7 +50,7 @@ static partial class Templates
 		d.travelTime = 16;
 		d.hangTime = 60;
 		d.gravityStrength = 0;
-		d.hbTouch = Box(-16, 16, 16, -16);
+		d.hbTouch = HitBox(-16, 16, 16, -16);
 		d.attackPower = 3;
 		d.attackHitStun = 4;
 		d.attackEnemyInvTime = 10;
@@ -68,8 +67,8 @@ static partial class Templates
 		var shield = Add<MillaShield>(g, s =>
 		{
 			s.xOffset = 48;
-			s.hbAttack = Box(-24, 24, 24, -24);
-			s.hbBlock = Box(-28, 28, 28, -28);
+			s.hbAttack = HitBox(-24, 24, 24, -24);
+			s.hbBlock = HitBox(-28, 28, 28, -28);
 			s.attackPower = 2;
 			s.shotVelocity = 12;
 			s.sfxCube = Clip("sfxMillaCube");
@@ -84,7 +83,7 @@ static partial class Templates
 	public static void MillaCube(GameObject g) => ClipEnd.Add(Add<MillaCube>(g, c =>
 	{
 		c.gravityStrength = 0;
-		c.hbTouch = Box(-12, 12, 12, -12);
+		c.hbTouch = HitBox(-12, 12, 12, -12);
 		c.attackPower = 2;
 		c.soundRange = 64;
 		c.sfxExplode = Clip("sfxMillaCubeExplode");
@@ -101,7 +100,7 @@ static partial class Templates
 		n.attackPower = 4;
 		n.attackEnemyInvTime = 15;
 		n.freezeTime = 120;
-		n.hbTouch = Box(-16, 16, 16, -16);
+		n.hbTouch = HitBox(-16, 16, 16, -16);
 		n.halfWidth = 12;
 		n.halfHeight = 12;
 		n.soundRange = 64;
@@ -113,7 +112,7 @@ static partial class Templates
 	// animator, velocity and explosion when they fire).
 	public static void ProjectileBasic(GameObject g) => Add<ProjectileBasic>(g, p =>
 	{
-		p.hbTouch = Box(-8, 8, 8, -8);
+		p.hbTouch = HitBox(-8, 8, 8, -8);
 		p.attackPower = 5;
 		p.destroyOnHit = true;
 		p.explodeTimer = 120;   // frames a shot lives

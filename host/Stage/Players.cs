@@ -25,7 +25,7 @@ static class Players
 			p.childSprite = ChildSprite("Carol Tail", -4, -8);
 			p.energyRecoverRate = 0.5f;
 			p.idlePoses = 3;
-			p.hbAttack = Box(0, 20, 32, -20, false);
+			p.hbAttack = HitBox(0, 20, 32, -20, false);
 			Bike(p);   // the bike sounds and parts are on Carol too: her Start and State_KO read her own fields
 		});
 		var bike = Player(FPCharacterID.BIKECAROL, "Bike Carol", p =>
@@ -41,7 +41,7 @@ static class Players
 			p.jumpStrength = 10;
 			p.climbingSpeed = 6;
 			p.energyRecoverRate = 0.5f;
-			p.hbAttack = Box(0, 20, 40, -28, false);
+			p.hbAttack = HitBox(0, 20, 40, -28, false);
 			Bike(p);
 		});
 		carol.swapCharacter = bike;
@@ -54,7 +54,7 @@ static class Players
 				p.childSprite = ChildSprite("Lilac Hair", 0, 8);   // her LateUpdate and moves turn it unchecked
 				p.energyRecoverRate = 0.4f;
 				p.idlePoses = 4;
-				p.hbAttack = Box(0, 24, 48, -24, false);
+				p.hbAttack = HitBox(0, 24, 48, -24, false);
 			}),
 			carol,
 			Player(FPCharacterID.MILLA, "Milla", p =>
@@ -63,15 +63,15 @@ static class Players
 				p.halfWidth = 10;
 				p.energyRecoverRate = 0.3f;
 				p.idlePoses = 3;
-				p.hbTouch = Box(-10, 20, 10, -32);
-				p.hbHurt = Box(-8, 16, 8, -28);
-				p.hbAttack = Box(0, 20, 32, -20, false);
+				p.hbTouch = HitBox(-10, 20, 10, -32);
+				p.hbHurt = HitBox(-8, 16, 8, -28);
+				p.hbAttack = HitBox(0, 20, 32, -20, false);
 			}),
 			Player(FPCharacterID.NEERA, "Neera", p =>   // no child sprite: every use of hers is null-checked
 			{
 				p.energyRecoverRate = 0.3f;
 				p.idlePoses = 3;
-				p.hbAttack = Box(0, 24, 48, -24, false);
+				p.hbAttack = HitBox(0, 24, 48, -24, false);
 			}),
 		};
 	}
@@ -109,9 +109,9 @@ static class Players
 			p.halfWidth = 12;
 			p.halfHeight = 32;
 			p.wallOffset = -8;
-			p.hbTouch = Box(-12, 24, 12, -32);
-			p.hbHurt = Box(-10, 20, 10, -28);
-			p.hbAttack = Box(0, 24, 40, -24, false);
+			p.hbTouch = HitBox(-12, 24, 12, -32);
+			p.hbHurt = HitBox(-10, 20, 10, -28);
+			p.hbAttack = HitBox(0, 24, 40, -24, false);
 
 			p.lives = 2;
 			p.extraLifeCost = 100;   // crystals count down to the next life
@@ -155,7 +155,4 @@ static class Players
 		Add<Animator>(g);
 		return Add<FPChildSprite>(g, c => { c.xOffset = x; c.yOffset = y; c.zOffset = 0.1f; });
 	}
-
-	public static FPHitBox Box(float left, float top, float right, float bottom, bool enabled = true) =>
-		new FPHitBox { left = left, top = top, right = right, bottom = bottom, enabled = enabled, visible = true };
 }

@@ -19,9 +19,6 @@ static partial class Templates
 {
 	const int HillsLayer = 10, SkyLayer = 11;   // the Stage Camera's backdrop planes (host/Stage/Camera.cs)
 
-	static FPHitBox TraversalBox(float left, float top, float right, float bottom) =>
-		new FPHitBox { left = left, top = top, right = right, bottom = bottom, enabled = true, visible = true };
-
 	static FPCamera StageCameraOf() => GameObject.Find("Stage Camera").GetComponent<FPCamera>();
 
 	// An object drawn as a mesh: a prefab holds a MeshFilter and a MeshRenderer instead of the SpriteRenderer.
@@ -37,14 +34,14 @@ static partial class Templates
 	// A ladder 16 wide and 108 tall from the object up: up while touching it climbs (State_LadderClimb, climbingSpeed);
 	// past its top the player steps off onto what is there; down while standing on its top climbs down.
 	static void FPLadderTrigger(GameObject g) =>
-		Add<global::FPLadderTrigger>(g, l => l.ladderDimensions = TraversalBox(-8, 108, 8, 0));
+		Add<global::FPLadderTrigger>(g, l => l.ladderDimensions = HitBox(-8, 108, 8, 0));
 
 	// A bar 192 wide: falling onto it from below grabs it (State_Hanging) with the hands at the object's height; left
 	// and right shimmy along it up to its ends, jump lets go. Its box reaches 24 below the bar so that a fall of up to
 	// 24 px a frame still catches it.
 	static void FPBarTrigger(GameObject g) => Add<global::FPBarTrigger>(g, b =>
 	{
-		b.barDimensions = TraversalBox(-96, 8, 96, -24);
+		b.barDimensions = HitBox(-96, 8, 96, -24);
 		b.allowSliding = true;
 		b.sfxBar = Clip("sfxBar");
 	});
@@ -60,7 +57,7 @@ static partial class Templates
 			b.wheel = Add<FPChildSprite>(wheel, c => { c.yOffset = 32; c.zOffset = 0.1f; });
 			b.endPoint = new Vector2(512, -64);
 			b.liftSpeed = 1f / 60;
-			b.barDimensions = TraversalBox(-16, 8, 16, -24);
+			b.barDimensions = HitBox(-16, 8, 16, -24);
 			b.allowSliding = false;
 			b.sfxBar = Clip("sfxBar");
 		});
@@ -68,7 +65,7 @@ static partial class Templates
 
 	// A chair 32 wide standing on the floor (the object 16 above it): crouch on it, or stand idle on it for 300
 	// frames, and the player sits ("Sit"), facing right.
-	static void Chair(GameObject g) => Add<global::Chair>(g, c => c.hbTouch = TraversalBox(-16, 16, 16, -16));
+	static void Chair(GameObject g) => Add<global::Chair>(g, c => c.hbTouch = HitBox(-16, 16, 16, -16));
 
 	// A switcher 32 wide and 128 tall: the player's collisionLayer becomes plane A on its left half, plane B on its
 	// right half (above and below the centre alike), so passing it rightwards moves to plane B, leftwards back to A.
@@ -111,7 +108,7 @@ static partial class Templates
 			f.backSprite = Add<FPChildSprite>(back, c => c.zOffset = 1);
 			f.hoverSpeed = 3;
 			f.hoverHeight = 8;
-			f.hbTouch = TraversalBox(-24, 16, 24, -112);
+			f.hbTouch = HitBox(-24, 16, 24, -112);
 			f.fountainStrength = 1;
 			f.fountainMaxVelocity = 6;
 			f.sfxSplash = Clip("sfxSplash");
