@@ -1,7 +1,7 @@
 // The bosses (job 23) and the hazard projectiles (job 24) on the Stage scene: ProtoPincer wakes, fights, flinches
 // every 50 HP and drops the star card; TriggerJoy ambushes at its activation points, then fights and drops the card;
-// the boss alert bar and text; each hazard hurts the player, and a shot hurts only the other faction. The player's
-// attack boxes are set by animation curves in the game: here a test sets hbAttack and the attack stats as they would.
+// the boss alert bar and text; each hazard hurts the player, and a shot hurts only the other faction. The player
+// attacks with its keys.
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -24,18 +24,19 @@ public class BossTests : IDisposable
 		player = game.InControl();
 	}
 
-	// One frame of an attack animation (a small attack box on a point of the world, with this power), and the next frame,
-	// in which the boss sees what its part took.
-	void Hit(Vector2 at, float power)
+	// Attack pressed in the air beside a boss's part, Lilac held there (facing right, her attack box 0 to 48 px in front
+	// of her) until the part takes a blow (3 HP, passed on to the boss), or for 10 frames; then the boss sees it, and she
+	// is put back on the floor 100 px behind. Whether the boss lost health.
+	bool Hit(FPBase360Enemy boss, BossWeakpoint part)
 	{
-		player.hbAttack = new FPHitBox { left = at.x - player.position.x - 4, right = at.x - player.position.x + 4,
-			top = at.y - player.position.y + 4, bottom = at.y - player.position.y - 4, enabled = true };
-		player.attackPower = power;
-		player.attackHitstun = 4;
-		player.attackEnemyInvTime = 10;
+		float health = boss.health;
+		void Beside() { player.position = part.position - new Vector2(24, 0); player.velocity = new Vector2(0, 0); }
+		Beside();
+		game.Run("2");   // falling
+		bool hit = game.Until(() => { Beside(); return boss.health < health; }, 10, "X");
 		game.Run("1");
-		player.hbAttack.enabled = false;
-		game.Run("1");
+		player.position = new Vector2(player.position.x - 100, -288);
+		return hit;
 	}
 
 	static string State(Component o) => ((Delegate)o.GetType().GetField("state").GetValue(o))?.Method.Name;
@@ -49,7 +50,7 @@ public class BossTests : IDisposable
 	// ProtoPincer placed at 600 on the floor (its arena around it), woken by the player walking up, played until it walks.
 	ProtoPincer WakeProtoPincer()
 	{
-		Stage(FPCharacterID.LILAC, "ProtoPincer@600,-256");
+		Stage(FPCharacterID.LILAC, "ProtoPincer@600,-256");   // the ledge (800 to 1000) is in its arena
 		var boss = Game.One<ProtoPincer>();
 		var hud = boss.GetComponent<FPBossHud>();
 		game.Run("30");
@@ -57,6 +58,8 @@ public class BossTests : IDisposable
 		Assert.True(game.Until(() => State(boss) == "State_Initialize", 120, "RightArrow"));
 		Assert.True(hud.movingIn);
 		Assert.True(game.Until(() => State(boss) == "State_Walking", 900));   // after its first round as a ball
+		float x = boss.position.x;
+		Assert.True(game.Until(() => boss.position.x > x, 30));   // its walk clip's steps move it (right, first)
 		Assert.True(game.Until(() => Active<SmallShockwave>().Count == 0, 60));   // its last bomb's shock waves are gone
 		return boss;
 	}
@@ -68,14 +71,22 @@ public class BossTests : IDisposable
 		Assert.Equal(0, boss.GetComponent<FPBossHud>().offScreenOffset);
 		Assert.True(Playing(boss.bgmBoss));
 
-		// Next to it on the floor, its claw reaches the player, and the continue screen will know who did it.
-		player.position = new Vector2(boss.position.x - 40, -288);
-		Assert.True(game.Until(() => FPSaveManager.previousBoss == "ProtoPincer", 300));
+		// Next to it, at its feet (on the floor or the ledge), its claw reaches the player, and the continue screen will
+		// know who did it.
+		Assert.True(game.Until(() => { player.position = boss.position - new Vector2(40, 56); return FPSaveManager.previousBoss == "ProtoPincer"; }, 300));
 		Assert.Equal(("State_Claw", 6.5f), (State(boss), player.health));
+
+		// It walks to its right boundary and turns, and its slam throws a bomb on each side.
+		Assert.True(game.Until(() => boss.groundVel < 0, 600));
+		Assert.True(game.Until(() => State(boss) == "State_Slam", 600));
+		Assert.True(game.Until(() => Active<StingerBomb>().Count(b => Mathf.Abs(Mathf.Abs(b.position.x - boss.position.x) - 160) < 1) == 2, 30));
 
 		// A blow to an eye that takes its last HP: it blows up in slow motion, bounces about its arena, lands where it
 		// was put, flashes the screen, and leaves the star card.
-		Hit(boss.childLeftEye.position, 300);
+		boss.health = 1;   // its last HP: the drop past its marks makes it flinch into a ball; it walks again after
+		game.Run("5");
+		Assert.True(game.Until(() => State(boss) == "State_Walking" && boss.childLeftEye.invincibility <= 0, 900));
+		Assert.True(Hit(boss, boss.childLeftEye));
 		Assert.Equal(("State_Death", 0.25f), (State(boss), FPStage.deltaTime));
 		Assert.True(game.Until(() => !boss.gameObject.activeSelf, 900));
 		Assert.NotEmpty(Active<BossExplosion>());
@@ -87,15 +98,19 @@ public class BossTests : IDisposable
 	{
 		var boss = WakeProtoPincer();
 		var flash = FPResources.material[FPResources.MATERIAL_FLASH].name;
-		Hit(boss.childRightEye.position, 30);
-		Assert.Equal(("State_Walking", 170f), (State(boss), boss.health));   // above its mark (150): it walks on
-		Assert.True(game.Until(() => boss.GetComponent<SpriteRenderer>().material.name.StartsWith(flash), 10));
+		boss.health = 156;   // a blow over its next mark (150)
+		Assert.True(Hit(boss, boss.childRightEye));
+		Assert.Equal("State_Walking", State(boss));   // above its mark: it walks on
+		Assert.True(boss.health > 150);
 		game.Run("15");
-		Hit(boss.childLeftEye.position, 20);
-		Assert.Equal(("State_BallModeEnter", 150f), (State(boss), boss.health));
-		Assert.InRange(boss.childLeftEye.invincibility, 55, 60);   // the eyes shut for a while
-		Hit(boss.childLeftEye.position, 20);
-		Assert.Equal(150, boss.health);
+		boss.health = 151;
+		Assert.True(Hit(boss, boss.childLeftEye));
+		Assert.Equal("State_BallModeEnter", State(boss));
+		Assert.True(game.Until(() => boss.GetComponent<SpriteRenderer>().material.name.StartsWith(flash), 10));
+		float health = boss.health;
+		Assert.InRange(boss.childLeftEye.invincibility, 50, 60);   // the eyes shut for a while
+		Assert.False(Hit(boss, boss.childLeftEye));
+		Assert.Equal(health, boss.health);
 		Assert.True(game.Until(() => State(boss) == "State_BallMode", 60));
 		Assert.Equal(15, boss.velocity.x);   // faster, for the next mark (100)
 		Assert.True(game.Until(() => Active<StingerBomb>().Count > 0, 120));   // dropped where the ball hits the floor
@@ -104,30 +119,36 @@ public class BossTests : IDisposable
 	[Fact]
 	public void TriggerJoyAmbushesAtItsActivationPointsThenFightsAtTheLastAndDropsTheStarCard()
 	{
-		Stage(FPCharacterID.LILAC, "TriggerJoy@500,-100");
+		Stage(FPCharacterID.LILAC, "TriggerJoy@200,-100");   // its fight, at 1400, clear of the pit
 		var boss = Game.One<TriggerJoy>();
 		var hud = boss.GetComponent<FPBossHud>();
 		// The player passing it makes it drop, shoot (a laser from its cannon, a casing from its base), walk and jump
 		// away to the next point.
-		foreach (var (x, next) in new[] { (500f, 1), (1100f, 2) })
+		foreach (var (x, next) in new[] { (200f, 1), (800f, 2) })
 		{
 			Assert.Equal(x, boss.position.x);
-			player.position = new Vector2(x + 150, -288);
+			player.position = new Vector2(x + 250, -288);   // past the ledge
 			Assert.True(game.Until(() => State(boss) == "State_Shoot", 120));
 			Assert.True(game.Until(() => Active<ProjectileBasic>().Any(p => p.parentObject == boss && p.velocity.x > 10), 60));
 			Assert.True(game.Until(() => boss.currentActivationPoint == next, 600));
 			Assert.False(hud.movingIn);
 		}
 		// At the last point the fight begins: its HUD moves in, it lands in slow motion, then its music plays.
-		player.position = new Vector2(1700 + 150, -288);
+		player.position = new Vector2(1400 + 250, -288);
 		Assert.True(game.Until(() => hud.movingIn, 30));
 		Assert.True(game.Until(() => FPStage.deltaTime == 0.5f, 60));
 		Assert.True(game.Until(() => FPStage.deltaTime == 1 && Playing(boss.bgmBoss), 120));
 		Assert.True(game.Until(() => State(boss) == "State_Walking", 60));
+		Assert.True(game.Until(() => boss.groundVel > 0, 30));   // its walk clip's steps move it (right, first)
+		Assert.True(game.Until(() => boss.groundVel < 0, 400));  // and it turns at its boundary
+		Assert.True(boss.position.x > 1400 + 400);
 		Assert.True(game.Until(() => Active<ProjectileBasic>().Any(p => p.parentObject == boss), 300));   // its next attack
 
 		// Its cannon base takes the hit that ends it: the star card drops where the base was.
-		Hit(boss.childCannonBase.position, 300);
+		boss.health = 1;   // its last HP: the drop past its marks shuts its base for a while
+		game.Run("5");
+		Assert.True(game.Until(() => boss.childCannonBase.invincibility <= 0, 90));
+		Assert.True(Hit(boss, boss.childCannonBase));
 		Assert.Equal("State_Death", State(boss));
 		Vector2 card = boss.childCannonBase.position;
 		Assert.True(game.Until(() => !boss.gameObject.activeSelf, 900));

@@ -1,7 +1,7 @@
 // The enemies (jobs 15 and 22): what reaches an enemy hurts, is blocked by, kills or freezes it (DamageCheck of
 // FPBaseEnemy and FPBase360Enemy), a killed one bursts and goes back to its pool, and each enemy of the Stage scene
-// acts as its script says and hurts the player by contact or by its shots. The player's attack boxes are set by
-// animation curves in the game: here a test sets hbAttack and the attack stats as the animation would.
+// acts as its script says and hurts the player by contact or by its shots. The player attacks with its keys: Lilac's
+// attack box (0 to 48 px in front of her, 24 up and down) is on while an attack clip plays.
 using UnityEngine;
 using Xunit;
 
@@ -19,16 +19,13 @@ public class EnemyTests
 		Assert.True(game.Until(() => State(player) == "State_Ground", 60));   // placed at its start
 	}
 
-	// What one frame of an attack animation does: an attack box around a point of the world, and the attack's stats.
-	static void Attack(Vector2 at, float power, float knockbackX = 0)
+	// Attack pressed with the player (facing right on the floor) placed for its box to reach x: the clip turns the box
+	// on at the end of the frame, and the hair whip's stats (3 power) are set on the next.
+	static void Strike(float x)
 	{
-		float x = (at.x - player.position.x) * (player.scale.x < 0 ? -1 : 1);   // boxes face the way the player does
-		player.hbAttack = new FPHitBox { left = x - 4, right = x + 4,
-			top = at.y - player.position.y + 4, bottom = at.y - player.position.y - 4, enabled = true };
-		player.attackPower = power;
-		player.attackHitstun = 4;
-		player.attackEnemyInvTime = 0;
-		player.attackKnockback = new Vector2(knockbackX, 0);
+		Assert.True(game.Until(() => State(player) == "State_Ground", 60));
+		player.position = new Vector2(x - 48, -288);
+		game.Run("1 X", "1");
 	}
 
 	static Vector2 Centre(FPBaseObject o, FPHitBox box) =>
@@ -51,13 +48,15 @@ public class EnemyTests
 			player.position = e.position - new Vector2(40, 0);
 			float health = enemy.health;
 
-			Attack(Centre(e, enemy.hbWeakpoint), 3);
+			Strike(Centre(e, enemy.hbWeakpoint).x);
 			Assert.Equal(1, enemy.DamageCheck());
 			Assert.Equal(health - 3, enemy.health);
-			Attack(Centre(e, enemy.hbBlock), 3);
+			enemy.invincibility = 0f;   // the enemy is still: nothing counts it down
+			Strike(e.position.x + enemy.hbBlock.left + 2);   // the block is wider than the weak point
 			Assert.Equal(3, enemy.DamageCheck());
 			Assert.Equal(health - 3, enemy.health);
-			player.hbAttack.enabled = false;
+			enemy.invincibility = 0f;
+			Assert.True(game.Until(() => !player.hbAttack.enabled, 40));   // the clip is over
 			Assert.Equal(0, enemy.DamageCheck());
 
 			var freeze = (NeeraFreeze)FPStage.CreateStageObject(NeeraFreeze.classID, e.position.x, e.position.y);
@@ -67,7 +66,8 @@ public class EnemyTests
 			FPStage.DestroyStageObject(freeze);
 
 			enemy.invincibility = 0f;
-			Attack(Centre(e, enemy.hbWeakpoint), 50);
+			enemy.health = 3;
+			Strike(Centre(e, enemy.hbWeakpoint).x);
 			Assert.Equal(2, enemy.DamageCheck());
 			Assert.True(enemy.health <= 0);
 		}
@@ -108,11 +108,8 @@ public class EnemyTests
 		Stage("Turretus@300,-304");
 		var turretus = Game.One<Turretus>();
 		int debris = Active<Debris>().Count, crystals = Active<ItemCrystal>().Count;
-		player.position = new Vector2(260, -288);
-		Attack(Centre(turretus, turretus.hbWeakpoint), 10, 6);
-		game.Run("1");
-		player.hbAttack.enabled = false;
-		Assert.Equal("State_Death", State(turretus));
+		Strike(Centre(turretus, turretus.hbWeakpoint).x);   // two blows of the clip
+		Assert.True(game.Until(() => State(turretus) == "State_Death", 10));
 		Assert.True(turretus.velocity.y > 0);
 		game.Run("3");
 		Assert.NotEqual(0, turretus.angle);   // the death spin
@@ -143,8 +140,7 @@ public class EnemyTests
 		Assert.Equal(held, spy.position);   // no more patrolling
 
 		int glass = Active<Glass>().Count;
-		player.position = spy.position - new Vector2(40, 0);
-		Attack(Centre(spy, spy.hbWeakpoint), 2);
+		Strike(Centre(spy, spy.hbWeakpoint).x);
 		game.Run("1");
 		Assert.Equal("State_Death", State(spy));
 		Assert.True(spy.cannotBeFrozen);
@@ -225,16 +221,19 @@ public class EnemyTests
 		var cocoon = Game.One<Cocoon>();
 		var segments = Active<CocoonSegment>().Where(s => s.parentObject == cocoon).OrderBy(s => s.segmentID).ToList();
 		Assert.Equal(4, segments.Count);
-		player.position = new Vector2(200, -288);   // out of the cocoon's reach
+		player.position = new Vector2(200, -288);   // out of the cocoon's reach: its shooting clip drops a bomb
+		Assert.True(game.Until(() => Active<StingerBomb>().Any(), 120));
 		foreach (var segment in segments)
 		{
 			Assert.NotEqual("State_Death", State(cocoon));
-			// The segments update after the player, whose own animation and attack stats then win: the box is put back
-			// each frame, as the attack animation's curve would hold it, until the link breaks.
-			Assert.True(game.Until(() => { Attack(segment.position, 5); return State(segment) == "State_Deactivated"; }, 20));
+			// An attack in the air beside the swinging link, held there until the link breaks: a little higher, for the
+			// box (48 px high) to miss the cocoon under the last link.
+			void Beside() { player.position = segment.position + new Vector2(-24, 20); player.velocity = new Vector2(0, 0); }
+			Beside();
+			game.Run("2");   // falling
+			Assert.True(game.Until(() => { Beside(); return State(segment) == "State_Deactivated"; }, 20, "X"));
 			Assert.Same(segment.destroyedSprite, segment.GetComponent<SpriteRenderer>().sprite);
 		}
-		player.hbAttack.enabled = false;
 		game.Run("1");
 		Assert.Equal("State_Death", State(cocoon));
 		Assert.True(game.Until(() => !cocoon.gameObject.activeSelf && segments.All(s => !s.gameObject.activeSelf), 300));
@@ -275,13 +274,12 @@ public class EnemyTests
 		player.position = new Vector2(290, -288);   // into the trigger
 		Assert.True(game.Until(() => falling.position.y == -264, 60));
 		int leaves = Active<FallingLeaf>().Count;
-		Attack(Centre(falling, falling.hbWeakpoint), 2);
-		game.Run("2");
-		Assert.Equal("State_Inactive", State(falling));
+		game.Run("1 X");
+		Assert.True(game.Until(() => State(falling) == "State_Inactive", 3));
 		Assert.False(falling.GetComponent<BoxCollider2D>().enabled);
 		Assert.True(Active<FallingLeaf>().Count >= leaves + 16);
 
-		player.hbAttack.enabled = false;
+		Assert.True(game.Until(() => !player.hbAttack.enabled, 40));
 		player.position = new Vector2(640, -288);   // near the LineCutter under the other block
 		Assert.True(game.Until(() => State(cut) == "State_Inactive", 200));
 		Game.NoExceptionsFrom("PlantBlock", "PlantBlockFallTrigger", "LineCutter");
@@ -293,18 +291,14 @@ public class EnemyTests
 		Stage("LargeBell@160,-160");
 		var bell = Game.One<LargeBell>();
 		int crystals = Active<ItemCrystal>().Count;
-		player.position = new Vector2(120, -288);
-		Attack(new Vector2(160, -288), 3, 6);
-		game.Run("1");
-		player.hbAttack.enabled = false;
+		Strike(160);
 		Assert.Equal(crystals + 3, Active<ItemCrystal>().Count);
 		game.Run("5");
 		Assert.True(bell.angle > 0);
-		Assert.Equal(0, bell.health);
 		Assert.True(game.Until(() => bell.angle == 0, 600));   // it comes to rest
+		Assert.Equal(0, bell.health);
 		crystals = Active<ItemCrystal>().Count;
-		Attack(new Vector2(160, -288), 3, 6);
-		game.Run("1");
+		Strike(160);
 		Assert.Equal(crystals, Active<ItemCrystal>().Count);
 		Game.NoExceptionsFrom("LargeBell");
 	}

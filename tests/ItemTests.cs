@@ -35,15 +35,9 @@ public class ItemTests : IDisposable
 
 	static string State(FPObjectState state) => state?.Method.Name;
 
-	// The attack clips turn hbAttack on (an animation curve the stand-in does not play): one frame of it, in front;
-	// a box opens on the frame after it is hit.
-	void Attack()
-	{
-		player.hbAttack.enabled = true;
-		game.Run("1");
-		player.hbAttack.enabled = false;
-		game.Run("1");
-	}
+	// Attack pressed: the attack clip turns hbAttack on at the end of the frame, a box is hit on the next and opens on
+	// the one after.
+	void Attack() => game.Run("1 X", "2");
 
 	[Fact]
 	public void CrystalsCountDownToTheNextLifeAndTheLastGivesIt()
@@ -99,11 +93,12 @@ public class ItemTests : IDisposable
 	[Fact]
 	public void LilacsBoostBurstBreaksAnItemBox()
 	{
-		Stage("ItemBox@500,-296");
-		game.Run("40 C", "20");   // charge, then fly right until the box stops her
+		Stage("ItemBox@520,-236");   // over her way: her boost's own box, in front of her, passes under it
+		game.Run("40 C");         // charge, then fly right under it
+		Assert.True(game.Until(() => player.position.x > 520 - 48, 20));
 		Assert.Equal(State(player.State_Lilac_DragonBoostPt2), State(player.state));
 		Assert.Empty(Active<ItemCrystal>());
-		game.Run("1 C");          // the burst
+		game.Run("1 C");          // the burst, all around her
 		Assert.Single(Active<BoostExplosion>());
 		Assert.True(game.Until(() => Active<ItemCrystal>().Count(c => c.state == c.State_Released) == 7, 3));
 	}
@@ -217,6 +212,7 @@ public class ItemTests : IDisposable
 		Assert.Equal(-200 + 16 + 32, player.position.y, 0);   // on the box's top
 
 		player.position = new Vector2(262, -200);             // beside it, in the air
+		game.Run("1");                                        // falling
 		Attack();
 		Assert.Equal(7, Active<ItemCrystal>().Count(c => c.state == c.State_Released));
 		Assert.Equal("sfxItemBoxGet", sfx.lastOneShot);

@@ -20,9 +20,9 @@ public class PlayerTests : IDisposable
 		return (game, player);
 	}
 
-	static Game Start(FPCharacterID character, FPPowerup[] loadout)
+	static Game Start(FPCharacterID character, FPPowerup[] loadout, params string[] placements)
 	{
-		var game = new Game("Stage");
+		var game = new Game("Stage", placements: placements);
 		FPSaveManager.character = character;
 		FPSaveManager.powerups = loadout.Length > 0 ? loadout : new FPPowerup[2];
 		game.Run("1");
@@ -159,6 +159,8 @@ public class PlayerTests : IDisposable
 		Assert.True(game.Until(() => carol.energy >= 100, 300));
 		game.Run("1 C");
 		Assert.Equal("State_Carol_JumpDiscThrow", State(carol));
+		// The bike clip's throw: the bike flies off as a disc of its own.
+		Assert.True(game.Until(() => Active<CarolJumpDisc>().Any(d => d.parentObject == carol && d.animator.GetCurrentAnimatorStateInfo(0).IsName("Bike")), 30));
 		Assert.True(game.Until(() => carol.characterID == FPCharacterID.CAROL, 60));
 		Assert.Equal(7.5f, carol.topSpeed);
 	}
@@ -183,17 +185,21 @@ public class PlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void NeeraFreezesAndHerClipSendsAFreezeShard()
+	public void NeeraFreezesAndHerClipSendsAFreezeShardThatFreezesAnEnemy()
 	{
-		var (game, neera) = Play(FPCharacterID.NEERA);
+		var game = Start(FPCharacterID.NEERA, new FPPowerup[2], "Turretus@300,-304");
+		var neera = Game.Find<FPPlayer>("Player 1");
+		var turretus = Active<Turretus>().Single(t => t.position.x == 300);
+		Assert.True(game.Until(() => neera.inputMethod != null, 400));
 		game.Run("1 C");
 		Assert.Equal(("State_Neera_Freeze", "Freeze"), (State(neera), neera.currentAnimation));
 
-		neera.Action_NeeraFreeze(null);   // what the Freeze clip's event does (no clip here)
-		game.Run("5");
+		Assert.True(game.Until(() => Active<NeeraFreeze>().Any(f => f.parentObject == neera), 20));   // the clip's event
 		var shard = Active<NeeraFreeze>().Single(f => f.parentObject == neera);
-		Assert.True(shard.position.x > neera.position.x + 32);
+		game.Run("5");
+		Assert.True(shard.position.x > neera.position.x + 32);   // it flies on ahead
 		Assert.InRange(neera.energy, 0, 5);
+		Assert.True(game.Until(() => turretus.state.Method.Name == "State_Frozen", 30));
 		Assert.True(game.Until(() => State(neera) == "State_Ground", 60));
 	}
 

@@ -15,13 +15,18 @@ static partial class Templates
 	// The crab robot boss, 200 HP (its ball speed, 10 + (200 - next flinch mark) x 0.05, counts down from 200), flinching
 	// every 50. It is put in the middle of its arena, as a ball of 64 px radius on the floor (y -256 on the Stage), waits
 	// 1440 px under that place until the player comes within 400 px, so it is kept active on the camera's x alone.
-	// Its eyes, on top of its shell, take the hits: each is a BossWeakpoint with its own box (BossWeakpoint.cs has no
-	// code yet to pass their damage on: until it has, nothing hurts the boss). Its own hbWeakpoint (over the eyes) is
+	// Its eyes, on top of its shell, take the hits: each is a BossWeakpoint with its own box, which passes what it takes
+	// on to the boss. Its own hbWeakpoint (over the eyes) is
 	// off: a kill through its own DamageCheck leaves it off the ground (onGround false) and its KO then drops it 20 px a
 	// frame through the floor, while a kill passed on from the eyes finds it on the ground, as State_Death expects.
 	// hbAttack is the shell that hurts in ball mode and the claws and kick (animation curves resize it in the game).
+	// Its clips' events (ClipEvent): each step of "Walk" (Walk), the claw's snap in "LeftClaw" (32 px under its centre),
+	// the bombs of "Slam".
 	static void ProtoPincer(GameObject g)
 	{
+		Walk(g, "Walk");
+		ClipEvent.Add(g, "LeftClaw", 0.5f, "Action_ClawSnap", -32);
+		ClipEvent.Add(g, "Slam", 0.5f, "Action_Shockwave");
 		Arena(g.transform.position, -320 - 160, 320 + 160);
 		Enemy<global::ProtoPincer>(g, 200, HitBox(-40, 52, 40, 28, false), p =>
 		{
@@ -63,6 +68,15 @@ static partial class Templates
 		}, halfWidth: 48, halfHeight: 168);
 		Add<FPBossHud>(g);
 		Add<AnimatorSpeedParameter>(g, a => a.states = new[] { "Walking", "Shooting", "ShootingBack", "Taunt" });
+		Walk(g, "Walking");
+	}
+
+	// The two events of a boss's walk clip: the stride, Movement(distance) (groundVel of distance x walk speed), then the
+	// foot plant, Movement(0) (it stops; TriggerJoy's stamps and shakes; each turns at its boundary).
+	static void Walk(GameObject g, string state)
+	{
+		ClipEvent.Add(g, state, 0.1f, "Movement", 4);
+		ClipEvent.Add(g, state, 0.6f, "Movement", 0);
 	}
 
 	// The room a boss stage holds around ProtoPincer (the Stage scene has none): a roof 384 px over the floor, which its

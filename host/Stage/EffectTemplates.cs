@@ -135,3 +135,48 @@ class ClipEnd : MonoBehaviour
 		if (now.IsName(state) && now.normalizedTime >= 1f) field.SetValue(script, true);
 	}
 }
+
+// What an animation event does: the clip calls a method of the object's scripts by name (private ones too, as Unity's
+// events do) at a point of its state, once per pass through it, again on each loop, and when played backwards too. As
+// a Unity event, it passes its float or its object to a method that takes one. With a controller named, it is only in
+// that controller (Carol's bike clips are not her own). It is done in LateUpdate, as ClipEnd is.
+class ClipEvent : MonoBehaviour
+{
+	public string state;       // the clip's state
+	public float at;           // the event's point, in normalized time (0..1)
+	public string method;
+	public float floatParameter;
+	public Object objectReferenceParameter;
+	public string controller;  // "": any
+	Animator animator;
+	bool playing;
+	float last;                // normalized time at the last frame in the state
+
+	public static void Add(GameObject g, string state, float at, string method, float number = 0, Object asset = null,
+		string controller = "") => Build.Add<ClipEvent>(g, e =>
+		{
+			(e.state, e.at, e.method) = (state, at, method);
+			(e.floatParameter, e.objectReferenceParameter, e.controller) = (number, asset, controller);
+		});
+
+	void Start() => animator = GetComponent<Animator>();
+
+	void LateUpdate()
+	{
+		var now = animator.GetCurrentAnimatorStateInfo(0);
+		bool wasPlaying = playing;
+		playing = now.IsName(state) && (controller == "" || animator.runtimeAnimatorController?.name == controller);
+		if (!playing) return;
+		if (!wasPlaying) last = 0;   // the state starts from its beginning
+		if (Mathf.Floor(last - at) != Mathf.Floor(now.normalizedTime - at))
+			foreach (var script in gameObject.GetComponents<MonoBehaviour>())
+			{
+				var call = script.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (call == null) continue;
+				var parameters = call.GetParameters();
+				object argument = parameters.Length == 0 ? null : parameters[0].ParameterType == typeof(float) ? floatParameter : objectReferenceParameter;
+				call.Invoke(script, parameters.Length == 0 ? null : new[] { argument });
+			}
+		last = now.normalizedTime;
+	}
+}

@@ -152,8 +152,9 @@ static partial class Templates
 
 	// ---------- Hazards that hurt on contact ----------
 
-	// Hangs under its anchor (where it is placed) by four segments (28 px each) and swings; its body hurts (0.5).
-	static void Cocoon(GameObject g) => Enemy<global::Cocoon>(g, 8, HitBox(-16, 16, 16, -24), c =>
+	// Hangs under its anchor (where it is placed) by four segments (28 px each) and swings; its body hurts (0.5). Its
+	// "Shooting" clip keys shootFlag at its end (ClipEnd), and the script drops a StingerBomb.
+	static void Cocoon(GameObject g) => ClipEnd.Add(Enemy<global::Cocoon>(g, 8, HitBox(-16, 16, 16, -24), c =>
 	{
 		c.segments = 4;
 		c.swingIntensity = 30;
@@ -165,7 +166,7 @@ static partial class Templates
 		Add<Animator>(segment);
 		CocoonSegment(segment);
 		c.pfSegment = segment.GetComponent<global::CocoonSegment>();
-	});
+	}), "Shooting", "shootFlag");
 
 	// A link of a Cocoon's chain (Cocoon instantiates them from its pfSegment; they register their own pool of 128).
 	static void CocoonSegment(GameObject g) => Enemy<global::CocoonSegment>(g, 3, HitBox(-10, 10, 10, -10),

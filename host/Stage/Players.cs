@@ -10,7 +10,9 @@
 //   below the centre); walls are sensed 8 px below the centre, above the 12 px that the foot sensors step up.
 // - collisionSensors keeps the 14 sensors of its initializer: FPSensor is not serializable, so no prefab sets it.
 // - hit boxes: hbTouch (what items, enemies and shots touch) and hbHurt (drawn only) on; hbAttack is off, as
-//   SetPlayerAnimation leaves it: only the attack clips' curves turn it on.
+//   SetPlayerAnimation leaves it: only the attack clips' curves turn it on (AttackClips, below).
+// - the attack states: those FPPlayer plays while it sets attackStats to an attack's AttackStats_*.
+// - animation events (ClipEvent): Neera's freeze shard, her shot from the crouch, the bike Carol throws.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -27,7 +29,7 @@ static class Players
 			p.idlePoses = 3;
 			p.hbAttack = HitBox(0, 20, 32, -20, false);
 			Bike(p);   // the bike sounds and parts are on Carol too: her Start and State_KO read her own fields
-		});
+		}, CarolAttacks);
 		var bike = Player(FPCharacterID.BIKECAROL, "Bike Carol", p =>
 		{
 			p.childSprite = carol.childSprite;   // hidden on the bike (FPPlayer.Start), shown again when she steps off
@@ -43,7 +45,7 @@ static class Players
 			p.energyRecoverRate = 0.5f;
 			p.hbAttack = HitBox(0, 20, 40, -28, false);
 			Bike(p);
-		});
+		}, CarolAttacks);
 		carol.swapCharacter = bike;
 		bike.swapCharacter = carol;
 
@@ -55,7 +57,8 @@ static class Players
 				p.energyRecoverRate = 0.4f;
 				p.idlePoses = 4;
 				p.hbAttack = HitBox(0, 24, 48, -24, false);
-			}),
+			}, "HairWhip1", "HairWhip2", "HairWhip3", "AirAttack", "AirAttack2", "AirAttack3", "CrouchAttack", "Uppercut", "Cyclone",
+				"Divekick", "Divekick2", "Dragonboost", "Wings_Loop"),
 			carol,
 			Player(FPCharacterID.MILLA, "Milla", p =>
 			{
@@ -66,18 +69,28 @@ static class Players
 				p.hbTouch = HitBox(-10, 20, 10, -32);
 				p.hbHurt = HitBox(-8, 16, 8, -28);
 				p.hbAttack = HitBox(0, 20, 32, -20, false);
-			}),
+			}, "Attack1", "Attack2", "Attack3", "AirAttack"),
 			Player(FPCharacterID.NEERA, "Neera", p =>   // no child sprite: every use of hers is null-checked
 			{
 				p.energyRecoverRate = 0.3f;
 				p.idlePoses = 3;
 				p.hbAttack = HitBox(0, 24, 48, -24, false);
-			}),
+				var freeze = Clip("Neera sfxFreeze");
+				ClipEvent.Add(p.gameObject, "Freeze", 0.3f, "Action_NeeraFreeze", asset: freeze);
+				ClipEvent.Add(p.gameObject, "AirFreeze", 0.3f, "Action_NeeraFreeze", asset: freeze);
+				ClipEvent.Add(p.gameObject, "CrouchAttack_Loop", 0.5f, "Action_NeeraProjectile",
+					asset: new RuntimeAnimatorController { name = "Neera Projectile" });
+			}, "CrouchAttack", "CrouchAttack_Loop", "AttackNeutral", "AttackNeutral_Loop", "AirAttackNeutral", "AirAttackNeutral_Loop",
+				"AttackForward", "AirAttackForward", "AttackUp", "AirAttackUp", "AttackDown", "AirAttackDown", "SpecialUp", "AirSpecialUp",
+				"Freeze", "AirFreeze"),
 		};
 	}
 
-	// What the five share; set gives each its differences.
-	static FPPlayer Player(FPCharacterID id, string name, Action<FPPlayer> set)
+	// Carol's attack states, on foot and on the bike (the same object plays both controllers).
+	static readonly string[] CarolAttacks = { "Punch1", "Punch2", "Punch3", "CrouchAttack", "WildClaw", "WildClawAir", "Rolling" };
+
+	// What the five share; set gives each its differences, attacks its attack states.
+	static FPPlayer Player(FPCharacterID id, string name, Action<FPPlayer> set, params string[] attacks)
 	{
 		var g = Prefab("Player " + name);
 		g.layer = Scenes.TerrainLayer;   // FPBaseObject casts against its own layer
@@ -124,6 +137,7 @@ static class Players
 
 			Sounds(p, name);
 			set(p);
+			Add<AttackClips>(g, a => a.states = attacks);
 		});
 	}
 
@@ -145,6 +159,7 @@ static class Players
 		p.debrisSprites = Sprites("Bike Debris", 4);
 		p.effectSpawnX = -28;
 		p.effectSpawnY = -20;
+		ClipEvent.Add(p.gameObject, "Throw", 0.3f, "Action_Carol_BikeThrow", controller: "Carol Bike Animator");
 	}
 
 	// A prefab of a part drawn over the player (hair, tail, ears) that follows it: FPPlayer.Start instantiates it.
@@ -155,4 +170,21 @@ static class Players
 		Add<Animator>(g);
 		return Add<FPChildSprite>(g, c => { c.xOffset = x; c.yOffset = y; c.zOffset = 0.1f; });
 	}
+}
+
+// What the player's attack clips do that the Animator stand-in does not: a curve of each keys hbAttack.enabled on while
+// it plays, and the player's other clips key it off. Unity plays the curves after Update; this sets it in LateUpdate.
+class AttackClips : MonoBehaviour
+{
+	public string[] states;
+	FPPlayer player;
+	Animator animator;
+
+	void Start()
+	{
+		player = GetComponent<FPPlayer>();
+		animator = GetComponent<Animator>();
+	}
+
+	void LateUpdate() => player.hbAttack.enabled = states.Contains(animator.currentState);
 }
