@@ -69,6 +69,7 @@ static partial class Scenes
 		});
 		// The pools of what the menus spawn through FPStage (sparkles; the continue screen's punches).
 		foreach (var type in new[] { "Sparkle", "HitSpark", "ItemCrystal" }) Place(type, -500, 500);
+		Place("Background3D", 320, -180);   // behind the menus, in the middle of the screen
 	}
 }
 

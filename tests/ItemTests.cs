@@ -127,8 +127,7 @@ public class ItemTests : IDisposable
 	[Fact]
 	public void AShieldBoxSendsAnOrbToThePlayerAndGivesTheShield()
 	{
-		Stage("ItemBox@300,-296");
-		Active<ItemBox>()[0].itemType = FPItemBoxTypes.BOX_WATERSHIELD;
+		Stage("ItemBox@300,-296:itemType=BOX_WATERSHIELD");   // the box's type set as a scene sets it
 		player.position = new Vector2(260, -288);
 		Attack();
 		game.Run("1");
@@ -141,6 +140,11 @@ public class ItemTests : IDisposable
 		Assert.Equal("sfxShield 2", sfx.lastOneShot);
 		game.Run("20 LeftArrow", "60");
 		Assert.Equal(player.position.x - 40, orb.position.x, 1f);   // it floats in front of the player's head
+
+		player.healthDamage = 1;   // a hit, as hazards deal it: the shield takes it, not the petals
+		game.Run("1");
+		Assert.Equal((1, 7f), (player.shieldHealth, player.health));
+		Assert.NotEmpty(Active<ShieldHit>());
 	}
 
 	[Fact]

@@ -56,6 +56,9 @@ public class MenuBootTests : IDisposable
 		Assert.Null(Game.One<MenuTitleScreen>());
 		Assert.Null(Game.One<MenuVersionNotes>());
 		Assert.Equal("Choose a character and start the game.", main.description.textMesh.text);
+		var background = Game.One<Background3D>();   // behind the menus, cycling its colours
+		int colour = background.currentColor;
+		Assert.True(game.Until(() => background.currentColor != colour, 100));
 	}
 
 	[Theory]

@@ -46,10 +46,12 @@ public class MenuSelectTests
 
 		game = StartAt(() => Menus.difficulty);
 		game.Run("1 DownArrow", "1", "1 DownArrow", "1", "1 Z", "1");   // Custom
-		game.Run("1 Z", "1", "1 RightArrow", "1", "1 RightArrow", "1", "1 Z", "1");   // slot 1: two items right of none
+		game.Run("1 Z", "1");   // slot 1: eight items right of none
+		for (int i = 0; i < 8; i++) game.Run("1 RightArrow", "1");
+		game.Run("1 Z", "1");
 		game.Run("1 DownArrow", "1", "1 Z", "1", "1 LeftArrow", "1", "1 Z", "1");   // slot 2: left of none, round to the last
 		game.Run("1 DownArrow", "1", "1 Z", "1");   // Go
-		Assert.Equal(new[] { FPPowerup.MAX_LIFE_UP, FPPowerup.ONE_HIT_KO }, FPSaveManager.powerups);
+		Assert.Equal(new[] { FPPowerup.POWERUP_START, FPPowerup.ONE_HIT_KO }, FPSaveManager.powerups);
 	}
 
 	[Fact]

@@ -43,6 +43,7 @@ public class PlayerTests : IDisposable
 		Assert.Equal(FPCharacterID.MILLA, milla.characterID);
 		Assert.Equal(new Vector2(100, -288), milla.position);
 		Assert.Equal((3, 8f, 8f), (milla.lives, milla.healthMax, milla.health));
+		Assert.Empty(Active<StingerBomb>().Where(b => b.state == null || b.state.Method.Name != "State_Default"));   // the pool's templates fall free
 
 		game.Run("60 RightArrow");
 		Assert.NotNull(Game.One<Ready>());

@@ -141,7 +141,11 @@ public class StageFlowTests : IDisposable
 	[Fact]
 	public void PauseStopsTheClockOpensSettingsAndResumes()
 	{
-		var game = Stage();
+		var game = new Game("Stage");
+		game.Run("20");
+		Press(game, "Return");   // not while the title card runs
+		Assert.Null(Pause());
+		Assert.True(game.Until(() => Player()?.inputMethod != null, 400));
 		Press(game, "Return");
 		Assert.Equal(FPStageState.STATE_PAUSED, FPStage.state);
 		Assert.NotNull(Pause());

@@ -32,12 +32,14 @@ static partial class Menus
 		itemDescription.transform.localPosition = new Vector3(0, 16, 0);
 		var slot = Prefab("Item Slot");
 		Add<SpriteRenderer>(slot, r => r.sprite = Sprite("Item Slot"));
-		FPPowerup[] items =
+		FPPowerup[] items =   // every item a script acts on (and REGENERATION, GEM_BOOSTER), the helpful ones first
 		{
 			FPPowerup.NONE, FPPowerup.EXTRA_STOCK, FPPowerup.MAX_LIFE_UP, FPPowerup.REGENERATION, FPPowerup.FULL_REVIVALS,
-			FPPowerup.EASY_GUARDING, FPPowerup.CHEAPER_STOCKS, FPPowerup.GEM_BOOSTER, FPPowerup.EXPENSIVE_STOCKS,
-			FPPowerup.NO_GUARDING, FPPowerup.NO_REVIVALS, FPPowerup.DOUBLE_DAMAGE, FPPowerup.TIME_LIMIT,
-			FPPowerup.NO_PETALS, FPPowerup.ONE_HIT_KO,
+			FPPowerup.EASY_GUARDING, FPPowerup.CHEAPER_STOCKS, FPPowerup.GEM_BOOSTER, FPPowerup.POWERUP_START,
+			FPPowerup.MORE_PETALS, FPPowerup.FIRE_CHARM, FPPowerup.WATER_CHARM, FPPowerup.WOOD_CHARM, FPPowerup.EARTH_CHARM,
+			FPPowerup.METAL_CHARM, FPPowerup.EXPENSIVE_STOCKS, FPPowerup.PRICY_STOCKS, FPPowerup.STOCK_DRAIN,
+			FPPowerup.MINUS_STOCK, FPPowerup.MAX_LIFE_DOWN, FPPowerup.ITEMS_TO_BOMBS, FPPowerup.NO_GUARDING,
+			FPPowerup.NO_REVIVALS, FPPowerup.DOUBLE_DAMAGE, FPPowerup.TIME_LIMIT, FPPowerup.NO_PETALS, FPPowerup.ONE_HIT_KO,
 		};
 		Add<MenuDifficulty>(menu, d =>
 		{

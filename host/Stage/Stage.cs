@@ -1,7 +1,8 @@
 // The "Stage" scene, as a stage scene file would hold it: the stage, the player spawn, camera, HUD, pause menu,
 // terrain (a floor with a ledge, a one-way platform, a pit and walls), a checkpoint, a few items, gimmicks and enemies
 // past the pit, the goal, and one instance of each pooled object type. Extra objects come from the command line:
-// TYPE@X,Y places one object of class TYPE.
+// TYPE@X,Y places one object of class TYPE, and each :FIELD=VALUE after it sets a field of its script, as a scene file
+// holds it (an enum by its name, a number, true or false).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -23,7 +24,7 @@ static partial class Scenes
 		"HitSpark", "HitBlock", "ShieldHit", "Shade", "ShadeTrail", "LinePulse", "InvincibilityStar", "IceFloor",
 		"BoostFireball", "CarolJumpDisc", "MillaShield", "MillaCube", "MillaMasterCube", "NeeraFreeze", "ProjectileBasic",
 		"ItemCrystal", "ItemPetal", "ItemStarCard", "MacerBall", "PellerBomb", "MeteorRoller",
-		"ShieldOrb", "SpeedGateTag", "SmallShockwave", "FPBreakable", "ProtoPincerBall",
+		"ShieldOrb", "SpeedGateTag", "SmallShockwave", "ProtoPincerBall",
 		"StingerBomb", "Warning", "ChargeBeam", "DelaySpark"
 	};
 
@@ -36,6 +37,7 @@ static partial class Scenes
 			s.stageName = "Test Stage";
 			s.stageID = 0;
 			s.targetTimeInSeconds = 120;
+			s.disablePausing = true;   // until the title card ends (FPScreenTransition)
 			s.playerList = Players.Build();
 		});
 		Add<PlayerSpawnPoint>(Child(null, "Player Spawn", 100, FloorTop + 32), p =>
@@ -46,6 +48,7 @@ static partial class Scenes
 		StageUI.Build();
 		Terrain();
 		foreach (var type in pooled) Place(type, -500, 500);
+		Place("FPBreakable", -1500, 500);   // solid: the other templates would land on it
 		Place("FPCheckpoint", 1600, FloorTop + 32);
 		// A few items, gimmicks and enemies past the pit.
 		foreach (float x in new[] { 2600f, 2640f, 2680f }) Place("ItemCrystal", x, FloorTop + 32);
@@ -57,8 +60,16 @@ static partial class Scenes
 		Place("ItemStarCard", 3800, FloorTop + 48);
 		foreach (var arg in extraObjects)
 		{
-			var parts = arg.Split('@', ',');
-			Place(parts[0], float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
+			var fields = arg.Split(':');
+			var parts = fields[0].Split('@', ',');
+			var g = Place(parts[0], float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
+			var script = g.GetComponent(typeof(FPStage).Assembly.GetType(parts[0]));
+			foreach (var pair in fields.Skip(1).Select(f => f.Split('=')))
+			{
+				var field = script.GetType().GetField(pair[0]) ?? throw new ArgumentException(parts[0] + " has no field " + pair[0]);
+				field.SetValue(script, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, pair[1])
+					: Convert.ChangeType(pair[1], field.FieldType, CultureInfo.InvariantCulture));
+			}
 		}
 	}
 

@@ -194,8 +194,6 @@ namespace UnityEngine
 	{
 		static System.Random rng = new System.Random();
 
-		// Reseeds the generator (the host uses it for repeatable runs).
-
 		// A float in [min, max], both ends included.
 		public static float Range(float min, float max) => min + (max - min) * (float)(rng.Next(0, 0x1000001) / (double)0x1000000);
 
