@@ -186,7 +186,7 @@ public class PlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void NeeraFreezesAndHerClipSendsAFreezeShardThatFreezesAnEnemy()
+	public void NeeraFreezesAndHerClipSendsAFreezeShardThatFreezesAnEnemyAndHerCrouchAttackShootsLow()
 	{
 		var game = Start(FPCharacterID.NEERA, new FPPowerup[2], "Turretus@300,-304");
 		var neera = Game.Find<FPPlayer>("Player 1");
@@ -202,6 +202,19 @@ public class PlayerTests : IDisposable
 		Assert.InRange(neera.energy, 0, 5);
 		Assert.True(game.Until(() => turretus.state.Method.Name == "State_Frozen", 30));
 		Assert.True(game.Until(() => State(neera) == "State_Ground", 60));
+
+		// Her crouch attack: Down held until "Crouching" has played on to "Crouching_Loop", then X held on.
+		game.Run("40 DownArrow");
+		Assert.Equal(("State_Crouching", "Crouching"), (State(neera), neera.currentAnimation));
+		Assert.True(neera.animator.GetCurrentAnimatorStateInfo(0).IsName("Crouching_Loop"));
+		game.Run("1 DownArrow X");
+		Assert.Equal(("State_Neera_AttackNeutral", "CrouchAttack"), (State(neera), neera.currentAnimation));
+		Assert.True(game.Until(() => neera.currentAnimation == "CrouchAttack_Loop", 40, "DownArrow", "X"));
+		Assert.True(game.Until(() => Active<ProjectileBasic>().Any(p => p.parentObject == neera), 30, "DownArrow", "X"));
+		var shot = Active<ProjectileBasic>().Single(p => p.parentObject == neera);
+		Assert.Equal((neera.position.y - 8, 20f), (shot.position.y, shot.velocity.x));   // low, ahead of her
+		Assert.True(game.Until(() => State(neera) == "State_Crouching", 60, "DownArrow"));
+		Assert.True(game.Until(() => State(neera) == "State_Ground", 2));
 	}
 
 	[Theory]

@@ -136,6 +136,27 @@ class ClipEnd : MonoBehaviour
 	}
 }
 
+// What a transition of an animator controller does: when a state has played to its end, the animator moves on to the
+// next state (the script's currentAnimation stays as it set it). Only Neera's "Crouching" to "Crouching_Loop" is
+// played: her crouch attack waits for it, and no other code waits for a state that only a transition reaches.
+class ClipNext : MonoBehaviour
+{
+	public string state;   // the clip's state
+	public string next;    // the state the transition plays
+	Animator animator;
+
+	public static void Add(GameObject g, string state, string next) =>
+		Build.Add<ClipNext>(g, c => (c.state, c.next) = (state, next));
+
+	void Start() => animator = GetComponent<Animator>();
+
+	void LateUpdate()
+	{
+		var now = animator.GetCurrentAnimatorStateInfo(0);
+		if (now.IsName(state) && now.normalizedTime >= 1f) animator.Play(next);
+	}
+}
+
 // What an animation event does: the clip calls a method of the object's scripts by name (private ones too, as Unity's
 // events do) at a point of its state, once per pass through it, again on each loop, and when played backwards too. As
 // a Unity event, it passes its float or its object to a method that takes one. With a controller named, it is only in

@@ -12,7 +12,8 @@
 // - hit boxes: hbTouch (what items, enemies and shots touch) and hbHurt (drawn only) on; hbAttack is off, as
 //   SetPlayerAnimation leaves it: only the attack clips' curves turn it on (AttackClips, below).
 // - the attack states: those FPPlayer plays while it sets attackStats to an attack's AttackStats_*.
-// - animation events (ClipEvent): Neera's freeze shard, her shot from the crouch, the bike Carol throws.
+// - animation events (ClipEvent): Neera's freeze shard, her shot from the crouch, the bike Carol throws; and Neera's
+//   controller's move from "Crouching" on to "Crouching_Loop" (ClipNext), where her crouch attack starts.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -80,6 +81,7 @@ static class Players
 				ClipEvent.Add(p.gameObject, "AirFreeze", 0.3f, "Action_NeeraFreeze", asset: freeze);
 				ClipEvent.Add(p.gameObject, "CrouchAttack_Loop", 0.5f, "Action_NeeraProjectile",
 					asset: new RuntimeAnimatorController { name = "Neera Projectile" });
+				ClipNext.Add(p.gameObject, "Crouching", "Crouching_Loop");   // her crouch attack starts from "Crouching_Loop"
 			}, "CrouchAttack", "CrouchAttack_Loop", "AttackNeutral", "AttackNeutral_Loop", "AirAttackNeutral", "AirAttackNeutral_Loop",
 				"AttackForward", "AirAttackForward", "AttackUp", "AirAttackUp", "AttackDown", "AirAttackDown", "SpecialUp", "AirSpecialUp",
 				"Freeze", "AirFreeze"),
