@@ -46,6 +46,8 @@ public static class Host
 			Show(line.Substring(line.IndexOf('?') + 1).Trim(), output);
 		else if (int.TryParse(words[0], out int frames))
 		{
+			var bad = words.Skip(1).FirstOrDefault(k => !Enum.TryParse(k, true, out KeyCode _));
+			if (bad != null) { output.WriteLine("unknown key: " + bad); return; }
 			var keys = words.Skip(1).Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray();
 			Input.SetKeys(keys);
 			for (int i = 0; i < frames && !Engine.quit; i++) Engine.Step();
