@@ -211,9 +211,9 @@ public class Pendurum : FPBaseEnemy {
 
                 //Delete lines
 
-                if (lineBack.gameObject != null)
+                if (lineBack != null)
                     Destroy (lineBack.gameObject);
-                if (lineFront.gameObject != null)
+                if (lineFront != null)
                     Destroy (lineFront.gameObject);
 
 
