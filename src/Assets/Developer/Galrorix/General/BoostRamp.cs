@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class BoostRamp : FPBaseObject 
 {
@@ -13,6 +14,7 @@ public class BoostRamp : FPBaseObject
 
 	Collider2D colliderRamp;
 	FPPlayer targetPlayer;
+	List<FPPlayer> targetPlayers = new List<FPPlayer>();
 
 
 	void Start () 
@@ -61,7 +63,7 @@ public class BoostRamp : FPBaseObject
 			}
 
 			//First activation
-			if(checkPlayer.onGround && checkPlayer.colliderGround == colliderRamp && targetPlayer != checkPlayer)
+			if(checkPlayer.onGround && checkPlayer.colliderGround == colliderRamp && !targetPlayers.Contains(checkPlayer))
 			{
 				//Player
 				if(checkPlayer.state != checkPlayer.State_KO && checkPlayer.state != checkPlayer.State_KO_Recover)
@@ -78,6 +80,7 @@ public class BoostRamp : FPBaseObject
 
 				checkPlayer.groundVel += launchSpeed;
 				targetPlayer = checkPlayer;
+				targetPlayers.Add(checkPlayer);
 
 				GuardFlash newFlash = (GuardFlash) FPStage.CreateStageObject(GuardFlash.classID, position.x, position.y);
 				newFlash.parentObject = this;
@@ -88,6 +91,7 @@ public class BoostRamp : FPBaseObject
 			else if(checkPlayer.colliderGround != colliderRamp)
 			{
 				//Using else in case player is in the air
+				targetPlayers.Remove(checkPlayer);
 				if(targetPlayer == checkPlayer)
 				{
 					targetPlayer = null;
