@@ -405,7 +405,7 @@ public class LineCutter : FPBaseEnemy
 		float timeMultiplier = 12.0f;
 		float speed = 10.0f;
 
-		if (tailSpriteTimer <= 0.0f && currentTailSprite > 0)
+		if (tailSpriteTimer <= 0.0f && currentTailSprite >= 0)
 		{
 			offset = new Vector2(tailSprites[currentTailSprite].transform.position.x - origin.x,
 				tailSprites[currentTailSprite].transform.position.y - origin.y);
@@ -420,7 +420,7 @@ public class LineCutter : FPBaseEnemy
 
 		tailSpriteTimer -= FPStage.deltaTime * timeMultiplier;
 
-		offset -= new Vector2(Mathf.Cos(Mathf.Deg2Rad * angle) * timeMultiplier, Mathf.Sin(Mathf.Deg2Rad * angle) * timeMultiplier);
+		offset -= new Vector2(Mathf.Cos(Mathf.Deg2Rad * angle) * timeMultiplier * FPStage.deltaTime, Mathf.Sin(Mathf.Deg2Rad * angle) * timeMultiplier * FPStage.deltaTime);
 		position = new Vector2(origin.x + offset.x, origin.y + offset.y);
 
 		if (angleChangeTimer <= 0.0f && currentTargetAngle > 0)
@@ -433,11 +433,11 @@ public class LineCutter : FPBaseEnemy
 
 		if (angle > targetAngle[currentTargetAngle])
 		{
-			angle = Mathf.Max(angle - speed, targetAngle[currentTargetAngle]);
+			angle = Mathf.Max(angle - speed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
 		}
 		else if (angle < targetAngle[currentTargetAngle])
 		{
-			angle = Mathf.Min(angle + speed, targetAngle[currentTargetAngle]);
+			angle = Mathf.Min(angle + speed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
 		}
 
 		for (int i = 0; i < tailSprites.Length; i++)
