@@ -59,7 +59,7 @@ public class FlipPlatform : FPBaseObject {
 					else {
 						targetAngle = 0f;
 					}
-					rotationSpeed = -rotationSpeed;
+					rotationSpeed = (targetAngle > angle) ? Mathf.Abs(rotationSpeed) : -Mathf.Abs(rotationSpeed);
 
 					this.tag = "Terrain None";
 
