@@ -185,12 +185,15 @@ public class ItemChest : FPBaseObject
     {
         timer += FPStage.deltaTime;
 
-        item.xOffset = (item.xOffset * 9 + targetOffset.x) * 0.1f;
-        item.yOffset = (item.yOffset * 9 + targetOffset.y) * 0.1f;
+        if (item != null)
+        {
+            item.xOffset = (item.xOffset * 9 + targetOffset.x) * 0.1f;
+            item.yOffset = (item.yOffset * 9 + targetOffset.y) * 0.1f;
+        }
 
         sparkleTimer += FPStage.deltaTime;
 
-        if (sparkleTimer > 12.0f)
+        if (sparkleTimer > 12.0f && item != null)
         {
             sparkleTimer = 0.0f;
 
@@ -252,7 +255,7 @@ public class ItemChest : FPBaseObject
         }
         else
         {
-            if (item.childSprite.sprite != null)
+            if (item != null && item.childSprite.sprite != null)
             {
                 item.childSprite.sprite = null;
             }
