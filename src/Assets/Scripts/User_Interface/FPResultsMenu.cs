@@ -253,6 +253,7 @@ public class FPResultsMenu : MonoBehaviour {
 			if (genericTimer > 110) {	// Show item bonus panel
 				isActive[PF_ITEMPANELA] = true;
 				isActive[PF_ITEMPANELB] = true;
+				isActive[PF_ITEMPANELC] = true;
 				isActive[PF_ITEMBONUS] = true;
 				
 				hudItemIcon[0].transform.position = new Vector3(objectList[PF_ITEMPANELA].transform.position.x, objectList[PF_ITEMPANELA].transform.position.y, objectList[PF_ITEMPANELA].transform.position.z-1);
