@@ -149,7 +149,8 @@ public class WoodHopper : FPBase360Enemy
 				flashTime = 2;
 				FPAudio.PlaySfx(sfxKO);
 				animator.Play("Destroyed");
-            Destroy(tongueSprite.gameObject);
+            if (tongueSprite != null)
+                Destroy(tongueSprite.gameObject);
 				onGround = false;
 				state = new FPObjectState(State_Death);
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
