@@ -288,12 +288,12 @@ public class FPCollision
 			
 			Vector2 offset = new Vector2();
 			offset.x = objectA.position.x 
-					 + rectA.left
-					 + rectA.right
+					 + ( rectA.left
+					 + rectA.right ) * 0.5f
 					 - objectA.velocity.x * FPStage.deltaTime;
 			offset.y = objectA.position.y 
-					 + rectA.top
-					 + rectA.bottom
+					 + ( rectA.top
+					 + rectA.bottom ) * 0.5f
 					 - objectA.velocity.y * FPStage.deltaTime;
 					 
 			Vector2 size = new Vector2();
@@ -434,11 +434,11 @@ public class FPCollision
 					switch( verResult )
 					{
 					case SIDE_BOTTOM:
-						if( objectB.velocity.y < 0.0f )
+						if( objectB.velocity.y > 0.0f )
 							objectB.velocity.y = 0.0f;
 						break;
 					case SIDE_TOP:
-						if( objectB.velocity.y > 0.0f )
+						if( objectB.velocity.y < 0.0f )
 							objectB.velocity.y = 0.0f;
 						break;
 					}
@@ -453,11 +453,11 @@ public class FPCollision
 					switch( verResult )
 					{
 					case SIDE_BOTTOM:
-						if( objectB.velocity.y < 0.0f )
+						if( objectB.velocity.y > 0.0f )
 							objectB.velocity.y = 0.0f;
 						break;
 					case SIDE_TOP:
-						if( objectB.velocity.y > 0.0f )
+						if( objectB.velocity.y < 0.0f )
 							objectB.velocity.y = 0.0f;
 						break;
 					}
