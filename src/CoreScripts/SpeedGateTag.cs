@@ -54,6 +54,7 @@ public class SpeedGateTag : FPBaseObject {
 		transform.rotation = (Quaternion.Euler(0, 0, Mathf.RoundToInt(Random.Range(0f, 40f)) * 90));
 		
 		isReturning = false;
+		genericTimer = 0f;
 		state = State_Default;
 		FPAudio.PlaySfx(sfxTag);
     }
