@@ -395,7 +395,7 @@ public class FPCamera : MonoBehaviour {
 					target.yMovePos -= target.ySize;
 				}
 
-				target.ypos = Mathf.Repeat(cameraYpos * target.yFactor + target.yMovePos, target.ySize);
+				target.ypos = -Mathf.Repeat(-(cameraYpos * target.yFactor + target.yMovePos), -target.ySize);
 			}
 			else {
 				target.ypos = cameraYpos * target.yFactor + target.yMovePos;
