@@ -372,7 +372,7 @@ public class FPHudMaster : MonoBehaviour {
             }
 
             switch(targetPlayer.characterID) {
-                case FPCharacterID.LILAC: hudLifeIcon[0].SetDigitValue(Mathf.Max((int)lifeIconBlinkTimer % 3)); break;
+                case FPCharacterID.LILAC: hudLifeIcon[0].SetDigitValue(Mathf.Max(0, (int)lifeIconBlinkTimer % 3)); break;
                 case FPCharacterID.CAROL: hudLifeIcon[0].SetDigitValue(Mathf.Max(3, 3 + ((int)lifeIconBlinkTimer % 3))); break;
                 case FPCharacterID.BIKECAROL: hudLifeIcon[0].SetDigitValue(Mathf.Max(3, 3 + ((int)lifeIconBlinkTimer % 3))); break;
                 case FPCharacterID.MILLA: hudLifeIcon[0].SetDigitValue(Mathf.Max(6, 6 + ((int)lifeIconBlinkTimer % 3))); break;
