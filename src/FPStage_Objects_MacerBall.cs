@@ -170,7 +170,7 @@ public class MacerBall : FPBase360Enemy
             while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
             {
                 FPPlayer currentPlayer = (FPPlayer)currentObject;
-                if (FPCollision.CheckOOBB(this, hbBlock, currentObject, currentPlayer.hbTouch))
+                if (currentObject != parentObject && FPCollision.CheckOOBB(this, hbBlock, currentObject, currentPlayer.hbTouch))
                 {
                     if (currentPlayer.invincibilityTime <= 0)
                     {
