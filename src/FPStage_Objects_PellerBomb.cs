@@ -147,6 +147,7 @@ public class PellerBomb : FPBase360
         }
         if (collision)
         {
+            explodeTimer = Mathf.Min(explodeTimer, 0f);
             CreateExplosion();
             state = State_Explode;
             FPAudio.PlaySfx(sfxExplode[UnityEngine.Random.Range(0, sfxExplode.Length)]);
@@ -154,6 +155,7 @@ public class PellerBomb : FPBase360
         if (!ignoreTerrain &&
             FPCollision.CheckTerrainCircle(this, 12f))
         {
+            explodeTimer = Mathf.Min(explodeTimer, 0f);
             CreateExplosion();
             state = State_Explode;
             FPAudio.PlaySfx(sfxExplode[UnityEngine.Random.Range(0, sfxExplode.Length)]);
