@@ -187,7 +187,7 @@ public class TowerCannon : FPBase360Enemy {
 		shootTimer += FPStage.deltaTime;
 
 		if (shotsFired < shotsToFire) {
-			if (shootTimer > 15.0f && Mathf.Repeat (shootTimer, 6.0f) < 1.0f) {
+			if (shootTimer > 15.0f && Mathf.Repeat (shootTimer, 6.0f) < Mathf.Repeat (shootTimer - FPStage.deltaTime, 6.0f)) {
 				ProjectileBasic newShot = (ProjectileBasic)FPStage.CreateStageObject (ProjectileBasic.classID, position.x, position.y + 16.0f);
 				newShot.animatorController = projectileAnimator;
 				newShot.animator = newShot.GetComponent<Animator> ();
