@@ -53,7 +53,18 @@ public class FPSaveManager : MonoBehaviour
         //Hide cursor.
         Cursor.visible = false;
 
-        if (timeRecord == null) LoadFromFile(0); //Read slot 0 once per run; arrays the file lacks are made below.
+        if (timeRecord == null)
+        {
+            //Read slot 0 once per run; arrays the file lacks are made below.
+            try
+            {
+                LoadFromFile(0);
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("Save file in slot 0 could not be read: " + e.Message);
+            }
+        }
         if (timeRecord == null)
         {
             timeRecord = new int[20];
@@ -549,8 +560,15 @@ public class FPSaveManager : MonoBehaviour
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveDataBinder();
             FileStream file = File.Open(Application.persistentDataPath + "/" + fileSlot.ToString() + ".sav", FileMode.Open);
-            PlayerData data = (PlayerData)bf.Deserialize(file);
-            file.Close();
+            PlayerData data;
+            try
+            {
+                data = (PlayerData)bf.Deserialize(file);
+            }
+            finally
+            {
+                file.Close();
+            }
 
             versionID = data.versionID;
             gameMode = data.gameMode;
