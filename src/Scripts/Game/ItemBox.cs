@@ -116,6 +116,7 @@ public class ItemBox : FPBaseObject
 
             if (FPCollision.CheckOOBB(this, hbSolid, objectRef, explosion.hbTouch))
             {
+                targetObject = FPCamera.stageCamera.targetPlayer;
                 BoxHit();
             }
         }
@@ -126,6 +127,7 @@ public class ItemBox : FPBaseObject
 
             if (FPCollision.CheckOOBB(this, hbSolid, objectRef, shockwave.hbTouch))
             {
+                targetObject = FPCamera.stageCamera.targetPlayer;
                 BoxHit();
             }
         }
