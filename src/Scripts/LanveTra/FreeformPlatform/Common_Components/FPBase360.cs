@@ -261,7 +261,7 @@ public class FPBase360 : FPBaseObject {
                     if (collisionSensors[i].result[0].collider.tag != "Terrain Platform") {
                         if (Mathf.Abs(collisionSensors[i].result[0].normal.y) < 1) {
                             collisionSensors[i].collision = true;
-                            dist = Mathf.Abs(Vector2.Distance(collisionSensors[i].result[0].point, collisionSensors[i].gripStart));
+                            dist = Mathf.Abs(Vector2.Distance(collisionSensors[i].result[0].point, collisionSensors[i].start));
                             if (dist < minDist) {
                                 selectedSensor = i;
                                 minDist = dist;	
@@ -279,7 +279,7 @@ public class FPBase360 : FPBaseObject {
                         collisionSensors[i].result[0].collider.tag != "Terrain Solid") {
                         if (Mathf.Abs(collisionSensors[i].result[0].normal.y) < 0.9f) {
                             collisionSensors[i].collision = true;
-                            dist = Mathf.Abs(Vector2.Distance(collisionSensors[i].result[0].point, collisionSensors[i].gripStart));
+                            dist = Mathf.Abs(Vector2.Distance(collisionSensors[i].result[0].point, collisionSensors[i].start));
                             if (dist < minDist) {
                                 selectedSensor = i;
                                 minDist = dist;		
