@@ -141,7 +141,7 @@ public class Traumagotcha : FPBaseEnemy {
 			flashTime = 2.0f;
 
 			for (int i = 0; i < childLaser.Length; i++) {
-				if (childLaser [i].gameObject != null)
+				if (childLaser [i] != null)
 					Destroy (childLaser [i].gameObject);
 			}
 
