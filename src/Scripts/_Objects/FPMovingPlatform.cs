@@ -154,9 +154,9 @@ public class FPMovingPlatform : FPBaseObject
 
 				genericTimer += 1f * FPStage.deltaTime;
 				
-				if (genericTimer >= 360f)
+				if (Mathf.Abs(genericTimer * platformSpeed) >= 360f)
 				{
-					genericTimer -= 360f;
+					genericTimer -= 360f / Mathf.Abs(platformSpeed);
 				}
 
 				platformAngle = genericTimer * platformSpeed + angleOffset;
