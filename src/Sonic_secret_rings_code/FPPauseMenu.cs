@@ -258,6 +258,7 @@ public class FPPauseMenu : MonoBehaviour
 
                         case MENU_RETURN_TO_CHECKPOINT:
                                 if(FPStage.checkpointEnabled && 
+                                    FPCamera.stageCamera.targetPlayer != null &&
                                     FPCamera.stageCamera.targetPlayer.state != FPCamera.stageCamera.targetPlayer.State_KO)
                                 {
                                     sceneToLoad = SceneManager.GetActiveScene().name;
@@ -301,6 +302,7 @@ public class FPPauseMenu : MonoBehaviour
                 menuButtons[menuSelection].sprite = menuSpritesSelected[menuSelection];
                 
                 if(!FPStage.checkpointEnabled ||
+                    FPCamera.stageCamera.targetPlayer == null ||
                     FPCamera.stageCamera.targetPlayer.state == FPCamera.stageCamera.targetPlayer.State_KO)
                 {
                     menuButtons[MENU_RETURN_TO_CHECKPOINT].sprite = lockSprite;
