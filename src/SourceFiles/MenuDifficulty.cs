@@ -470,7 +470,7 @@ public class MenuDifficulty : MonoBehaviour
 
         UpdateMenuPosition();
 
-        if(menuSelection > 6)
+        if(menuSelection > 6 || state == State_Main)
             pfTextBox.GetComponent<SpriteRenderer>().enabled = true;
         else
             pfTextBox.GetComponent<SpriteRenderer>().enabled = false;
