@@ -116,7 +116,7 @@ public class PellerBomb : FPBase360
             while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
             {
                 FPPlayer currentPlayer = (FPPlayer)currentObject;
-                if (FPCollision.CheckOOBB(this, hbTouch, currentObject, currentPlayer.hbTouch))
+                if (currentObject != parentObject && FPCollision.CheckOOBB(this, hbTouch, currentObject, currentPlayer.hbTouch))
                 {
                     if (currentPlayer.invincibilityTime >= -5)
                     {
@@ -170,7 +170,7 @@ public class PellerBomb : FPBase360
             while (FPStage.ForEach(FPPlayer.classID, ref currentObject))
             {
                 FPPlayer currentPlayer = (FPPlayer)currentObject;
-                if (FPCollision.CheckOOBB(this, hbTouch, currentObject, currentPlayer.hbTouch))
+                if (currentObject != parentObject && FPCollision.CheckOOBB(this, hbTouch, currentObject, currentPlayer.hbTouch))
                 {
                     if (currentPlayer.invincibilityTime <= 0)
                     {
