@@ -159,7 +159,7 @@ public class Peller : FPBase360Enemy
         // Shoot bombs at random
         shootTimer += FPStage.deltaTime;
 
-        if (shootTimer < 50.0f && Mathf.Repeat(shootTimer, 5.0f) < 1.0f)
+        if (shootTimer < 50.0f && Mathf.Repeat(shootTimer, 5.0f) < Mathf.Repeat(shootTimer - FPStage.deltaTime, 5.0f))
         {
             PellerBomb bomb = (PellerBomb)FPStage.CreateStageObject(PellerBomb.classID, position.x, position.y - 10.0f);
             bomb.direction = direction;

@@ -60,7 +60,7 @@ public class DelaySpark : FPBaseObject {
 		} else {
 			launchTimer += FPStage.deltaTime;
 
-			if (Mathf.Repeat(launchTimer, 6) < 1) {
+			if (Mathf.Repeat(launchTimer, 6) < Mathf.Repeat(launchTimer - FPStage.deltaTime, 6)) {
 				ProjectileBasic tempAttack = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y);
 				tempAttack.animatorController = childAnimator;
 				tempAttack.animator = tempAttack.GetComponent<Animator>();

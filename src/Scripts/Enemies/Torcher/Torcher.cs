@@ -211,7 +211,7 @@ public class Torcher : FPBaseEnemy {
 			gunSprite.childSprite.sprite = gunFrames[1];
 		}
 		
-		if(shootTimer > 15 && Mathf.Repeat(shootTimer, 3f) < 1) {
+		if(shootTimer > 15 && Mathf.Repeat(shootTimer, 3f) < Mathf.Repeat(shootTimer - FPStage.deltaTime, 3f)) {
 			Dust dust = (Dust)FPStage.CreateStageObject(Dust.classID, position.x + Mathf.Cos(shotAngle * Mathf.Deg2Rad) * 45f, position.y + Mathf.Sin(shotAngle * Mathf.Deg2Rad) * 45f);
 			dust.parentObject = null;
 			dust.velocity.x = Mathf.Cos(shotAngle * Mathf.Deg2Rad) * shotVelocityX * 0.5f;

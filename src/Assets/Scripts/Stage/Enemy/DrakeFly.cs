@@ -249,7 +249,7 @@ public class DrakeFly : FPBaseEnemy
 			shootTimer += FPStage.deltaTime;
 			if (shootTimer > 0)
 			{
-				if (Mathf.Repeat(shootTimer, 4) < 1)
+				if (Mathf.Repeat(shootTimer, 4) < Mathf.Repeat(shootTimer - FPStage.deltaTime, 4))
 				{
 					float offset;
 
@@ -284,7 +284,7 @@ public class DrakeFly : FPBaseEnemy
 		else if (shootTimer < 80)
 		{
 			shootTimer += FPStage.deltaTime;
-			if (Mathf.Repeat(shootTimer, 8) < 1)
+			if (Mathf.Repeat(shootTimer, 8) < Mathf.Repeat(shootTimer - FPStage.deltaTime, 8))
 			{
 				float offset;
 				
