@@ -200,10 +200,10 @@ public class MeteorRoller : FPBase360Enemy
                 if (state == State_Active)
                 {
                     // Deactivate child sprites
-                    if (flameSpriteA.gameObject != null)
+                    if (flameSpriteA != null)
                         Destroy(flameSpriteA.gameObject);
 
-                    if (flameSpriteB.gameObject != null)
+                    if (flameSpriteB != null)
                         Destroy(flameSpriteB.gameObject);
                 }
 
@@ -514,8 +514,10 @@ public class MeteorRoller : FPBase360Enemy
             frozen = true;
         }
 
-        flameSpriteA.childSprite.enabled = false;
-        flameSpriteB.childSprite.enabled = false;
+        if (flameSpriteA != null)
+            flameSpriteA.childSprite.enabled = false;
+        if (flameSpriteB != null)
+            flameSpriteB.childSprite.enabled = false;
 
         InteractWithObjects();
         ShaderUpdate();

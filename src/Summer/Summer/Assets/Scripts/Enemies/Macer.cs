@@ -376,6 +376,7 @@ public class Macer : FPBaseEnemy
 
     void Action_DetachSpikeball()
     {
+        if (spikeballSprite == null) return;
             if (spikeballSprite.GetComponent<SpriteRenderer>().enabled == true)
             {
                 float currentTime = animator.GetCurrentAnimatorStateInfo(0).normalizedTime % 1.0f;
