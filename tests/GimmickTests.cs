@@ -161,6 +161,11 @@ public class GimmickTests : IDisposable
 				Assert.True(Until(() => flip.tag == "Terrain None", 60, "RightArrow"));
 				Assert.True(Until(() => flip.tag == "Terrain Platform", 60));
 				Assert.Equal(180f, flip.angle);
+				(p.position, p.velocity, p.groundVel) = (new Vector2(100, -200), new Vector2(0, 0), 0);   // on it again: over to 360
+				Assert.True(Until(() => p.colliderGround == flip.GetComponent<Collider2D>(), 60));
+				Assert.True(Until(() => flip.tag == "Terrain None", 60, "RightArrow"));
+				Assert.True(Until(() => flip.tag == "Terrain Platform", 60));
+				Assert.Equal(360f, flip.angle);
 				break;
 			case "MovingTrain":   // comes when the player is near; a jump onto it rides along at 6 px/frame
 				Play(new[] { "MovingTrain@-200,-240" });

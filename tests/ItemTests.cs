@@ -150,8 +150,8 @@ public class ItemTests : IDisposable
 	[Fact]
 	public void AnInvincibilityBoxGivesStarsAndItsJingle()
 	{
-		Stage("ItemBox@300,-296");
-		Active<ItemBox>()[0].itemType = FPItemBoxTypes.BOX_INVINCIBILITY;
+		Stage("ItemBox@300,-296", "ItemBox@700,-296");
+		foreach (var box in Active<ItemBox>()) box.itemType = FPItemBoxTypes.BOX_INVINCIBILITY;
 		player.position = new Vector2(260, -288);
 		Attack();
 		game.Run("1");
@@ -159,6 +159,10 @@ public class ItemTests : IDisposable
 		Assert.Equal(2, Active<InvincibilityStar>().Count(s => s.parentObject == player && !s.descend));
 		Assert.Equal("bgmPowerup", jingle.clip.name);
 		Assert.Equal(FPAudio.JINGLE_INVINCIBILITY, FPAudio.currentJingle);
+
+		player.invincibilityTime = 0;
+		FPStage.CreateStageObject(Explosion.classID, 700, -296);   // a blast breaks the other: it is the player's too
+		Assert.True(game.Until(() => player.invincibilityTime > 1000, 60));
 	}
 
 	[Fact]
@@ -234,6 +238,7 @@ public class ItemTests : IDisposable
 		chests[2].contents = FPItemChestContent.POWERUP;
 		chests[2].powerupType = FPPowerup.EXTRA_STOCK;
 		chests[2].labelMessage = "EXTRA STOCK";
+		chests[0].item = null;                        // a chest may hold no item sprite
 
 		player.position = new Vector2(350, -288);   // between the first two
 		Assert.True(game.Until(() => player.state == player.State_ItemGet, 3, "UpArrow"));
@@ -290,11 +295,12 @@ public class ItemTests : IDisposable
 		int Push(float x, float y)
 		{
 			player.position = new Vector2(x, y);
-			player.velocity = new Vector2(x < 600 ? 3 : -3, 0);
+			player.velocity = new Vector2(x < 600 ? 3 : -3, y < -296 ? 3 : -3);
 			return FPCollision.SolidAABB(box, solid, player, player.hbTouch);
 		}
 		Assert.Equal(FPCollision.SIDE_TOP, Push(600, -250));
 		Assert.Equal(new Vector2(600, -296 + 16 + 32), player.position);
+		Assert.Equal(0, player.velocity.y);                                   // landed: no more falling
 		Assert.Equal(FPCollision.SIDE_LEFT, Push(570, -290));
 		Assert.Equal(new Vector2(600 - 20 - 12, -290), player.position);
 		Assert.Equal(0, player.velocity.x);
@@ -303,6 +309,7 @@ public class ItemTests : IDisposable
 		Assert.Equal(0, player.velocity.x);
 		Assert.Equal(FPCollision.SIDE_BOTTOM, Push(600, -340));
 		Assert.Equal(new Vector2(600, -296 - 24 - 24), player.position);
+		Assert.Equal(0, player.velocity.y);                                   // bumped: no more rising
 		Assert.Equal(0, Push(700, -290));
 		Assert.Equal(new Vector2(700, -290), player.position);
 	}

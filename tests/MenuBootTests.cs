@@ -26,6 +26,7 @@ public class MenuBootTests : IDisposable
 	public void BootOpensTheSplash()
 	{
 		var game = new Game();
+		Assert.StartsWith("unknown key: Enterr", game.Run("1 Enterr"));   // a mistyped key is said, not fatal
 		game.Run("1");
 		Assert.NotNull(Game.One<MenuSplashScreen>());
 		Assert.True(game.Until(() => FPStage.objectsRegistered, 30));

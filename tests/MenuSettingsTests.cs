@@ -142,7 +142,7 @@ public class MenuSettingsTests
 	}
 
 	[Fact]
-	public void ASaveFileHoldingAnotherTypeIsNotLoaded()
+	public void ASaveFileHoldingAnotherTypeIsNotLoadedAndANewRunStartsWithoutIt()
 	{
 		new Game();
 		FPSaveManager.timeRecord[3] = 4567;
@@ -151,5 +151,9 @@ public class MenuSettingsTests
 
 		Assert.Throws<SerializationException>(() => FPSaveManager.LoadFromFile(0));
 		Assert.Equal(4567, FPSaveManager.timeRecord[3]);
+
+		new Game(keepSaves: true);           // a new run with that file: it starts on empty records
+		Assert.Equal(new int[20], FPSaveManager.timeRecord);
+		Game.NoExceptionsFrom("FPSaveManager");
 	}
 }
