@@ -1,4 +1,4 @@
-// The bosses (job 23) and the hazard projectiles (job 24) on the Stage scene: ProtoPincer wakes, fights, flinches
+// The bosses and the hazard projectiles on the Stage scene: ProtoPincer wakes, fights, flinches
 // every 50 HP and drops the star card; TriggerJoy ambushes at its activation points, then fights and drops the card;
 // the boss alert bar and text; each hazard hurts the player, and a shot hurts only the other faction. The player
 // attacks with its keys.

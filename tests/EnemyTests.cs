@@ -1,4 +1,4 @@
-// The enemies (jobs 15 and 22): what reaches an enemy hurts, is blocked by, kills or freezes it (DamageCheck of
+// The enemies: what reaches an enemy hurts, is blocked by, kills or freezes it (DamageCheck of
 // FPBaseEnemy and FPBase360Enemy), a killed one bursts and goes back to its pool, and each enemy of the Stage scene
 // acts as its script says and hurts the player by contact or by its shots. The player attacks with its keys: Lilac's
 // attack box (0 to 48 px in front of her, 24 up and down) is on while an attack clip plays.

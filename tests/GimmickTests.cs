@@ -1,4 +1,4 @@
-// Gimmicks (jobs 25 and 26), played on the Stage scene with the objects placed next to the player (spawn x=100, on the
+// Gimmicks, played on the Stage scene with the objects placed next to the player (spawn x=100, on the
 // floor y=-288): each launcher throws or carries the player, each platform carries them, each destructible breaks, as
 // its code says, driven from the keys; and the moving platforms' paths over FPStage.platformTimer.
 using UnityEngine;

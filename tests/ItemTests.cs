@@ -1,4 +1,4 @@
-// Items, containers and bonuses (jobs 20 and 21), played on the Stage scene with objects placed next to the player:
+// Items, containers and bonuses, played on the Stage scene with objects placed next to the player:
 // crystals count down to a life, petals heal, item boxes (solid) break and give what is inside (or what the player's
 // powerups turn it into), the floating box, chests opened with up, bike fuel, the speed gate's bonus run; and the
 // FPCollision.SolidAABB rule that makes boxes solid.

@@ -1,4 +1,4 @@
-// The settings and controls menus (jobs 8 and 9) and the slot 0 save file (job 10): what the player changes is kept
+// The settings and controls menus and the slot 0 save file: what the player changes is kept
 // for the next run, within the bounds the menus allow, and a save file only ever loads save data.
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;

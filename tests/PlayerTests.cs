@@ -1,5 +1,5 @@
-// The player on the Stage scene, played with keys: the stage start (job 11), movement on the terrain (job 12), each
-// character's moves started from input (job 13); and the FPBase360 rules the terrain rests on.
+// The player on the Stage scene, played with keys: the stage start, movement on the terrain, each
+// character's moves started from input; and the FPBase360 rules the terrain rests on.
 using UnityEngine;
 using Xunit;
 

@@ -1,5 +1,5 @@
-// A run through the Stage scene: damage, KO and revive (job 14), pause menu (16), back from the continue screen (17),
-// goal and results (18), HUD (19), and the rules they rest on: clock, checkpoint, object pool, activation by camera.
+// A run through the Stage scene: damage, KO and revive, pause menu, back from the continue screen,
+// goal and results, HUD, and the rules they rest on: clock, checkpoint, object pool, activation by camera.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -72,7 +72,7 @@ public class StageFlowTests : IDisposable
 	static bool Reloaded(Game game, string scene, FPPlayer old) =>
 		game.Until(() => SceneManager.GetActiveScene().name == scene && old == null && (scene != "Stage" || Player() != null), 900);
 
-	// ---- job 14: damage, KO, revive, respawn, game over ----
+	// ---- Damage, KO, revive, respawn, game over ----
 
 	[Fact]
 	public void HitTakesPetalsAndMashingRevivesAtTheCostOfALife()
@@ -136,7 +136,7 @@ public class StageFlowTests : IDisposable
 		Assert.True(game.Until(() => Game.One<MenuContinue>() != null, 30));
 	}
 
-	// ---- job 16: pause menu ----
+	// ---- Pause menu ----
 
 	[Fact]
 	public void PauseStopsTheClockOpensSettingsAndResumes()
@@ -242,7 +242,7 @@ public class StageFlowTests : IDisposable
 		Assert.True(game.Until(() => Game.One<MenuDemoMain>() != null, 30));
 	}
 
-	// ---- job 17, stage side: Continue on the continue screen goes back to the checkpoint ----
+	// ---- The continue screen, stage side: Continue goes back to the checkpoint ----
 
 	[Fact]
 	public void ContinueFromTheContinueScreenReturnsToTheStageAtTheCheckpoint()
@@ -267,7 +267,7 @@ public class StageFlowTests : IDisposable
 		Assert.Equal(Checkpoint().transform.position.x, Player().position.x);
 	}
 
-	// ---- job 18: goal card and results ----
+	// ---- Goal card and results ----
 
 	[Fact]
 	public void StarCardStopsTheClockTalliesKeepsTheRecordsAndReturnsToTheMainMenu()
@@ -301,7 +301,7 @@ public class StageFlowTests : IDisposable
 		Assert.Equal(42, FPSaveManager.crystalRecord[0]);
 	}
 
-	// ---- job 19: HUD ----
+	// ---- HUD ----
 
 	[Fact]
 	public void HudShowsLivesCrystalsPetalsEnergyAndTheClock()

@@ -1,4 +1,4 @@
-// The stage's systems (jobs 28-31): the camera follows the player inside the stage bounds, FPAudio's channels play
+// The stage's systems: the camera follows the player inside the stage bounds, FPAudio's channels play
 // music, sfx and jingles, a screen transition loads the scene it names, a pooled effect goes back to its pool; and
 // the FPCollision box rules that objects' hit checks rest on.
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The traversal and water gimmicks (job 27) and the camera helpers a stage places (job 28), played from keys on the
+// The traversal and water gimmicks and the camera helpers a stage places, played from keys on the
 // Stage scene with their templates (host/Stage/TraversalTemplates.cs).
 using UnityEngine;
 using Xunit;

@@ -1,5 +1,5 @@
-// Templates (prefab contents) of the gimmicks: the launchers that move the player (jobs.md §C 25) and the platforms,
-// destructibles and scripted terrain (§C 26). Scenes.Place calls the one named after the class with an object that
+// Templates (prefab contents) of the gimmicks: the launchers that move the player and the platforms,
+// destructibles and scripted terrain. Scenes.Place calls the one named after the class with an object that
 // already has a SpriteRenderer, an Animator and layer 8; each adds its script with the values a prefab would hold.
 // Objects that are terrain carry a BoxCollider2D on layer 8 tagged as their script expects: the player's sensors cast
 // against it, and the script compares the player's colliderGround/colliderWall/colliderRoof with its own collider.
@@ -32,7 +32,7 @@ static partial class Templates
 	static T GimmickPartner<T>(float x, float y) where T : Component =>
 		(T)Object.FindObjectsOfType(typeof(T)).LastOrDefault() ?? Scenes.Place(typeof(T).Name, x, y).GetComponent<T>();
 
-	// ---- 25. Launchers and movers ----
+	// ---- Launchers and movers ----
 
 	// A 32 x 16 spring, solid. Its angle picks the side that launches (0 up, 90 left, 180 down, 270 right) and turns its
 	// box; on the floor an up spring sits at y=-312. 15 px/frame throws the player about 300 px up.
@@ -130,7 +130,7 @@ static partial class Templates
 		p.pushVelocity = new Vector2(3, 0);
 	});
 
-	// ---- 26. Platforms, destructibles and scripted terrain ----
+	// ---- Platforms, destructibles and scripted terrain ----
 
 	// A 128 x 16 one-way platform that swings 96 px to each side of where it is placed, a round trip every 180 frames
 	// (FPStage.platformTimer x platformSpeed degrees). A scene picks CIRCULAR or PENDULUM, the amplitudes, or tag

@@ -1,4 +1,4 @@
-// Templates (prefab contents) of the item containers and bonuses (jobs 20 and 21): item boxes, the floating box, the
+// Templates (prefab contents) of the item containers and bonuses: item boxes, the floating box, the
 // chest and its label, bike fuel, the shield orb a shield box sends to the player, the speed gate and the tags it makes
 // the player drop, and the crystal-bonus counter of the HUD. Each adds its script with the inspector values, sounds,
 // sprites and child prefabs it reads; hit boxes the scripts set in Start are theirs. The object given is the one

@@ -1,5 +1,5 @@
-// Templates (prefab contents) of the traversal and water gimmicks (job 27) and of the camera and background helpers
-// that a stage places (job 28). Each adds its script with the inspector values, hit boxes, sounds, sprites and child
+// Templates (prefab contents) of the traversal and water gimmicks and of the camera and background helpers
+// that a stage places. Each adds its script with the inspector values, hit boxes, sounds, sprites and child
 // objects it reads; the hit boxes a script makes in Start (ladder top, bar edges, switcher box) are its own. The
 // object given is the one Scenes.Place makes (SpriteRenderer with a placeholder sprite, Animator, layer 8).
 // Sizes fit the test stage and the players' boxes (hbTouch 24 wide, from 32 below the centre to 24 above it):
@@ -29,7 +29,7 @@ static partial class Templates
 		Add<MeshRenderer>(g, r => r.sortingOrder = sortingOrder);
 	}
 
-	// ---- job 27: traversal and water ----
+	// ---- Traversal and water ----
 
 	// A ladder 16 wide and 108 tall from the object up: up while touching it climbs (State_LadderClimb, climbingSpeed);
 	// past its top the player steps off onto what is there; down while standing on its top climbs down.
@@ -119,7 +119,7 @@ static partial class Templates
 	static void WaterFountainBase(GameObject g) =>
 		Add<global::WaterFountainBase>(g, b => b.spawnOffset = new Vector2(0, 16));
 
-	// ---- job 28: camera and background helpers ----
+	// ---- Camera and background helpers ----
 
 	// A one-screen area (640 x 360 around the object): while the player is inside, the camera's bounds are its edges
 	// (newXboundaryL/R, newYboundaryT/B); on leaving, the stage's bounds come back.
