@@ -91,11 +91,11 @@ public class FPBreakable : FPBaseObject
 		
 		while (FPStage.ForEach(BoostExplosion.classID, ref cBase))
 		{
-			BoostExplosion pBoostExlosion = (BoostExplosion)cBase;
+			BoostExplosion pBoostExplosion = (BoostExplosion)cBase;
 			
-			if (FPCollision.CheckOOBB(this, hbSolid, cBase, pBoostExlosion.hbAttack))
+			if (FPCollision.CheckOOBB(this, hbSolid, cBase, pBoostExplosion.hbAttack))
 			{
-				FPStage.CreateStageObject(HitSpark.classID, ((pBoostExlosion.position.x + position.x * 2.0f) * 0.33333334f) + Random.Range(-20f, 20f), ((pBoostExlosion.position.y + position.y * 2.0f) * 0.33333334f) + Random.Range(-20f, 20f));
+				FPStage.CreateStageObject(HitSpark.classID, ((pBoostExplosion.position.x + position.x * 2.0f) * 0.33333334f) + Random.Range(-20f, 20f), ((pBoostExplosion.position.y + position.y * 2.0f) * 0.33333334f) + Random.Range(-20f, 20f));
 				Hit();
 			}
 		}

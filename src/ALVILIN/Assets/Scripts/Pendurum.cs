@@ -291,24 +291,24 @@ public class Pendurum : FPBaseEnemy {
 
             //Eye Logic
 
-            FPBaseObject platform = null;
+            FPBaseObject playerObject = null;
             FPPlayer player;
 
             float shortestDistance = 10000;
 
-            while (FPStage.ForEach (FPPlayer.classID, ref platform)) {
-                float newDistance = Mathf.Abs (platform.position.x - position.x);
+            while (FPStage.ForEach (FPPlayer.classID, ref playerObject)) {
+                float newDistance = Mathf.Abs (playerObject.position.x - position.x);
 
                 if (newDistance < shortestDistance && childEye != null) {
                     shortestDistance = newDistance;
-                    float newAngle = Mathf.Atan2 (position.y - platform.position.y, platform.position.x - position.x);
+                    float newAngle = Mathf.Atan2 (position.y - playerObject.position.y, playerObject.position.x - position.x);
                     childEye.xOffset = Mathf.Cos (newAngle) * 5;
                     childEye.yOffset = Mathf.Sin (newAngle) * -5;
                 }
 
-                player = (FPPlayer)platform;
+                player = (FPPlayer)playerObject;
 
-                if (FPCollision.CheckOOBB (this, this.hbAttack, platform, player.hbTouch) && player.invincibilityTime <= 0) {
+                if (FPCollision.CheckOOBB (this, this.hbAttack, playerObject, player.hbTouch) && player.invincibilityTime <= 0) {
 		            player.healthDamage += 0.5f;
                     FPStage.CreateStageObject(HitSpark.classID,(player.position.x * 3 + position.x) * 0.25f + UnityEngine.Random.Range(-20f,20f),(player.position.y * 3 + position.y) * 0.25f + UnityEngine.Random.Range(-20f,20f));
 	            }

@@ -87,7 +87,7 @@ public class SmallShockwave : FPBaseObject
 					player.healthDamage += 0.5f;
 					
 					// Make a sparkle
-					FPBaseObject block = FPStage.CreateStageObject(HitSpark.classID, 
+					FPStage.CreateStageObject(HitSpark.classID, 
 										(player.position.x + this.position.x * 2) * 0.33333333333f + 
 							            Random.Range(-20f, 20f), 
 							            (player.position.y + this.position.y * 2) * 0.33333333333f + 

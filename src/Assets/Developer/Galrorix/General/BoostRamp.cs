@@ -39,13 +39,13 @@ public class BoostRamp : FPBaseObject
 	void State_Default() 
 	{
 		//Check player
-		FPBaseObject breakableObject = null;
+		FPBaseObject playerObject = null;
 
 		//Go through all the players
-		while(FPStage.ForEach(FPPlayer.classID, ref breakableObject))
+		while(FPStage.ForEach(FPPlayer.classID, ref playerObject))
 		{
 			FPPlayer checkPlayer;
-			checkPlayer = (FPPlayer) breakableObject;
+			checkPlayer = (FPPlayer) playerObject;
 
 			//Check if player ground is on the ramp
 			if(checkPlayer.colliderGround == colliderRamp)

@@ -79,16 +79,16 @@ public class BoostRing : FPBaseObject
 	void State_Default() 
 	{
 		//Check player
-		FPBaseObject breakableObject = null;
+		FPBaseObject playerObject = null;
 
 		//Go through all the players
-		while(FPStage.ForEach(FPPlayer.classID, ref breakableObject))
+		while(FPStage.ForEach(FPPlayer.classID, ref playerObject))
 		{
 			FPPlayer checkPlayer;
-			checkPlayer = (FPPlayer) breakableObject;
+			checkPlayer = (FPPlayer) playerObject;
 
 			//If overlapping while no boost is active, launch player
-			if(FPCollision.CheckOOBB(this, hbTouch, breakableObject, checkPlayer.hbTouch) && boostTimer <= 0)
+			if(FPCollision.CheckOOBB(this, hbTouch, playerObject, checkPlayer.hbTouch) && boostTimer <= 0)
 			{
 				if(checkPlayer.state != checkPlayer.State_KO && checkPlayer.state != checkPlayer.State_KO_Recover) checkPlayer.state = checkPlayer.State_InAir;
 				checkPlayer.SetPlayerAnimation("BoostRing", 0.0f, 0.0f);

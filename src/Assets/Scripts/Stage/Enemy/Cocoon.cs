@@ -130,13 +130,13 @@ public class Cocoon : FPBaseEnemy
 	
 	private void InteractWithObjects ()
 	{
-		FPBaseObject i = null;
+		FPBaseObject playerObject = null;
 		
-		while (FPStage.ForEach(FPPlayer.classID, ref i))
+		while (FPStage.ForEach(FPPlayer.classID, ref playerObject))
 		{
-			FPPlayer player = (FPPlayer)i;
+			FPPlayer player = (FPPlayer)playerObject;
 			
-			if (FPCollision.CheckOOBB(this, hbAttack, i, player.hbTouch))
+			if (FPCollision.CheckOOBB(this, hbAttack, playerObject, player.hbTouch))
 			{
 				if (player.invincibilityTime <= 0)
 				{
