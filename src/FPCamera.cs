@@ -227,11 +227,11 @@ public class FPCamera : MonoBehaviour {
 				if(Mathf.Abs(targetPlayer.groundVel) >= targetPlayer.topSpeed) {
 					if(targetPlayer.groundVel < 0) {
 						lookOffsetX = -lookAheadSize;
-						lookOffsetY = Mathf.Sin(0.01745329252f * targetPlayer.groundAngle) * lookAheadSize * -0.5f;
+						lookOffsetY = Mathf.Sin(Mathf.Deg2Rad * targetPlayer.groundAngle) * lookAheadSize * -0.5f;
 					}
 					else {
 						lookOffsetX = lookAheadSize;
-						lookOffsetY = Mathf.Sin(0.01745329252f * targetPlayer.groundAngle) * lookAheadSize * 0.5f;
+						lookOffsetY = Mathf.Sin(Mathf.Deg2Rad * targetPlayer.groundAngle) * lookAheadSize * 0.5f;
 					}
 				}
 				else {

@@ -226,7 +226,7 @@ public class MenuSettings : MonoBehaviour
         pfSliderText[1].textMesh.text = (Mathf.RoundToInt(FPSaveManager.volumeMusic * 20)).ToString() + '0' + '%';
         pfSliderText[2].textMesh.text = (Mathf.RoundToInt(FPSaveManager.volumeVoices * 10)).ToString() + '0' + '%';
         pfSliderText[3].textMesh.text = pfSliderText[3].paragraph[FPSaveManager.screenSize - 1];
-        pfSliderText[4].textMesh.text = pfSliderText[4].paragraph[(int)FPSaveManager.autoZoom];
+        pfSliderText[4].textMesh.text = pfSliderText[4].paragraph[FPSaveManager.autoZoom];
 
 
         if (genericTimer > 0)

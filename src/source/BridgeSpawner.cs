@@ -106,12 +106,12 @@ public partial class BridgeSpawner : FPBaseObject
         float increment1 = 90.0f / segmentSimIndex;
         float increment2 = 90.0f / (segments.Length - segmentSimIndex);
         for (int i = 0; i < segments.Length - segmentSimIndex; i++) {
-            height[i] = Mathf.Sin(simDegrees2 * 0.0174532924f) * -sagness;
+            height[i] = Mathf.Sin(simDegrees2 * Mathf.Deg2Rad) * -sagness;
             simDegrees2 -= increment2;
         }
         
         for (int i = 0; i < segmentSimIndex; i++) {
-            height[Mathf.Max(segments.Length - i - 1, 0)] = Mathf.Sin((180 - simDegrees1) * 0.0174532924f) * -sagness;
+            height[Mathf.Max(segments.Length - i - 1, 0)] = Mathf.Sin((180 - simDegrees1) * Mathf.Deg2Rad) * -sagness;
             simDegrees1 += increment1;
         }
         

@@ -71,11 +71,11 @@ public partial class PipeTunnel : FPBaseObject
         v1.y = transform.position.y;
 
         for (int i = 0; i < 16; i++) {
-            v1.x = Mathf.Cos(angleIndex * 0.0174532924f) * curveRadius + transform.position.x;
-            v1.y = Mathf.Sin(angleIndex * 0.0174532924f) * curveRadius + transform.position.y;
+            v1.x = Mathf.Cos(angleIndex * Mathf.Deg2Rad) * curveRadius + transform.position.x;
+            v1.y = Mathf.Sin(angleIndex * Mathf.Deg2Rad) * curveRadius + transform.position.y;
             angleIndex += 22.5f;
-            v2.x = Mathf.Cos(angleIndex * 0.0174532924f) * curveRadius + transform.position.x;
-            v2.y = Mathf.Sin(angleIndex * 0.0174532924f) * curveRadius + transform.position.y;
+            v2.x = Mathf.Cos(angleIndex * Mathf.Deg2Rad) * curveRadius + transform.position.x;
+            v2.y = Mathf.Sin(angleIndex * Mathf.Deg2Rad) * curveRadius + transform.position.y;
             Gizmos.DrawLine(v1, v2);
         }
     }
@@ -238,26 +238,26 @@ public partial class PipeTunnel : FPBaseObject
             targetPlayer.SetPlayerAnimation("Rolling", 0, 0);
             targetPlayer.jumpReleaseFlag = false;
             targetPlayer.jumpAbilityFlag = false;
-            targetPlayer.position.x += Mathf.Cos(currentMovementAngle * 0.0174532924f) * 18 * FPStage.deltaTime;
-            targetPlayer.position.y += Mathf.Sin(currentMovementAngle * 0.0174532924f) * 18 * FPStage.deltaTime;
+            targetPlayer.position.x += Mathf.Cos(currentMovementAngle * Mathf.Deg2Rad) * 18 * FPStage.deltaTime;
+            targetPlayer.position.y += Mathf.Sin(currentMovementAngle * Mathf.Deg2Rad) * 18 * FPStage.deltaTime;
             if ((currentMovementAngle == 0 && targetPlayer.position.x > position.x) || (currentMovementAngle == 180 && targetPlayer.position.x < position.x)) {
                 if (targetPlayer.position.y < position.y) {
-                    movementVelocity = 15 * Mathf.Cos(currentMovementAngle * 0.0174532924f);
+                    movementVelocity = 15 * Mathf.Cos(currentMovementAngle * Mathf.Deg2Rad);
                     currentMovementAngle = 270;
                 }
                 else {
-                    movementVelocity = -15 * Mathf.Cos(currentMovementAngle * 0.0174532924f);
+                    movementVelocity = -15 * Mathf.Cos(currentMovementAngle * Mathf.Deg2Rad);
                     currentMovementAngle = 90;
                 }
                 state = State_TravelCurve;
             }
             else if ((currentMovementAngle == 90 && targetPlayer.position.y > position.y) || (currentMovementAngle == 270 && targetPlayer.position.y < position.y)) {
                 if (targetPlayer.position.x < position.x) {
-                    movementVelocity = -15 * Mathf.Sin(currentMovementAngle * 0.0174532924f);
+                    movementVelocity = -15 * Mathf.Sin(currentMovementAngle * Mathf.Deg2Rad);
                     currentMovementAngle = 180;
                 }
                 else {
-                    movementVelocity = 15 * Mathf.Sin(currentMovementAngle * 0.0174532924f);
+                    movementVelocity = 15 * Mathf.Sin(currentMovementAngle * Mathf.Deg2Rad);
                     currentMovementAngle = 0;
                 }
                 state = State_TravelCurve;
@@ -272,8 +272,8 @@ public partial class PipeTunnel : FPBaseObject
     void State_TravelCurve()
     {
         if (targetPlayer != null) {
-            targetPlayer.position.x = position.x + Mathf.Cos(currentMovementAngle * 0.0174532924f) * curveRadius;
-            targetPlayer.position.y = position.y + Mathf.Sin(currentMovementAngle * 0.0174532924f) * curveRadius + 4;
+            targetPlayer.position.x = position.x + Mathf.Cos(currentMovementAngle * Mathf.Deg2Rad) * curveRadius;
+            targetPlayer.position.y = position.y + Mathf.Sin(currentMovementAngle * Mathf.Deg2Rad) * curveRadius + 4;
             currentMovementAngle += (movementVelocity / (curveRadius * 0.01f)) * FPStage.deltaTime;
             curveDistanceTravelled += (15 / (curveRadius * 0.01f)) * FPStage.deltaTime;
             if (curveDistanceTravelled >= curveLength) {
@@ -306,8 +306,8 @@ public partial class PipeTunnel : FPBaseObject
     void State_ExitStraight()
     {
         if (targetPlayer != null) {
-            targetPlayer.position.x += Mathf.Cos(currentMovementAngle * 0.0174532924f) * 20 * FPStage.deltaTime;
-            targetPlayer.position.y += Mathf.Sin(currentMovementAngle * 0.0174532924f) * 20 * FPStage.deltaTime;
+            targetPlayer.position.x += Mathf.Cos(currentMovementAngle * Mathf.Deg2Rad) * 20 * FPStage.deltaTime;
+            targetPlayer.position.y += Mathf.Sin(currentMovementAngle * Mathf.Deg2Rad) * 20 * FPStage.deltaTime;
             FPHitBox exitBox;
             float exitAngleOffset;
             if (!reverseTravel) {

@@ -79,7 +79,7 @@ public partial class WaterFountain : FPBaseObject
     {
         FPBaseObject obj = null;
         
-        position.y = startY + Mathf.Sin(hoverAngleOffset * 0.0174532924f) * hoverHeight;
+        position.y = startY + Mathf.Sin(hoverAngleOffset * Mathf.Deg2Rad) * hoverHeight;
         hoverAngleOffset += hoverSpeed * FPStage.deltaTime;
         if (hoverAngleOffset >= 360) { hoverAngleOffset -= 360; }
         while (FPStage.ForEach(FPPlayer.classID, ref obj))

@@ -159,8 +159,8 @@ public class LargeBell : FPBaseEnemy {
 		for (float angle = 235.0f; angle <= 305.0f; angle += 35.0f) {
 			ItemCrystal newObject = (ItemCrystal)FPStage.CreateStageObject (ItemCrystal.classID, this.position.x, this.position.y - 120.0f);
 			newObject.state = new FPObjectState (newObject.State_Released);
-			newObject.velocity.x = (float)Mathf.Cos (angle * 0.017453292f) * 5.0f;
-			newObject.velocity.y = (float)Mathf.Sin (angle * 0.017453292f) * 5.0f;
+			newObject.velocity.x = Mathf.Cos (angle * Mathf.Deg2Rad) * 5.0f;
+			newObject.velocity.y = Mathf.Sin (angle * Mathf.Deg2Rad) * 5.0f;
 		}
 	}
 
@@ -170,8 +170,8 @@ public class LargeBell : FPBaseEnemy {
 		for (float angle = 235.0f; angle <= 305.0f; angle += 35.0f) {
 			ItemPetal newObject = (ItemPetal)FPStage.CreateStageObject (ItemPetal.classID, this.position.x, this.position.y - 120.0f);
 			newObject.state = new FPObjectState (newObject.State_Released);
-			newObject.velocity.x = (float)Mathf.Cos (angle * 0.017453292f) * 5.0f;
-			newObject.velocity.y = (float)Mathf.Sin (angle * 0.017453292f) * 5.0f;
+			newObject.velocity.x = Mathf.Cos (angle * Mathf.Deg2Rad) * 5.0f;
+			newObject.velocity.y = Mathf.Sin (angle * Mathf.Deg2Rad) * 5.0f;
 		}
 	}
 }

@@ -231,8 +231,8 @@ public class Saga : FPBaseEnemy {
             var newCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x,position.y);
             newCrystal.state = new FPObjectState (newCrystal.State_Released);
 
-            newCrystal.velocity.x = Mathf.Cos (i * 0.017453292f) * 5;
-            newCrystal.velocity.y = Mathf.Sin (i * 0.017453292f) * 5;
+            newCrystal.velocity.x = Mathf.Cos (i * Mathf.Deg2Rad) * 5;
+            newCrystal.velocity.y = Mathf.Sin (i * Mathf.Deg2Rad) * 5;
         }
 		
 	}

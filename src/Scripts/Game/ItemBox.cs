@@ -583,8 +583,8 @@ public class ItemBox : FPBaseObject
 		{
 			ItemPetal itemPetal = (ItemPetal)FPStage.CreateStageObject(ItemPetal.classID, position.x, position.y);
 			itemPetal.state = itemPetal.State_Released;
-			itemPetal.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 4f;
-			itemPetal.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 4f;
+			itemPetal.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 4f;
+			itemPetal.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 4f;
 		}
 	}
 	
@@ -592,20 +592,20 @@ public class ItemBox : FPBaseObject
 	{
 		for (float f = 22.5f; f <= 157.5f; f += 22.5f)
 		{
-			ItemCrystal itemCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x + UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 6f, position.y + UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 6f);
+			ItemCrystal itemCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x + UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 6f, position.y + UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 6f);
 			itemCrystal.state = itemCrystal.State_Released;
-			itemCrystal.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 6f;
-			itemCrystal.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 6f;
+			itemCrystal.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 6f;
+			itemCrystal.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 6f;
 			
-			Glass glass = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 4f, position.y + UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 4f);
-			glass.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 4f + UnityEngine.Random.Range(-3f, 3f);
-			glass.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 4f + UnityEngine.Random.Range(-3f, 3f);
+			Glass glass = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 4f, position.y + UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 4f);
+			glass.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 4f + UnityEngine.Random.Range(-3f, 3f);
+			glass.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 4f + UnityEngine.Random.Range(-3f, 3f);
 			glass.gravityStrength = -0.7f;
 			glass.debrisSprite = debrisSprites;
 			
-			Glass glass2 = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 8f, position.y + UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 8f);
-			glass2.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 8f + UnityEngine.Random.Range(-3f, 3f);
-			glass2.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 8f + UnityEngine.Random.Range(-3f, 3f);
+			Glass glass2 = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 8f, position.y + UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 8f);
+			glass2.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 8f + UnityEngine.Random.Range(-3f, 3f);
+			glass2.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 8f + UnityEngine.Random.Range(-3f, 3f);
 			glass2.gravityStrength = -0.7f;
 			glass2.debrisSprite = debrisSprites;
 		}
@@ -645,15 +645,15 @@ public class ItemBox : FPBaseObject
 		
 		for (float f = 22.5f; f <= 157.5f; f += 22.5f)
 		{
-			Glass glass = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 4f, position.y + UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 4f);
-			glass.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 4f + UnityEngine.Random.Range(-3f, 3f);
-			glass.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 4f + UnityEngine.Random.Range(-3f, 3f);
+			Glass glass = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 4f, position.y + UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 4f);
+			glass.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 4f + UnityEngine.Random.Range(-3f, 3f);
+			glass.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 4f + UnityEngine.Random.Range(-3f, 3f);
 			glass.gravityStrength = -0.7f;
 			glass.debrisSprite = debrisSprites;
 			
-			Glass glass2 = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 8f, position.y + UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 8f);
-			glass2.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * 0.017453292f) * 8f + UnityEngine.Random.Range(-3f, 3f);
-			glass2.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * 0.017453292f) * 8f + UnityEngine.Random.Range(-3f, 3f);
+			Glass glass2 = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 8f, position.y + UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 8f);
+			glass2.velocity.x = UnityEngine.Mathf.Cos((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 8f + UnityEngine.Random.Range(-3f, 3f);
+			glass2.velocity.y = UnityEngine.Mathf.Sin((transform.eulerAngles.z + f) * UnityEngine.Mathf.Deg2Rad) * 8f + UnityEngine.Random.Range(-3f, 3f);
 			glass2.gravityStrength = -0.7f;
 			glass2.debrisSprite = debrisSprites;
 		}

@@ -268,16 +268,16 @@ public class Pendurum : FPBaseEnemy {
         Levitate();
 
         if (childBall != null) {
-            childBall.xOffset = Mathf.Sin (0.017453292f * Mathf.Sin(0.017453292f * genericTimer + 90.0f) * ballAmplitude) * ballDistance;
-            childBall.yOffset = Mathf.Cos (0.017453292f * Mathf.Sin(0.017453292f * genericTimer + 90.0f) * ballAmplitude) * -ballDistance - 30.0f;
+            childBall.xOffset = Mathf.Sin (Mathf.Deg2Rad * Mathf.Sin(Mathf.Deg2Rad * genericTimer + 90.0f) * ballAmplitude) * ballDistance;
+            childBall.yOffset = Mathf.Cos (Mathf.Deg2Rad * Mathf.Sin(Mathf.Deg2Rad * genericTimer + 90.0f) * ballAmplitude) * -ballDistance - 30.0f;
 
             lineBack.SetPosition (0, transform.position + new Vector3 (0,-30,2));
             lineBack.SetPosition (1, transform.position + new Vector3 (childBall.xOffset, childBall.yOffset,2));
-            lineBack.SetWidth (Mathf.Sin (0.017453292f * genericTimer * 35.0f) * 3.0f + 12.0f, Mathf.Sin (0.017453292f * genericTimer * 85.0f) * 3.0f + 12.0f);
+            lineBack.SetWidth (Mathf.Sin (Mathf.Deg2Rad * genericTimer * 35.0f) * 3.0f + 12.0f, Mathf.Sin (Mathf.Deg2Rad * genericTimer * 85.0f) * 3.0f + 12.0f);
 
             lineFront.SetPosition (0, transform.position + new Vector3 (0,-30,1));
             lineFront.SetPosition (1, transform.position + new Vector3 (childBall.xOffset, childBall.yOffset,1));
-            lineFront.SetWidth (Mathf.Sin (0.017453292f * genericTimer * 35.0f) * 2.0f + 5.0f, Mathf.Sin (0.017453292f * genericTimer * 85.0f) * 2.0f + 5.0f);
+            lineFront.SetWidth (Mathf.Sin (Mathf.Deg2Rad * genericTimer * 35.0f) * 2.0f + 5.0f, Mathf.Sin (Mathf.Deg2Rad * genericTimer * 85.0f) * 2.0f + 5.0f);
 
             position.y += ((-childBall.yOffset - ballDistance) * -0.5f);
 
@@ -331,14 +331,14 @@ public class Pendurum : FPBaseEnemy {
         if (patrolOffsetX >= 360)
             patrolOffsetX -= 360;
 
-        position.x = start.x + Mathf.Sin (0.017453292f * patrolOffsetX) * patrolWidth;
+        position.x = start.x + Mathf.Sin (Mathf.Deg2Rad * patrolOffsetX) * patrolWidth;
 
         patrolOffsetY += FPStage.deltaTime * patrolSpeedY;
 
         if (patrolOffsetY >= 360)
             patrolOffsetY -= 360;
 
-        position.y = start.y + Mathf.Sin (0.017453292f * patrolOffsetY) * patrolHeight;
+        position.y = start.y + Mathf.Sin (Mathf.Deg2Rad * patrolOffsetY) * patrolHeight;
     }
 
     void State_Frozen () {
@@ -417,8 +417,8 @@ public class Pendurum : FPBaseEnemy {
             var newCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x,position.y);
             newCrystal.state = new FPObjectState (newCrystal.State_Released);
 
-            newCrystal.velocity.x = Mathf.Cos (i * 0.017453292f) * 5;
-            newCrystal.velocity.y = Mathf.Sin (i * 0.017453292f) * 5;
+            newCrystal.velocity.x = Mathf.Cos (i * Mathf.Deg2Rad) * 5;
+            newCrystal.velocity.y = Mathf.Sin (i * Mathf.Deg2Rad) * 5;
         }
 		
 	}

@@ -644,23 +644,23 @@ public class FPPlayer : FPBase360
                     if (direction == FPDirection.FACING_RIGHT)
                     {
                         Dust stageObject = (Dust)FPStage.CreateStageObject(Dust.classID,
-                            position.x + Mathf.Cos(0.0174532925f * angle) * effectSpawnX - Mathf.Sin(0.0174532925f * angle) * effectSpawnY,
-                            position.y + Mathf.Sin(0.0174532925f * angle) * effectSpawnX + Mathf.Cos(0.0174532925f * angle) * effectSpawnY);
+                            position.x + Mathf.Cos(Mathf.Deg2Rad * angle) * effectSpawnX - Mathf.Sin(Mathf.Deg2Rad * angle) * effectSpawnY,
+                            position.y + Mathf.Sin(Mathf.Deg2Rad * angle) * effectSpawnX + Mathf.Cos(Mathf.Deg2Rad * angle) * effectSpawnY);
                         stageObject.parentObject = this;
                         stageObject.xOffset = 0;
                         stageObject.yOffset = 0;
-                        stageObject.velocity = new Vector2(Mathf.Cos(0.0174532925f * angle) * -1.5f, Mathf.Sin(0.0174532925f * angle) * -1.5f);
+                        stageObject.velocity = new Vector2(Mathf.Cos(Mathf.Deg2Rad * angle) * -1.5f, Mathf.Sin(Mathf.Deg2Rad * angle) * -1.5f);
                         stageObject.scale = new Vector3(0.5f, 0.5f, 1);
                     }
                     else if (direction == FPDirection.FACING_LEFT)
                     {
                         Dust stageObject = (Dust)FPStage.CreateStageObject(Dust.classID,
-                            position.x - Mathf.Cos(0.0174532925f * angle) * effectSpawnX - Mathf.Sin(0.0174532925f * angle) * effectSpawnY,
-                            position.y - Mathf.Sin(0.0174532925f * angle) * effectSpawnX + Mathf.Cos(0.0174532925f * angle) * effectSpawnY);
+                            position.x - Mathf.Cos(Mathf.Deg2Rad * angle) * effectSpawnX - Mathf.Sin(Mathf.Deg2Rad * angle) * effectSpawnY,
+                            position.y - Mathf.Sin(Mathf.Deg2Rad * angle) * effectSpawnX + Mathf.Cos(Mathf.Deg2Rad * angle) * effectSpawnY);
                         stageObject.parentObject = this;
                         stageObject.xOffset = 0;
                         stageObject.yOffset = 0;
-                        stageObject.velocity = new Vector2(Mathf.Cos(0.0174532925f * angle) * 1.5f, Mathf.Sin(0.0174532925f * angle) * 1.5f);
+                        stageObject.velocity = new Vector2(Mathf.Cos(Mathf.Deg2Rad * angle) * 1.5f, Mathf.Sin(Mathf.Deg2Rad * angle) * 1.5f);
                         stageObject.scale = new Vector3(0.5f, 0.5f, 1);
                     }
                 }
@@ -679,8 +679,8 @@ public class FPPlayer : FPBase360
                 if (onGround && Mathf.Abs(groundVel) > 14)
                 {
                     IceFloor stageObject = (IceFloor)FPStage.CreateStageObject(IceFloor.classID,
-                        position.x + Mathf.Sin(0.0174532925f * angle) * 32,
-                        position.y + Mathf.Cos(0.0174532925f * angle) * -32);
+                        position.x + Mathf.Sin(Mathf.Deg2Rad * angle) * 32,
+                        position.y + Mathf.Cos(Mathf.Deg2Rad * angle) * -32);
                     stageObject.angle = angle;
                     stageObject.parentSpeed = Mathf.Abs(groundVel);
                     stageObject.genericTimer = 0;
@@ -756,7 +756,7 @@ public class FPPlayer : FPBase360
         if (inputLock > 0)
         {
             inputLock -= FPStage.deltaTime;
-            groundVel += Mathf.Sin(groundAngle * 0.0174532925f) * -0.1875f * FPStage.deltaTime;
+            groundVel += Mathf.Sin(groundAngle * Mathf.Deg2Rad) * -0.1875f * FPStage.deltaTime;
         }
         else
         {
@@ -854,8 +854,8 @@ public class FPPlayer : FPBase360
             //Apply friction and gravity when necessary.
             if (groundVel > 0)
             {
-                if (groundVel >= topSpeed) groundVel += Mathf.Sin(groundAngle * 0.0174532925f) * -0.234375f * FPStage.deltaTime;
-                else groundVel += Mathf.Sin(groundAngle * 0.0174532925f) * -0.115722f * FPStage.deltaTime;
+                if (groundVel >= topSpeed) groundVel += Mathf.Sin(groundAngle * Mathf.Deg2Rad) * -0.234375f * FPStage.deltaTime;
+                else groundVel += Mathf.Sin(groundAngle * Mathf.Deg2Rad) * -0.115722f * FPStage.deltaTime;
 
                 if (groundVel > 24)
                 {
@@ -864,8 +864,8 @@ public class FPPlayer : FPBase360
             }
             else
             {
-                if (groundVel <= -topSpeed) groundVel += Mathf.Sin(groundAngle * 0.0174532925f) * -0.234375f * FPStage.deltaTime;
-                else groundVel += Mathf.Sin(groundAngle * 0.0174532925f) * -0.115722f * FPStage.deltaTime;
+                if (groundVel <= -topSpeed) groundVel += Mathf.Sin(groundAngle * Mathf.Deg2Rad) * -0.234375f * FPStage.deltaTime;
+                else groundVel += Mathf.Sin(groundAngle * Mathf.Deg2Rad) * -0.115722f * FPStage.deltaTime;
 
                 if (groundVel < -24)
                 {
@@ -926,8 +926,8 @@ public class FPPlayer : FPBase360
             {
                 if (groundAngle <= 240 && groundAngle >= 120 && Mathf.Abs(groundVel) < 0.75f)
                 {
-                    velocity.x = groundVel * Mathf.Cos(groundAngle * 0.0174532925f);
-                    velocity.y = groundVel * Mathf.Sin(groundAngle * 0.0174532925f);
+                    velocity.x = groundVel * Mathf.Cos(groundAngle * Mathf.Deg2Rad);
+                    velocity.y = groundVel * Mathf.Sin(groundAngle * Mathf.Deg2Rad);
                     groundAngle = 0;
                     onGround = false;
                 }
@@ -936,8 +936,8 @@ public class FPPlayer : FPBase360
             {
                 if (groundAngle <= 270 && groundAngle >= 90 && Mathf.Abs(groundVel) < 0.75f)
                 {
-                    velocity.x = groundVel * Mathf.Cos(groundAngle * 0.0174532925f);
-                    velocity.y = groundVel * Mathf.Sin(groundAngle * 0.0174532925f);
+                    velocity.x = groundVel * Mathf.Cos(groundAngle * Mathf.Deg2Rad);
+                    velocity.y = groundVel * Mathf.Sin(groundAngle * Mathf.Deg2Rad);
                     groundAngle = 0;
                     onGround = false;
                 }
@@ -1104,8 +1104,8 @@ public class FPPlayer : FPBase360
     {
         if (!onGround) groundAngle = 0;
         
-        float sin = Mathf.Sin(groundAngle * 0.0174532925f);
-        float cos = Mathf.Cos(groundAngle * 0.0174532925f);
+        float sin = Mathf.Sin(groundAngle * Mathf.Deg2Rad);
+        float cos = Mathf.Cos(groundAngle * Mathf.Deg2Rad);
 
         velocity.x = sin * -jumpStrength + cos * groundVel;
         velocity.y = cos * jumpStrength + sin * groundVel;
@@ -1152,8 +1152,8 @@ public class FPPlayer : FPBase360
             }
         }
 
-        float sin = Mathf.Sin(groundAngle * 0.0174532925f);
-        float cos = Mathf.Cos(groundAngle * 0.0174532925f);
+        float sin = Mathf.Sin(groundAngle * Mathf.Deg2Rad);
+        float cos = Mathf.Cos(groundAngle * Mathf.Deg2Rad);
 
         if (inWater && !onGround)
         {
@@ -1213,8 +1213,8 @@ public class FPPlayer : FPBase360
             }
         }
 
-        float sin = Mathf.Sin(groundAngle * 0.0174532925f);
-        float cos = Mathf.Cos(groundAngle * 0.0174532925f);
+        float sin = Mathf.Sin(groundAngle * Mathf.Deg2Rad);
+        float cos = Mathf.Cos(groundAngle * Mathf.Deg2Rad);
 
         velocity.x = sin * -jumpStrength + cos * groundVel;
         velocity.y = cos * jumpStrength * 0.7f + sin * groundVel;
@@ -1320,18 +1320,18 @@ public class FPPlayer : FPBase360
         if (direction == FPDirection.FACING_LEFT)
         {
             stageObject = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID,
-                position.x - Mathf.Cos(0.0174532925f * angle) * 32 + Mathf.Sin(0.0174532925f * angle) * offset,
-                position.y + Mathf.Cos(0.0174532925f * angle) * offset - Mathf.Sin(0.0174532925f * angle) * 32);
-            stageObject.velocity.x = Mathf.Cos(0.0174532925f * angle) * -20;
-            stageObject.velocity.y = Mathf.Sin(0.0174532925f * angle) * -20;
+                position.x - Mathf.Cos(Mathf.Deg2Rad * angle) * 32 + Mathf.Sin(Mathf.Deg2Rad * angle) * offset,
+                position.y + Mathf.Cos(Mathf.Deg2Rad * angle) * offset - Mathf.Sin(Mathf.Deg2Rad * angle) * 32);
+            stageObject.velocity.x = Mathf.Cos(Mathf.Deg2Rad * angle) * -20;
+            stageObject.velocity.y = Mathf.Sin(Mathf.Deg2Rad * angle) * -20;
         }
         else
         {
             stageObject = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID,
-                position.x + Mathf.Cos(0.0174532925f * angle) * 32 + Mathf.Sin(0.0174532925f * angle) * offset,
-                position.y + Mathf.Cos(0.0174532925f * angle) * offset + Mathf.Sin(0.0174532925f * angle) * 32);
-            stageObject.velocity.x = Mathf.Cos(0.0174532925f * angle) * 20;
-            stageObject.velocity.y = Mathf.Sin(0.0174532925f * angle) * 20;
+                position.x + Mathf.Cos(Mathf.Deg2Rad * angle) * 32 + Mathf.Sin(Mathf.Deg2Rad * angle) * offset,
+                position.y + Mathf.Cos(Mathf.Deg2Rad * angle) * offset + Mathf.Sin(Mathf.Deg2Rad * angle) * 32);
+            stageObject.velocity.x = Mathf.Cos(Mathf.Deg2Rad * angle) * 20;
+            stageObject.velocity.y = Mathf.Sin(Mathf.Deg2Rad * angle) * 20;
         }
         stageObject.animatorController = projectileAnimator;
         stageObject.animator = stageObject.GetComponent<Animator>();
@@ -1349,8 +1349,8 @@ public class FPPlayer : FPBase360
         ProjectileBasic stageObject = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID,
                 position.x, position.y);
 
-        stageObject.velocity.x = Mathf.Sin(0.0174532925f * angle) * -16;
-        stageObject.velocity.y = Mathf.Cos(0.0174532925f * angle) * 16;
+        stageObject.velocity.x = Mathf.Sin(Mathf.Deg2Rad * angle) * -16;
+        stageObject.velocity.y = Mathf.Cos(Mathf.Deg2Rad * angle) * 16;
         stageObject.animatorController = projectileAnimator;
         stageObject.animator = stageObject.GetComponent<Animator>();
         stageObject.animator.runtimeAnimatorController = stageObject.animatorController;
@@ -1368,22 +1368,22 @@ public class FPPlayer : FPBase360
 
         float sparkOffset = Random.Range(-60f, -30f);
         float sparkVelocity = Random.Range(10f, 30f);
-        float xVelocity = Mathf.Sin(0.0174532925f * (angle - sparkOffset * 0.25f)) * -sparkVelocity;
-        float yVelocity = Mathf.Cos(0.0174532925f * (angle - sparkOffset * 0.25f)) * sparkVelocity;
+        float xVelocity = Mathf.Sin(Mathf.Deg2Rad * (angle - sparkOffset * 0.25f)) * -sparkVelocity;
+        float yVelocity = Mathf.Cos(Mathf.Deg2Rad * (angle - sparkOffset * 0.25f)) * sparkVelocity;
         Spark sparkObject = (Spark)FPStage.CreateStageObject(Spark.classID,
-                position.x + Mathf.Cos(0.0174532925f * angle) * sparkOffset + xVelocity,
-                position.y + Mathf.Sin(0.0174532925f * angle) * sparkOffset + yVelocity);
+                position.x + Mathf.Cos(Mathf.Deg2Rad * angle) * sparkOffset + xVelocity,
+                position.y + Mathf.Sin(Mathf.Deg2Rad * angle) * sparkOffset + yVelocity);
         sparkObject.velocity.x = xVelocity;
         sparkObject.velocity.y = yVelocity;
         sparkObject.scale.x = 0.5f;
         sparkObject.scale.y = 0.5f;
 
         sparkOffset *= -1;
-        xVelocity = Mathf.Sin(0.0174532925f * (angle - sparkOffset * 0.25f)) * -sparkVelocity;
-        yVelocity = Mathf.Cos(0.0174532925f * (angle - sparkOffset * 0.25f)) * sparkVelocity;
+        xVelocity = Mathf.Sin(Mathf.Deg2Rad * (angle - sparkOffset * 0.25f)) * -sparkVelocity;
+        yVelocity = Mathf.Cos(Mathf.Deg2Rad * (angle - sparkOffset * 0.25f)) * sparkVelocity;
         Spark sparkObject2 = (Spark)FPStage.CreateStageObject(Spark.classID,
-                position.x + Mathf.Cos(0.0174532925f * angle) * sparkOffset + xVelocity,
-                position.y + Mathf.Sin(0.0174532925f * angle) * sparkOffset + yVelocity);
+                position.x + Mathf.Cos(Mathf.Deg2Rad * angle) * sparkOffset + xVelocity,
+                position.y + Mathf.Sin(Mathf.Deg2Rad * angle) * sparkOffset + yVelocity);
         sparkObject2.velocity.x = xVelocity;
         sparkObject2.velocity.y = yVelocity;
         sparkObject2.scale.x = 0.5f;
@@ -1400,19 +1400,19 @@ public class FPPlayer : FPBase360
         if (direction == FPDirection.FACING_LEFT)
         {
             stageObject = (NeeraFreeze)FPStage.CreateStageObject(NeeraFreeze.classID,
-                position.x - Mathf.Cos(0.0174532925f * angle) * 32 + Mathf.Sin(0.0174532925f * angle) * 8,
-                position.y + Mathf.Cos(0.0174532925f * angle) * 8 - Mathf.Sin(0.0174532925f * angle) * 32);
-            stageObject.velocity.x = Mathf.Cos(0.0174532925f * angle) * -8;
-            stageObject.velocity.y = Mathf.Sin(0.0174532925f * angle) * -8;
+                position.x - Mathf.Cos(Mathf.Deg2Rad * angle) * 32 + Mathf.Sin(Mathf.Deg2Rad * angle) * 8,
+                position.y + Mathf.Cos(Mathf.Deg2Rad * angle) * 8 - Mathf.Sin(Mathf.Deg2Rad * angle) * 32);
+            stageObject.velocity.x = Mathf.Cos(Mathf.Deg2Rad * angle) * -8;
+            stageObject.velocity.y = Mathf.Sin(Mathf.Deg2Rad * angle) * -8;
             stageObject.velocity.x += Mathf.Min(0, velocity.x * 0.5f);
         }
         else
         {
             stageObject = (NeeraFreeze)FPStage.CreateStageObject(NeeraFreeze.classID,
-                position.x + Mathf.Cos(0.0174532925f * angle) * 32 + Mathf.Sin(0.0174532925f * angle) * 8,
-                position.y + Mathf.Cos(0.0174532925f * angle) * 8 + Mathf.Sin(0.0174532925f * angle) * 32);
-            stageObject.velocity.x = Mathf.Cos(0.0174532925f * angle) * 8;
-            stageObject.velocity.y = Mathf.Sin(0.0174532925f * angle) * 8;
+                position.x + Mathf.Cos(Mathf.Deg2Rad * angle) * 32 + Mathf.Sin(Mathf.Deg2Rad * angle) * 8,
+                position.y + Mathf.Cos(Mathf.Deg2Rad * angle) * 8 + Mathf.Sin(Mathf.Deg2Rad * angle) * 32);
+            stageObject.velocity.x = Mathf.Cos(Mathf.Deg2Rad * angle) * 8;
+            stageObject.velocity.y = Mathf.Sin(Mathf.Deg2Rad * angle) * 8;
             stageObject.velocity.x += Mathf.Max(0, velocity.x * 0.5f);
         }
         stageObject.direction = direction;
@@ -3799,13 +3799,13 @@ public class FPPlayer : FPBase360
                 stageObject.spriteRenderer.sprite = stageObject.defaultSprite;
                 if (direction == FPDirection.FACING_LEFT)
                 {
-                    stageObject.velocity.x = velocity.x + Mathf.Cos(0.0174532925f * angle) * 9;
-                    stageObject.velocity.y = velocity.y + Mathf.Sin(0.0174532925f * angle) * 9;
+                    stageObject.velocity.x = velocity.x + Mathf.Cos(Mathf.Deg2Rad * angle) * 9;
+                    stageObject.velocity.y = velocity.y + Mathf.Sin(Mathf.Deg2Rad * angle) * 9;
                 }
                 else
                 {
-                    stageObject.velocity.x = velocity.x - Mathf.Cos(0.0174532925f * angle) * 9;
-                    stageObject.velocity.y = velocity.y - Mathf.Sin(0.0174532925f * angle) * 9;
+                    stageObject.velocity.x = velocity.x - Mathf.Cos(Mathf.Deg2Rad * angle) * 9;
+                    stageObject.velocity.y = velocity.y - Mathf.Sin(Mathf.Deg2Rad * angle) * 9;
                 }
                 stageObject.angle = angle;
             }
@@ -3861,8 +3861,8 @@ public class FPPlayer : FPBase360
                 for (int l = 0; l < 4; l++)
                 {
                     Spark stageObject = (Spark)FPStage.CreateStageObject(Spark.classID, position.x, position.y);
-                    stageObject.velocity.x = Mathf.Cos(0.0174532925f * (l * 90 + 45)) * 20;
-                    stageObject.velocity.y = Mathf.Sin(0.0174532925f * (l * 90 + 45)) * 20;
+                    stageObject.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (l * 90 + 45)) * 20;
+                    stageObject.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (l * 90 + 45)) * 20;
                 }
 
                 Action_PlaySoundUninterruptable(sfxBoostExplosion);
@@ -4054,8 +4054,8 @@ public class FPPlayer : FPBase360
                         for (int s = 0; s < 3; s++)
                         {
                             Spark stageObject0 = (Spark)FPStage.CreateStageObject(Spark.classID, position.x, position.y);
-                            stageObject0.velocity.x = Mathf.Cos(0.0174532925f * (s * 30 + 150)) * 20;
-                            stageObject0.velocity.y = Mathf.Sin(0.0174532925f * (s * 30 + 150)) * 20;
+                            stageObject0.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (s * 30 + 150)) * 20;
+                            stageObject0.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (s * 30 + 150)) * 20;
                         }
                     }
                 }
@@ -4073,8 +4073,8 @@ public class FPPlayer : FPBase360
                         for (int s = 0; s < 3; s++)
                         {
                             Spark stageObject0 = (Spark)FPStage.CreateStageObject(Spark.classID, position.x, position.y);
-                            stageObject0.velocity.x = Mathf.Cos(0.0174532925f * (s * 30 - 30)) * 20;
-                            stageObject0.velocity.y = Mathf.Sin(0.0174532925f * (s * 30 - 30)) * 20;
+                            stageObject0.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (s * 30 - 30)) * 20;
+                            stageObject0.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (s * 30 - 30)) * 20;
                         }
                     }
                 }
@@ -4347,8 +4347,8 @@ public class FPPlayer : FPBase360
                                 for (int s = 0; s < 3; s++)
                                 {
                                     Spark stageObject0 = (Spark)FPStage.CreateStageObject(Spark.classID, position.x, position.y);
-                                    stageObject0.velocity.x = Mathf.Cos(0.0174532925f * (s * 30 + 150)) * 20;
-                                    stageObject0.velocity.y = Mathf.Sin(0.0174532925f * (s * 30 + 150)) * 20;
+                                    stageObject0.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (s * 30 + 150)) * 20;
+                                    stageObject0.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (s * 30 + 150)) * 20;
                                 }
                             }
                         }
@@ -4365,8 +4365,8 @@ public class FPPlayer : FPBase360
                                 for (int s = 0; s < 3; s++)
                                 {
                                     Spark stageObject0 = (Spark)FPStage.CreateStageObject(Spark.classID, position.x, position.y);
-                                    stageObject0.velocity.x = Mathf.Cos(0.0174532925f * (s * 30 - 30)) * 20;
-                                    stageObject0.velocity.y = Mathf.Sin(0.0174532925f * (s * 30 - 30)) * 20;
+                                    stageObject0.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (s * 30 - 30)) * 20;
+                                    stageObject0.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (s * 30 - 30)) * 20;
                                 }
                             }
                         }
@@ -4729,13 +4729,13 @@ public class FPPlayer : FPBase360
 
             if (direction == FPDirection.FACING_LEFT)
             {
-                stageObject.velocity.x = Mathf.Cos(0.0174532925f * specialAttackDirection) * stageObject.travelSpeed * -1;
+                stageObject.velocity.x = Mathf.Cos(Mathf.Deg2Rad * specialAttackDirection) * stageObject.travelSpeed * -1;
             }
             else
             {
-                stageObject.velocity.x = Mathf.Cos(0.0174532925f * specialAttackDirection) * stageObject.travelSpeed;
+                stageObject.velocity.x = Mathf.Cos(Mathf.Deg2Rad * specialAttackDirection) * stageObject.travelSpeed;
             }
-            stageObject.velocity.y = Mathf.Sin(0.0174532925f * specialAttackDirection) * stageObject.travelSpeed;
+            stageObject.velocity.y = Mathf.Sin(Mathf.Deg2Rad * specialAttackDirection) * stageObject.travelSpeed;
 
             energy = 0;
 
@@ -4800,13 +4800,13 @@ public class FPPlayer : FPBase360
 
         if (direction == FPDirection.FACING_LEFT)
         {
-            stageObject.velocity.x = Mathf.Cos(0.0174532925f * specialAttackDirection) * stageObject.travelSpeed * -1;
+            stageObject.velocity.x = Mathf.Cos(Mathf.Deg2Rad * specialAttackDirection) * stageObject.travelSpeed * -1;
         }
         else
         {
-            stageObject.velocity.x = Mathf.Cos(0.0174532925f * specialAttackDirection) * stageObject.travelSpeed;
+            stageObject.velocity.x = Mathf.Cos(Mathf.Deg2Rad * specialAttackDirection) * stageObject.travelSpeed;
         }
-        stageObject.velocity.y = Mathf.Sin(0.0174532925f * specialAttackDirection) * stageObject.travelSpeed;
+        stageObject.velocity.y = Mathf.Sin(Mathf.Deg2Rad * specialAttackDirection) * stageObject.travelSpeed;
 
         energy = 0;
 
@@ -4841,8 +4841,8 @@ public class FPPlayer : FPBase360
             for (int s = 0; s < 3; s++)
             {
                 Spark stageObject0 = (Spark)FPStage.CreateStageObject(Spark.classID, position.x, position.y);
-                stageObject0.velocity.x = Mathf.Cos(0.0174532925f * (s * 90 + 45)) * 20;
-                stageObject0.velocity.y = Mathf.Sin(0.0174532925f * (s * 90 + 45)) * 20;
+                stageObject0.velocity.x = Mathf.Cos(Mathf.Deg2Rad * (s * 90 + 45)) * 20;
+                stageObject0.velocity.y = Mathf.Sin(Mathf.Deg2Rad * (s * 90 + 45)) * 20;
             }
 
             animator.speed = 2;

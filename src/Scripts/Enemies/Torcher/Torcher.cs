@@ -307,7 +307,7 @@ public class Torcher : FPBaseEnemy {
 	void Action_Debris(int sprite) {
 		Debris debris = (Debris)FPStage.CreateStageObject(Debris.classID, position.x, position.y);
 		FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, 10);
-		debris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8 + (sprite+0.5f)*((float)16/debrisSprites.Length);
+		debris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8 + (sprite+0.5f)*(16f/debrisSprites.Length);
 		debris.velocity.y = UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(debris.velocity.x)*0.75f;
 		debris.gravityStrength = -0.7f;
 		debris.debrisSprite = debrisSprites[sprite];

@@ -98,8 +98,8 @@ public class ItemCrystal : FPBaseObject
 
     private void State_Collected ()
     {
-        velocity.x      = Mathf.Sin (spinAngle * 0.017453292f) * spinVelocity;
-        velocity.y      = Mathf.Cos (spinAngle * 0.017453292f) * -spinVelocity;
+        velocity.x      = Mathf.Sin (spinAngle * Mathf.Deg2Rad) * spinVelocity;
+        velocity.y      = Mathf.Cos (spinAngle * Mathf.Deg2Rad) * -spinVelocity;
 
         if (spinVelocity > 0.0f)
         {

@@ -239,8 +239,8 @@ public class ItemFloatingBox : FPBaseObject
         {
             ItemPetal petal             = (ItemPetal)FPStage.CreateStageObject(ItemPetal.classID, position.x, position.y);
                       petal.state       = petal.State_Released;
-                      petal.velocity.x  = Mathf.Cos ((transform.eulerAngles.z + a) * 0.017453292f) * 4.0f;
-                      petal.velocity.y  = Mathf.Sin ((transform.eulerAngles.z + a) * 0.017453292f) * 4.0f;
+                      petal.velocity.x  = Mathf.Cos ((transform.eulerAngles.z + a) * Mathf.Deg2Rad) * 4.0f;
+                      petal.velocity.y  = Mathf.Sin ((transform.eulerAngles.z + a) * Mathf.Deg2Rad) * 4.0f;
         }
     }
 
@@ -248,15 +248,15 @@ public class ItemFloatingBox : FPBaseObject
     {
         for (float a = 22.5f; a <= 157.5f; a += 22.5f)
         {
-            ItemCrystal crystal     = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x + Mathf.Cos ((transform.eulerAngles.z + a) * 0.017453292f) * 6.0f, position.y + Mathf.Sin ((transform.eulerAngles.z + a) * 0.017453292f) * 6.0f);
+            ItemCrystal crystal     = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x + Mathf.Cos ((transform.eulerAngles.z + a) * Mathf.Deg2Rad) * 6.0f, position.y + Mathf.Sin ((transform.eulerAngles.z + a) * Mathf.Deg2Rad) * 6.0f);
                         crystal.state       = crystal.State_Released;
-                        crystal.velocity.x  = Mathf.Cos ((transform.eulerAngles.z + a) * 0.017453292f) * 6.0f;
-                        crystal.velocity.y  = Mathf.Sin ((transform.eulerAngles.z + a) * 0.017453292f) * 6.0f;
+                        crystal.velocity.x  = Mathf.Cos ((transform.eulerAngles.z + a) * Mathf.Deg2Rad) * 6.0f;
+                        crystal.velocity.y  = Mathf.Sin ((transform.eulerAngles.z + a) * Mathf.Deg2Rad) * 6.0f;
 
 
             Glass glass                         = (Glass)FPStage.CreateStageObject (Glass.classID, position.x, position.y);
-                      glass.velocity.x          = Mathf.Cos ((transform.eulerAngles.z + a) * 0.017453292f) * 3.0f + Random.Range (-3.0f, 3.0f);
-                      glass.velocity.y          = Mathf.Sin ((transform.eulerAngles.z + a) * 0.017453292f) * 3.0f + Random.Range (-3.0f, 3.0f);
+                      glass.velocity.x          = Mathf.Cos ((transform.eulerAngles.z + a) * Mathf.Deg2Rad) * 3.0f + Random.Range (-3.0f, 3.0f);
+                      glass.velocity.y          = Mathf.Sin ((transform.eulerAngles.z + a) * Mathf.Deg2Rad) * 3.0f + Random.Range (-3.0f, 3.0f);
                       glass.gravityStrength     = -0.7f;
                       glass.debrisSprite        = debrisSprites;
         }

@@ -463,9 +463,9 @@ public class FPBase360Enemy : FPBase360
 		UnityEngine.Object.Destroy(iceBlock.gameObject);
 		for (int i = 0; i < 8; i++)
 		{
-			Glass glass = (Glass)FPStage.CreateStageObject(Glass.classID, base.position.x + Mathf.Cos((float)i * 45f * ((float)Math.PI / 180f)) * 10f, base.position.y + Mathf.Sin((float)i * 45f * ((float)Math.PI / 180f)) * 10f);
-			glass.velocity.x = Mathf.Cos((float)i * 45f * ((float)Math.PI / 180f)) * 8f + UnityEngine.Random.Range(-5f, 5f);
-			glass.velocity.y = Mathf.Sin((float)i * 45f * ((float)Math.PI / 180f)) * 8f + UnityEngine.Random.Range(3f, 6f);
+			Glass glass = (Glass)FPStage.CreateStageObject(Glass.classID, base.position.x + Mathf.Cos(i * 45f * Mathf.Deg2Rad) * 10f, base.position.y + Mathf.Sin(i * 45f * Mathf.Deg2Rad) * 10f);
+			glass.velocity.x = Mathf.Cos(i * 45f * Mathf.Deg2Rad) * 8f + UnityEngine.Random.Range(-5f, 5f);
+			glass.velocity.y = Mathf.Sin(i * 45f * Mathf.Deg2Rad) * 8f + UnityEngine.Random.Range(3f, 6f);
 			glass.gravityStrength = -0.7f;
 			glass.debrisSprite = Resources.Load<Sprite>("IceBlockDebris");
 		}

@@ -84,8 +84,8 @@ public class FPBase360 : FPBaseObject {
             }
         }else{
             if (onGround) {
-                velocity.x = groundVel * Mathf.Cos(groundAngle * 0.0174532925f);
-                velocity.y = groundVel * Mathf.Sin(groundAngle * 0.0174532925f);
+                velocity.x = groundVel * Mathf.Cos(groundAngle * Mathf.Deg2Rad);
+                velocity.y = groundVel * Mathf.Sin(groundAngle * Mathf.Deg2Rad);
             }
             position.x += velocity.x * FPStage.deltaTime;
             position.y += velocity.y * FPStage.deltaTime;
@@ -448,11 +448,11 @@ public class FPBase360 : FPBaseObject {
                 sensorAngle = groundAngle;
             }
             
-            velocity.x = groundVel * Mathf.Cos(groundAngle * 0.0174532925f);
-            velocity.y = groundVel * Mathf.Sin(groundAngle * 0.0174532925f);
+            velocity.x = groundVel * Mathf.Cos(groundAngle * Mathf.Deg2Rad);
+            velocity.y = groundVel * Mathf.Sin(groundAngle * Mathf.Deg2Rad);
             
-            destination.x = destinationTotal * Mathf.Cos(sensorAngle * 0.0174532925f);
-            destination.y = destinationTotal * Mathf.Sin(sensorAngle * 0.0174532925f);
+            destination.x = destinationTotal * Mathf.Cos(sensorAngle * Mathf.Deg2Rad);
+            destination.y = destinationTotal * Mathf.Sin(sensorAngle * Mathf.Deg2Rad);
             PositionSensorsOnGround();
             
             int selectedSensor = -1;
@@ -564,8 +564,8 @@ public class FPBase360 : FPBaseObject {
                 colliderGround = collisionSensors[selectedSensor].result[0].collider;
                 
             }else{          // LEAVING GROUND ------------------------------------------
-                velocity.x = groundVel * Mathf.Cos(groundAngle * 0.0174532925f);
-                velocity.y = groundVel * Mathf.Sin(groundAngle * 0.0174532925f);
+                velocity.x = groundVel * Mathf.Cos(groundAngle * Mathf.Deg2Rad);
+                velocity.y = groundVel * Mathf.Sin(groundAngle * Mathf.Deg2Rad);
                 if ((Mathf.Abs(groundVel) < 1 && groundAngle == 0) && !mustRotate) {
                     if (direction == FPDirection.FACING_RIGHT) {
                         groundAngle = 90;

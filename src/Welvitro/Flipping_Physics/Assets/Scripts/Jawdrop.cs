@@ -353,7 +353,7 @@ public class Jawdrop : FPBase360Enemy {
 				tempDust.parentObject = null;
 				tempDust.xOffset = 0.0f;
 				tempDust.yOffset = 0.0f;
-				tempDust.velocity = new Vector2(Mathf.Cos(0.0174532924F*angle)*(4.0f-i*1.6f), Mathf.Sin(0.0174532924F*angle)*(4.0f-i*1.6f));
+				tempDust.velocity = new Vector2(Mathf.Cos(Mathf.Deg2Rad*angle)*(4.0f-i*1.6f), Mathf.Sin(Mathf.Deg2Rad*angle)*(4.0f-i*1.6f));
 				tempDust.scale = new Vector3(1.0f, 1.0f, 1.0f);
 			}
 
