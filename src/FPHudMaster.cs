@@ -411,7 +411,7 @@ public class FPHudMaster : MonoBehaviour {
                 if (isHudPetalFlashing[i] == false) 
                 {
                     isHudPetalFlashing[i] = true;
-                    hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[2];
+                    hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
                 }
                 hudLifePetals[i].transform.position = new Vector3(hudLifePetals[i].transform.position.x, -31 + Random.Range(-2f, 2f) + hudPosition.y, hudLifePetals[i].transform.position.z);
             }
@@ -419,7 +419,7 @@ public class FPHudMaster : MonoBehaviour {
             {
                 if(isHudPetalFlashing[i] == true) {
                     isHudPetalFlashing[i] = false;
-                    hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[0];
+                    hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                     hudLifePetals[i].transform.position = new Vector3(hudLifePetals[i].transform.position.x, -31 + hudPosition.y, hudLifePetals[i].transform.position.z);
                 }
             }

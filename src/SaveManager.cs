@@ -94,10 +94,10 @@ public class FPSaveManager : MonoBehaviour
 
         //Begin setting up materials.
         material = new Material[4];
-        material[0] = FPResources.material[0];
-        material[1] = FPResources.material[1];
-        material[2] = FPResources.material[2];
-        material[3] = FPResources.material[3];
+        material[0] = FPResources.material[FPResources.MATERIAL_DEFAULT];
+        material[1] = FPResources.material[FPResources.MATERIAL_FLASH];
+        material[2] = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
+        material[3] = FPResources.material[FPResources.MATERIAL_PLAYERHIT2];
     }
 
     //--------STAGE DATA--------
@@ -214,7 +214,7 @@ public class FPSaveManager : MonoBehaviour
             g2.distance = 320.0f;
             g2.descend = true;
 
-            FPAudio.PlayJingle(3);
+            FPAudio.PlayJingle(FPAudio.JINGLE_1UP);
         }
     }
 

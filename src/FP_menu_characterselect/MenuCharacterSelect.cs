@@ -191,7 +191,7 @@ public class MenuCharacterSelect : MonoBehaviour {
 					characterSprites[i].rotation -= 360;
 				}
 			}
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.left == true) {
 			leftArrow.transform.position = new Vector3(leftArrowOrigin.x - 32.0f, leftArrowOrigin.y, leftArrowOrigin.z);
 			character -= 1;
@@ -201,7 +201,7 @@ public class MenuCharacterSelect : MonoBehaviour {
 					characterSprites[i].rotation += 360;
 				}
 			}
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		nameLabel.GetComponent<SpriteRenderer>().sprite = nameLabelSprites[character];
 		if (genericTimer > 15.0f && FPStage.menuInput.confirm == true) {
@@ -210,7 +210,7 @@ public class MenuCharacterSelect : MonoBehaviour {
 			leftArrow.transform.position = leftArrowOrigin;
 			selectedOption = 0;
 			state = State_CharacterConfirm;
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		}
 		if (genericTimer > 15.0f && FPStage.menuInput.cancel == true) {
 			// Return to the previous menu!
@@ -251,7 +251,7 @@ public class MenuCharacterSelect : MonoBehaviour {
 		}
 		if (FPStage.menuInput.up == true || FPStage.menuInput.down == true) {
 			selectedOption = (selectedOption + 1) % 2;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		cursor.transform.position = new Vector3(cursor.transform.position.x, confirmationLabels[selectedOption].transform.position.y, cursor.transform.position.z);
 		highlight.transform.position = new Vector3(highlight.transform.position.x, confirmationLabels[selectedOption].transform.position.y, highlight.transform.position.z);
@@ -275,7 +275,7 @@ public class MenuCharacterSelect : MonoBehaviour {
 							break;
 					}
 					state = State_Go;
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					
 					break;
 				case 1:
@@ -331,14 +331,14 @@ public class MenuCharacterSelect : MonoBehaviour {
 	void State_Flash ( ) {
 		genericTimer += FPStage.deltaTime;
 		if (genericTimer < 30.0f && Mathf.Repeat(genericTimer, 4.0f) < 1.0f) {
-			nameLabelRenderer.material = FPResources.material[1];
+			nameLabelRenderer.material = FPResources.material[FPResources.MATERIAL_FLASH];
 			for (int i = 0; i < ring.Length; i ++ ) {
-				ringRenderer[i].material = FPResources.material[1];
+				ringRenderer[i].material = FPResources.material[FPResources.MATERIAL_FLASH];
 			}
 		} else if (Mathf.Repeat(genericTimer, 4.0f) >= 2.0f) {
-			nameLabelRenderer.material = FPResources.material[0];
+			nameLabelRenderer.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 			for (int i = 0; i < ring.Length; i ++ ) {
-				ringRenderer[i].material = FPResources.material[0];
+				ringRenderer[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 			}
 		}
 	}

@@ -211,7 +211,7 @@ public class FPPauseMenu : MonoBehaviour
                     if(menuSelection < 0)
                         menuSelection+=buttonCount;
 
-                    FPAudio.PlayMenuSfx(1);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
                 }
                 else if(FPStage.menuInput.down)
                 {
@@ -219,7 +219,7 @@ public class FPPauseMenu : MonoBehaviour
                     if(menuSelection >= buttonCount)
                         menuSelection-=buttonCount;
                     
-                    FPAudio.PlayMenuSfx(1);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
                 }
 
                 for(int i = 0; i < buttonCount; i++)
@@ -238,7 +238,7 @@ public class FPPauseMenu : MonoBehaviour
                         FPAudio.ResumeMusic();
                     HideQuestion();
 
-                    FPAudio.PlayMenuSfx(2);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                 }
                 else if(FPStage.menuInput.confirm)
                 {
@@ -253,7 +253,7 @@ public class FPPauseMenu : MonoBehaviour
                             else
                                 FPAudio.ResumeMusic();
                             HideQuestion();
-                            FPAudio.PlayMenuSfx(2);
+                            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                         break;
 
                         case MENU_RETURN_TO_CHECKPOINT:
@@ -267,7 +267,7 @@ public class FPPauseMenu : MonoBehaviour
                                     ShowQuestion();
                                     confirmSelection = 0;
                                     
-                                    FPAudio.PlayMenuSfx(2);
+                                    FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                                 }
                         break;
                         
@@ -277,7 +277,7 @@ public class FPPauseMenu : MonoBehaviour
                             ResetMenuPosition();
                             ShowQuestion();
                             confirmSelection = 0;
-                            FPAudio.PlayMenuSfx(2);
+                            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                         break;
 
                         case MENU_QUIT:
@@ -288,13 +288,13 @@ public class FPPauseMenu : MonoBehaviour
                             ShowQuestion();
                             confirmSelection = 0;
 
-                            FPAudio.PlayMenuSfx(2);
+                            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                         break;
 
                         case MENU_SETTINGS:
                             gameObject.SetActive(false);
                             Instantiate(settingsMenu);
-                            FPAudio.PlayMenuSfx(2);
+                            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                         break;
                     }
                 }
@@ -317,7 +317,7 @@ public class FPPauseMenu : MonoBehaviour
                     if(confirmSelection < 0)
                         confirmSelection+=2;
 
-                    FPAudio.PlayMenuSfx(1);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
                 }
                 else if(FPStage.menuInput.down)
                 {
@@ -325,7 +325,7 @@ public class FPPauseMenu : MonoBehaviour
                     if(confirmSelection >= 2)
                         confirmSelection-=2;
                     
-                    FPAudio.PlayMenuSfx(1);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
                 }
 
                 for(int i = 0; i < buttonCount; i++)
@@ -337,7 +337,7 @@ public class FPPauseMenu : MonoBehaviour
                     {
                         case 0://yes
                             cursor.optionSelected = true;
-                            FPAudio.PlayMenuSfx(2);
+                            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                             timer = 0;
                             state = STATE_TRANSITION_READY;
                             FPSaveManager.currentSave.Local_Restart();
@@ -381,7 +381,7 @@ public class FPPauseMenu : MonoBehaviour
                     s.SetTransitionColor(0, 0, 0);
                     s.BeginTransition();
 
-                    FPAudio.PlayMenuSfx(3);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 
                     enabled = false;
                 }

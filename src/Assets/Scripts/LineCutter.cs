@@ -206,15 +206,15 @@ public class LineCutter : FPBaseEnemy
 				flashTime -= FPStage.deltaTime;
 				if (!flashing)
 				{
-					GetComponentInParent<Renderer>().material = FPResources.material[1];
-					faceSprite.GetComponentInParent<Renderer>().material = FPResources.material[1];
+					GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
+					faceSprite.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing && GetComponentInParent<Renderer>() != null)
 			{
-				GetComponentInParent<Renderer>().material = FPResources.material[0];
-				faceSprite.GetComponentInParent<Renderer>().material = FPResources.material[0];
+				GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
+				faceSprite.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
@@ -476,11 +476,11 @@ public class LineCutter : FPBaseEnemy
 	{
 		if (!frozen && freezeTimer > 0.0f) //If the enemy is affected by ice
 		{
-			iceBlockBack = Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -3;
 
-			iceBlock = Instantiate(FPResources.childSprite[0]);
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 
 			frozen = true;

@@ -185,16 +185,16 @@ public class MenuControls : MonoBehaviour {
 		//Select and highlight the option
 		if (FPStage.menuInput.down) {
 			selectedRow = (selectedRow + 1) % totalButtons;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.up) {
 			selectedRow = (selectedRow + totalButtons - 1) % totalButtons;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.right) {
 			selectedColumn = (selectedColumn + 1) % totalColumns;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.left) {
 			selectedColumn = (selectedColumn + totalColumns - 1) % totalColumns;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 
 		buttonHighlight.GetComponent<SpriteRenderer>().enabled = true;
@@ -225,7 +225,7 @@ public class MenuControls : MonoBehaviour {
 
 			state = State_ChangeKey;
 
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			return;
 		} else if (FPStage.menuInput.cancel) {
 			genericTimer = 10.0f;
@@ -264,7 +264,7 @@ public class MenuControls : MonoBehaviour {
 
 					state = State_Main;
 
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				} else {
 					Action_SetInput(input);
 
@@ -273,7 +273,7 @@ public class MenuControls : MonoBehaviour {
 
 					state = State_Main;
 
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			} else if (controlSecondsLeft <= 0) {
 				if (selectedColumn > 0) {
@@ -285,7 +285,7 @@ public class MenuControls : MonoBehaviour {
 
 				state = State_Main;
 
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 	}
@@ -306,10 +306,10 @@ public class MenuControls : MonoBehaviour {
 		//Select and highlight the confirmation
 		if (FPStage.menuInput.down) {
 			selectedOption = (selectedOption + 1) % totalOptions;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.up) {
 			selectedOption = (selectedOption + totalOptions - 1) % totalOptions;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 
 		if (FPStage.menuInput.right) {
@@ -318,7 +318,7 @@ public class MenuControls : MonoBehaviour {
 
 			state = State_Main;
 
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			return;
 		} else if (FPStage.menuInput.left) {
 			pfTextbox.GetComponent<SpriteRenderer>().enabled = false;
@@ -326,7 +326,7 @@ public class MenuControls : MonoBehaviour {
 
 			state = State_Main;
 
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			return;
 		}
 
@@ -370,7 +370,7 @@ public class MenuControls : MonoBehaviour {
 					break;
 			}
 
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		}
 	}
 

@@ -180,7 +180,7 @@ public class Saga : FPBaseEnemy {
 
     void State_Frozen () {
         if (!frozen && freezeTimer > 0) {
-            iceBlock = Instantiate (FPResources.childSprite[0]);
+            iceBlock = Instantiate (FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.transform.localScale = new Vector3(0.8f, 0.8f, 1);
             iceBlock.yOffset = 0;

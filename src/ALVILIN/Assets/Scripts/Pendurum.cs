@@ -343,11 +343,11 @@ public class Pendurum : FPBaseEnemy {
 
     void State_Frozen () {
         if (!frozen && freezeTimer > 0) {
-            iceBlockBack = Instantiate (FPResources.childSprite[1]);
+            iceBlockBack = Instantiate (FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             iceBlockBack.yOffset = 6;
 
-            iceBlock = Instantiate (FPResources.childSprite[0]);
+            iceBlock = Instantiate (FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 6;
             

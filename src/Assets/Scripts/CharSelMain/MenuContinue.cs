@@ -218,7 +218,7 @@ public class MenuContinue : MonoBehaviour {
 				tallyTimer += amount;
 				if (tallyTimer > 5) {
 					tallyTimer = 0;
-					FPAudio.PlaySfx(13);
+					FPAudio.PlaySfx(FPAudio.SFX_TALLY);
 				}
 			}
 			pfTotalCrystals.textMesh.text = cr.ToString();
@@ -227,11 +227,11 @@ public class MenuContinue : MonoBehaviour {
 			if (flashTimer > 0) flashTimer -= FPStage.deltaTime;
 			if (flashTimer > 0 && Mathf.Repeat (flashTimer, 3.0f) < 1.0f && pfPriceTag.GetComponentInParent<Renderer>() != null) {
 				if (!flashing) {
-					pfPriceTag.GetComponent<Renderer> ().material = FPResources.material[3];
+					pfPriceTag.GetComponent<Renderer> ().material = FPResources.material[FPResources.MATERIAL_PLAYERHIT2];
 					flashing = true;
 				}
 			} else if (flashing && pfPriceTag.GetComponentInParent<Renderer>() != null) {
-				pfPriceTag.GetComponent<Renderer> ().material = FPResources.material[0];
+				pfPriceTag.GetComponent<Renderer> ().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}

@@ -567,26 +567,26 @@ public class FPPlayer : FPBase360
             flashTime -= FPStage.deltaTime;
             if (!flashing)
             {
-                render.material = FPResources.material[2];
+                render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
                 flashing = true;
             }
             else if (flashTime % 7.5f < 2.5f)
             {
-                render.material = FPResources.material[2];
+                render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
             }
             else if (flashTime % 7.5f > 5)
             {
-                render.material = FPResources.material[3];
+                render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT2];
             }
             else
             {
-                render.material = FPResources.material[0];
+                render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
             }
         }
         else if (flashing)
         {
             //Reset our hit flash.
-            render.material = FPResources.material[0];
+            render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
             flashing = false;
         }
 
@@ -2973,7 +2973,7 @@ public class FPPlayer : FPBase360
             else if (genericTimer > 30 && currentAnimation != "ItemGet")
             {
                 SetPlayerAnimation("ItemGet");
-                FPAudio.PlaySfx(10);
+                FPAudio.PlaySfx(FPAudio.SFX_ITEMGET);
                 direction = FPDirection.FACING_RIGHT;
             }
             groundVel = 0;
@@ -4867,7 +4867,7 @@ public class FPPlayer : FPBase360
                             tempEnemyObject.health -= 5;
                             velocity.y = 8;
 
-                            FPAudio.PlaySfx(6);
+                            FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
                         }
                     }
                     else if (tempJumpDisc.targetEnemy is FPBase360Enemy)
@@ -4879,7 +4879,7 @@ public class FPPlayer : FPBase360
                             tempEnemyObject.health -= 5;
                             velocity.y = 8;
 
-                            FPAudio.PlaySfx(6);
+                            FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
                         }
                     }
                 }

@@ -292,7 +292,7 @@ public class FPResultsMenu : MonoBehaviour {
 				tallyTimer += plus;
 				if (tallyTimer > 5) {
 					tallyTimer = 0;
-					FPAudio.PlaySfx(13);
+					FPAudio.PlaySfx(FPAudio.SFX_TALLY);
 				}
 			}
 			if (genericTimer < 130)
@@ -335,19 +335,19 @@ public class FPResultsMenu : MonoBehaviour {
 				if (menuSelection < 0)
 					menuSelection += buttonCount;
 				
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			} else if (buttonCount > 1 && FPStage.menuInput.down) {
 				menuSelection++;
 				if (menuSelection >= buttonCount)
 					menuSelection -= buttonCount;
 				
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			} else if (FPStage.menuInput.confirm) {
 				cursor.optionSelected = true;
 				genericTimer = 0;
 				animationStep++;
 				
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 			
 			for (int i = 0; i < buttonCount; i++) {
@@ -370,7 +370,7 @@ public class FPResultsMenu : MonoBehaviour {
 				transition.BeginTransition();
 				
 				FPStage.checkpointEnabled = false;
-				FPAudio.PlayMenuSfx(3);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 				
 				animationStep++;
 			}

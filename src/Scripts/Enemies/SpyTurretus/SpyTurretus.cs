@@ -140,12 +140,12 @@ public class SpyTurretus : FPBaseEnemy {
 			if(flashTime > 0) {
 				flashTime -= FPStage.deltaTime;
 				if(!flashing && GetComponentInParent<Renderer>()) {
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}else{
 				if(flashing && GetComponentInParent<Renderer>()) {
-					render.material = FPResources.material[0];
+					render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					flashing = false;
 				}
 			}
@@ -279,10 +279,10 @@ public class SpyTurretus : FPBaseEnemy {
 	
 	void State_Frozen() {
 		if(!frozen && freezeTimer > 0) {
-			iceBlockBack = Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			
-			iceBlock = Instantiate(FPResources.childSprite[0]);
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			
 			frozen = true;

@@ -158,12 +158,12 @@ public class Torcher : FPBaseEnemy {
 			if(flashTime > 0) {
 				flashTime -= FPStage.deltaTime;
 				if(!flashing && GetComponentInParent<Renderer>()) {
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}else{
 				if(flashing && GetComponentInParent<Renderer>()) {
-					render.material = FPResources.material[0];
+					render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					flashing = false;
 				}
 			}
@@ -253,11 +253,11 @@ public class Torcher : FPBaseEnemy {
 	
 	void State_Frozen() {
 		if(!frozen && freezeTimer > 0) {
-			iceBlockBack = Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6;
 			
-			iceBlock = Instantiate(FPResources.childSprite[0]);
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6;
 			

@@ -293,7 +293,7 @@ public class Flamingo : FPBaseEnemy
 				flashTime -= FPStage.deltaTime;
 				if (!flashing && GetComponentInParent<Renderer>() != null)
 				{
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
@@ -301,7 +301,7 @@ public class Flamingo : FPBaseEnemy
 			{
 				if (flashing && GetComponentInParent<Renderer>() != null)
 				{
-					render.material = FPResources.material[0];
+					render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					flashing = false;
 				}
 			}
@@ -570,11 +570,11 @@ public class Flamingo : FPBaseEnemy
 			{
 				// Initialization
 				base.useScaling = false;
-				iceBlockBack = Object.Instantiate(FPResources.childSprite[1]);
+				iceBlockBack = Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 				iceBlockBack.parentObject = this;
 				iceBlockBack.transform.localScale = new Vector3(1,2,1);
 				iceBlockBack.yOffset = -8;
-				iceBlock = Object.Instantiate(FPResources.childSprite[0]);
+				iceBlock = Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 				iceBlock.parentObject = this;
 				iceBlock.transform.localScale = new Vector3(1,2,1);
 				iceBlock.yOffset = -8;

@@ -177,13 +177,13 @@ public class Cocoon : FPBaseEnemy
 				flashTime -= FPStage.deltaTime;
 				if (flashing == false)
 				{
-					GetComponentInParent<Renderer>().material = FPResources.material[1];
+					GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing == true)
 			{
-				GetComponentInParent<Renderer>().material = FPResources.material[0];
+				GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
@@ -276,11 +276,11 @@ public class Cocoon : FPBaseEnemy
 	{
 		if (!frozen && freezeTimer > 0)
 		{
-			iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.transform.localScale = new Vector3(1,1.25f,1);
 			iceBlockBack.yOffset = -12;
-			iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[0]);
+			iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.transform.localScale = new Vector3(1,1.25f,1);
 			iceBlock.yOffset = -12;

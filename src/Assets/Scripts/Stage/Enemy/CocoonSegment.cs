@@ -79,13 +79,13 @@ public class CocoonSegment : FPBaseEnemy
 				flashTime -= FPStage.deltaTime;
 				if (flashing == false)
 				{
-					GetComponentInParent<Renderer>().material = FPResources.material[1];
+					GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing == true && GetComponentInParent<Renderer>() != null)
 			{
-				GetComponentInParent<Renderer>().material = FPResources.material[0];
+				GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}

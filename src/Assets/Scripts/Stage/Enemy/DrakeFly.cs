@@ -211,13 +211,13 @@ public class DrakeFly : FPBaseEnemy
 				flashTime -= FPStage.deltaTime;
 				if (flashing == false)
 				{
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing == true && GetComponentInParent<Renderer>() != null)
 			{
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
@@ -324,10 +324,10 @@ public class DrakeFly : FPBaseEnemy
 	{
 		if (!frozen && freezeTimer > 0)
 		{
-			iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6;
-			iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[0]);
+			iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6;
 			frozen = true;

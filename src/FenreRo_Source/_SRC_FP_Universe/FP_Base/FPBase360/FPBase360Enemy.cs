@@ -107,7 +107,7 @@ public class FPBase360Enemy : FPBase360
 					DestroyIceBlock();
 					return 2;
 				}
-				FPAudio.PlaySfx(5);
+				FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 				return 1;
 			}
 			if (FPCollision.CheckOOBB(this, hbBlock, fPBaseObject, boostFireball.hbTouch))
@@ -141,7 +141,7 @@ public class FPBase360Enemy : FPBase360
 						DestroyIceBlock();
 						return 2;
 					}
-					FPAudio.PlaySfx(6);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 					return 1;
 				}
 				if (FPCollision.CheckOOBB(this, hbBlock, fPBaseObject, itemBox.hbAttack))
@@ -174,7 +174,7 @@ public class FPBase360Enemy : FPBase360
 						DestroyIceBlock();
 						return 2;
 					}
-					FPAudio.PlaySfx(7);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_DEEP);
 					return 1;
 				}
 				freezeTimer = neeraFreeze.freezeTime;
@@ -258,7 +258,7 @@ public class FPBase360Enemy : FPBase360
 					DestroyIceBlock();
 					return 2;
 				}
-				FPAudio.PlaySfx(5);
+				FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 				return 1;
 			}
 			if (FPCollision.CheckOOBB(this, hbBlock, fPBaseObject, boostExplosion.hbAttack))
@@ -296,7 +296,7 @@ public class FPBase360Enemy : FPBase360
 					DestroyIceBlock();
 					return 2;
 				}
-				FPAudio.PlaySfx(5);
+				FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 				return 1;
 			}
 			if (FPCollision.CheckOOBB(this, hbBlock, fPBaseObject, carolJumpDisc.hbTouch))
@@ -335,11 +335,11 @@ public class FPBase360Enemy : FPBase360
 				}
 				if (millaShield.superShield)
 				{
-					FPAudio.PlaySfx(6);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 				}
 				else
 				{
-					FPAudio.PlaySfx(5);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 				}
 				return 1;
 			}
@@ -370,7 +370,7 @@ public class FPBase360Enemy : FPBase360
 					DestroyIceBlock();
 					return 2;
 				}
-				FPAudio.PlaySfx(5);
+				FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 				return 1;
 			}
 			if (FPCollision.CheckOOBB(this, hbBlock, fPBaseObject, millaCube.hbTouch))
@@ -435,7 +435,7 @@ public class FPBase360Enemy : FPBase360
 						DestroyIceBlock();
 						return 2;
 					}
-					FPAudio.PlaySfx(5);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					return 1;
 				}
 				if (FPCollision.CheckOOBB(this, hbBlock, fPBaseObject, pellerBomb.hbTouch) && pellerBomb.parentObject != this)
@@ -469,7 +469,7 @@ public class FPBase360Enemy : FPBase360
 			glass.gravityStrength = -0.7f;
 			glass.debrisSprite = Resources.Load<Sprite>("IceBlockDebris");
 		}
-		FPAudio.PlaySfx(9);
+		FPAudio.PlaySfx(FPAudio.SFX_GLASSBREAK);
 		cannotBeFrozen = true;
 	}
 }

@@ -250,7 +250,7 @@ public class MenuStageSelect : MonoBehaviour
 				menuSelection += selectionCount;
 			}
 
-			FPAudio.PlayMenuSfx(1); //Cursor Move
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE); //Cursor Move
 		}
 		else if (FPStage.menuInput.down)
 		{
@@ -260,7 +260,7 @@ public class MenuStageSelect : MonoBehaviour
 				menuSelection -= selectionCount;
 			}
 
-			FPAudio.PlayMenuSfx(1); //Cursor Move
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE); //Cursor Move
 		}
 		else if (FPStage.menuInput.cancel)
 		{
@@ -270,7 +270,7 @@ public class MenuStageSelect : MonoBehaviour
 
 				genericTimer = 10;
 
-				FPAudio.PlayMenuSfx(1); //Cursor Move
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE); //Cursor Move
 			}
 		}
 
@@ -300,7 +300,7 @@ public class MenuStageSelect : MonoBehaviour
 
 				cursor.optionSelected = true;
 
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
 				FPAudio.FadeMusic(0.03f);
 			}
@@ -308,7 +308,7 @@ public class MenuStageSelect : MonoBehaviour
 			{
 				if (FPStage.menuInput.confirm || FPStage.menuInput.cancel)
 				{
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
 					GameObject m = Instantiate(sourceMenu);
 					Destroy(gameObject);
@@ -335,7 +335,7 @@ public class MenuStageSelect : MonoBehaviour
 			transition.SetTransitionColor(0, 0, 0);
 			transition.BeginTransition();
 
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 
 			enabled = false;
 		}

@@ -224,13 +224,13 @@ public class Keon : FPBase360Enemy {
 			if (flashTime > 0) {
 				flashTime -= FPStage.deltaTime;
 				if (!flashing) {
-					GetComponentInChildren<Renderer>().material = FPResources.material[1];
+					GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 
 			} else {
 				if (flashing) {
-					GetComponentInChildren<Renderer>().material = FPResources.material[0];
+					GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					flashing = false;
 				}
 
@@ -459,13 +459,13 @@ public class Keon : FPBase360Enemy {
 	void State_Frozen() {
 		if (!frozen && freezeTimer > 0) {
 			//create the back layer
-			iceBlockBack = Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6;
 			iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -2;
 
 			//create the front layer, after the back so it doesnt get hidden
-			iceBlock = Instantiate(FPResources.childSprite[0]);
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6;
 

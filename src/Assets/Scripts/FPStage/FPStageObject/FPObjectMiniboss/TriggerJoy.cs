@@ -220,15 +220,15 @@ public class TriggerJoy : FPBase360Enemy
 				flashTime -= FPStage.deltaTime;
 				if(!flashing)
 				{
-					childCannonBase.GetComponentInParent<Renderer>().material = FPResources.material[1];
-					childTorso.GetComponentInParent<Renderer>().material = FPResources.material[1];
+					childCannonBase.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
+					childTorso.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if(flashing)
 			{
-				childCannonBase.GetComponentInParent<Renderer>().material = FPResources.material[0];
-				childTorso.GetComponentInParent<Renderer>().material = FPResources.material[0];
+				childCannonBase.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
+				childTorso.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}

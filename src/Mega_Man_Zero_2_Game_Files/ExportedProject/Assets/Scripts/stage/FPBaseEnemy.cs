@@ -116,7 +116,7 @@ public class FPBaseEnemy : FPBaseObject
 				}
 				else
 				{
-					FPAudio.PlaySfx(5);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					return DAMAGED;
 				}
 			}
@@ -160,7 +160,7 @@ public class FPBaseEnemy : FPBaseObject
 					}
 					else
 					{
-						FPAudio.PlaySfx(6);
+						FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 						return DAMAGED;
 					}
 				}
@@ -201,7 +201,7 @@ public class FPBaseEnemy : FPBaseObject
 					}
 					else
 					{
-						FPAudio.PlaySfx(7);
+						FPAudio.PlaySfx(FPAudio.SFX_HIT_DEEP);
 						return DAMAGED;
 					}
 				}
@@ -301,7 +301,7 @@ public class FPBaseEnemy : FPBaseObject
 				}
 				else
 				{
-					FPAudio.PlaySfx(5);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					return DAMAGED;
 				}
 			}
@@ -345,7 +345,7 @@ public class FPBaseEnemy : FPBaseObject
 				}
 				else
 				{
-					FPAudio.PlaySfx(5);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					return DAMAGED;
 				}
 			}
@@ -389,11 +389,11 @@ public class FPBaseEnemy : FPBaseObject
 				{
 					if (ms.superShield)
 					{
-						FPAudio.PlaySfx(6);
+						FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 					}
 					else
 					{
-						FPAudio.PlaySfx(5);
+						FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					}
 					return DAMAGED;
 				}
@@ -430,7 +430,7 @@ public class FPBaseEnemy : FPBaseObject
 				}
 				else
 				{
-					FPAudio.PlaySfx(5);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					return DAMAGED;
 				}
 			}
@@ -511,7 +511,7 @@ public class FPBaseEnemy : FPBaseObject
 					}
 					else
 					{
-						FPAudio.PlaySfx(5);
+						FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 						return DAMAGED;
 					}
 				}
@@ -547,7 +547,7 @@ public class FPBaseEnemy : FPBaseObject
 				gl.gravityStrength = -0.7f;
 				gl.debrisSprite = Resources.Load<Sprite>("IceBlockDebris");
 			}
-			FPAudio.PlaySfx(9);
+			FPAudio.PlaySfx(FPAudio.SFX_GLASSBREAK);
 			cannotBeFrozen = true;
 		}
 	}

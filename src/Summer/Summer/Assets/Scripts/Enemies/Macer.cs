@@ -161,13 +161,13 @@ public class Macer : FPBaseEnemy
                 flashTime -= FPStage.deltaTime;
                 if (!flashing)
                 {
-                    render.material = FPResources.material[1];
+                    render.material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
             else if (flashing && GetComponentInParent<Renderer>() != null)
             {
-                render.material = FPResources.material[0];
+                render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }
@@ -258,10 +258,10 @@ public class Macer : FPBaseEnemy
     {
         if ((frozen == false) && (freezeTimer > 0))
         {
-            iceBlockBack = Instantiate(FPResources.childSprite[1]) as FPChildSprite;
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]) as FPChildSprite;
             iceBlockBack.parentObject = this;
             iceBlockBack.transform.localScale = new Vector3(1.25f, 1.25f, 1);
-            iceBlock = Instantiate(FPResources.childSprite[0]) as FPChildSprite;
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]) as FPChildSprite;
             iceBlock.parentObject = this;
             iceBlock.transform.localScale = new Vector3(1.25f, 1.25f, 1);
             frozen = true;

@@ -154,13 +154,13 @@ public class Turretus : FPBaseEnemy
 				flashTime -= FPStage.deltaTime;
 				if (flashing == false)
 					{
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 					}
 				}
 			else if (flashing && GetComponentInParent<Renderer>() != null)
 				{
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 				}
 			}
@@ -255,12 +255,12 @@ public class Turretus : FPBaseEnemy
 			if (frozen == false && freezeTimer > 0)
 				{
 				// child back
-				iceBlockBack = Instantiate(FPResources.childSprite[1]);		
+				iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);		
 				iceBlockBack.parentObject = this;
 				iceBlockBack.yOffset = 6;
 
 				// child front
-				iceBlock = Instantiate(FPResources.childSprite[0]);		
+				iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);		
 				iceBlock.parentObject = this;
 				iceBlock.yOffset = 6;
 

@@ -177,13 +177,13 @@ public class WoodHopper : FPBase360Enemy
 						flashTime -= FPStage.deltaTime;
 						if (flashing == false)
 						{
-							GetComponentInParent<Renderer>().material = FPResources.material[1];
+							GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 							flashing = true;
 						}
 					}
 					else if (flashing)
 					{
-						GetComponentInParent<Renderer>().material = FPResources.material[0];
+						GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 						flashing = false;
 					}
 				}
@@ -393,10 +393,10 @@ public class WoodHopper : FPBase360Enemy
 			if (frozen == false && freezeTimer > 0)
 				{
 				// child back
-				iceBlockBack = Instantiate(FPResources.childSprite[1]);		
+				iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);		
 				iceBlockBack.parentObject = this;
 				// child front
-				iceBlock = Instantiate(FPResources.childSprite[0]);		
+				iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);		
 				iceBlock.parentObject = this;
 
 				frozen = true;
