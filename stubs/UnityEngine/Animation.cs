@@ -38,13 +38,13 @@ namespace UnityEngine
 		string state = "";
 		float baseTime;            // normalized time at anchorTime
 		float anchorTime = Time.time;
-		float spd = 1f;
+		float stateSpeed = 1f;
 		Dictionary<string, float> floats;
 
 		// The state playing now ("" before any Play).
 		public string currentState => state;
 
-		float Now() => (float)(baseTime + OnFrames((double)Time.time - anchorTime, Time.timeScale) * spd / defaultStateLength);
+		float Now() => (float)(baseTime + OnFrames((double)Time.time - anchorTime, Time.timeScale) * stateSpeed / defaultStateLength);
 
 		// Time.time is a float: put an elapsed time back on the frame grid (frame = unscaledDeltaTime x scale) when it is
 		// within 5% of a whole number of frames, so that 30 frames at 1/60 s make exactly 0.5 s.
@@ -52,14 +52,14 @@ namespace UnityEngine
 		{
 			double step = scale / Math.Round(1.0 / Time.unscaledDeltaTime);
 			if (step <= 0) return elapsed;
-			double k = elapsed / step, kr = Math.Round(k);
-			return Math.Abs(k - kr) < 0.05 ? kr * step : elapsed;
+			double frames = elapsed / step, wholeFrames = Math.Round(frames);
+			return Math.Abs(frames - wholeFrames) < 0.05 ? wholeFrames * step : elapsed;
 		}
 
 		public float speed
 		{
-			get => spd;
-			set { baseTime = Now(); anchorTime = Time.time; spd = value; }
+			get => stateSpeed;
+			set { baseTime = Now(); anchorTime = Time.time; stateSpeed = value; }
 		}
 
 		// Play(name) leaves a state that is already playing alone; otherwise it starts the state from 0.

@@ -8,7 +8,7 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
 		public bool loop, playOnAwake = true;
-		// Name of the last clip given to PlayOneShot (for the host and tests), and how many one-shots were played.
+		// Name of the last clip given to PlayOneShot (for the host and tests).
 		public string lastOneShot;
 
 		bool playing, paused;

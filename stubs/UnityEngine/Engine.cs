@@ -401,7 +401,7 @@ namespace UnityEngine
 				return;
 			}
 			foreach (var g in objects.ToArray())
-				if (!g.destroyed && !g.isAsset && !g.keepOnLoad && g.transform.parentT is null) DestroyNow(g);
+				if (!g.destroyed && !g.isAsset && !g.keepOnLoad && g.transform.parentTransform is null) DestroyNow(g);
 			Compact();
 			activeScene = name;
 			building++;

@@ -30,7 +30,7 @@ namespace UnityEngine
 		}
 
 		public bool activeSelf => active;
-		public bool activeInHierarchy => active && (transform.parentT is null || transform.parentT.go.activeInHierarchy);
+		public bool activeInHierarchy => active && (transform.parentTransform is null || transform.parentTransform.go.activeInHierarchy);
 
 		public void SetActive(bool value)
 		{
@@ -80,7 +80,7 @@ namespace UnityEngine
 		public T GetComponentInParent<T>()
 		{
 			if (!activeInHierarchy) return default;
-			for (var t = transform; !(t is null); t = t.parentT)
+			for (var t = transform; !(t is null); t = t.parentTransform)
 				foreach (var c in t.go.components) if (c is T found) return found;
 			return default;
 		}

@@ -34,7 +34,7 @@ namespace UnityEngine
 		// A collider's box in world space: centre, half size, unit axes u (local x) and v (local y).
 		struct Box { public double cx, cy, hx, hy, ux, uy, vx, vy; public BoxCollider2D col; }
 
-		struct Hit { public double t, px, py, nx, ny; public int i; public BoxCollider2D col; }
+		struct Hit { public double t, px, py, nx, ny; public int order; public BoxCollider2D col; }
 
 		public static int LinecastNonAlloc(Vector2 start, Vector2 end, RaycastHit2D[] results, int layerMask)
 		{
@@ -73,16 +73,16 @@ namespace UnityEngine
 			{
 				Hit? h = test(b, origin.x, origin.y);
 				if (h == null) continue;
-				Hit w = h.Value;
-				w.col = b.col; w.i = hits.Count;
-				if (w.t <= 0)
+				Hit hit = h.Value;
+				hit.col = b.col; hit.order = hits.Count;
+				if (hit.t <= 0)
 				{
 					// Started inside: report at the start, facing back along the cast.
-					w.t = 0; w.px = origin.x; w.py = origin.y; w.nx = -dx + 0.0; w.ny = -dy + 0.0;   // + 0.0: no negative zeros
+					hit.t = 0; hit.px = origin.x; hit.py = origin.y; hit.nx = -dx + 0.0; hit.ny = -dy + 0.0;   // + 0.0: no negative zeros
 				}
-				hits.Add(w);
+				hits.Add(hit);
 			}
-			hits.Sort((p, q) => p.t != q.t ? p.t.CompareTo(q.t) : p.i.CompareTo(q.i));   // equal distances keep scene order
+			hits.Sort((p, q) => p.t != q.t ? p.t.CompareTo(q.t) : p.order.CompareTo(q.order));   // equal distances keep scene order
 			int n = Math.Min(hits.Count, results.Length);
 			for (int i = 0; i < n; i++)
 			{

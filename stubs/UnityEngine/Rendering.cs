@@ -35,14 +35,14 @@ namespace UnityEngine
 
 	public class Mesh : Object
 	{
-		Vector3[] v = new Vector3[0];
-		Color[] c = new Color[0];
-		int[] t = new int[0];
+		Vector3[] vertexArray = new Vector3[0];
+		Color[] colorArray = new Color[0];
+		int[] triangleArray = new int[0];
 
 		// Arrays are copied in and out, as in Unity.
-		public Vector3[] vertices { get => (Vector3[])v.Clone(); set => v = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
-		public Color[] colors { get => (Color[])c.Clone(); set => c = value == null ? new Color[0] : (Color[])value.Clone(); }
-		public int[] triangles { get => (int[])t.Clone(); set => t = value == null ? new int[0] : (int[])value.Clone(); }
+		public Vector3[] vertices { get => (Vector3[])vertexArray.Clone(); set => vertexArray = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
+		public Color[] colors { get => (Color[])colorArray.Clone(); set => colorArray = value == null ? new Color[0] : (Color[])value.Clone(); }
+		public int[] triangles { get => (int[])triangleArray.Clone(); set => triangleArray = value == null ? new int[0] : (int[])value.Clone(); }
 	}
 
 	public class LineRenderer : Renderer

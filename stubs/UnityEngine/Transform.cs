@@ -6,37 +6,37 @@ namespace UnityEngine
 {
 	public class Transform : Component
 	{
-		internal Transform parentT;
+		internal Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
 		Vector3 localPos;
 		Quaternion localRot = Quaternion.identity;
-		Vector3 localScl = new Vector3(1f, 1f, 1f);
+		Vector3 localScaleValue = new Vector3(1f, 1f, 1f);
 
 		internal Transform() { }
 
 		public Vector3 localPosition { get => localPos; set => localPos = value; }
 		public Quaternion localRotation { get => localRot; set => localRot = Clean(value); }
-		public Vector3 localScale { get => localScl; set => localScl = value; }
+		public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
 
 		public Vector3 position
 		{
-			get => parentT is null ? localPos : parentT.ToWorld(localPos);
-			set => localPos = parentT is null ? value : parentT.ToLocal(value);
+			get => parentTransform is null ? localPos : parentTransform.ToWorld(localPos);
+			set => localPos = parentTransform is null ? value : parentTransform.ToLocal(value);
 		}
 
 		public Quaternion rotation
 		{
-			get => parentT is null ? localRot : parentT.rotation * localRot;
-			set => localRot = parentT is null ? Clean(value) : Inverse(parentT.rotation) * Clean(value);
+			get => parentTransform is null ? localRot : parentTransform.rotation * localRot;
+			set => localRot = parentTransform is null ? Clean(value) : Inverse(parentTransform.rotation) * Clean(value);
 		}
 
 		public Vector3 eulerAngles => rotation.eulerAngles;
 
 		// Setting the parent keeps the world position, rotation and scale, as Unity's parent setter does.
-		public Transform parent { get => parentT; set => SetParent(value); }
+		public Transform parent { get => parentTransform; set => SetParent(value); }
 
-		internal Transform root { get { var t = this; while (!(t.parentT is null)) t = t.parentT; return t; } }
-		internal Vector3 lossyScale => parentT is null ? localScl : Mul(parentT.lossyScale, localScl);
+		internal Transform root { get { var t = this; while (!(t.parentTransform is null)) t = t.parentTransform; return t; } }
+		internal Vector3 lossyScale => parentTransform is null ? localScaleValue : Mul(parentTransform.lossyScale, localScaleValue);
 
 		Vector3 ToWorld(Vector3 p)
 		{
@@ -55,8 +55,8 @@ namespace UnityEngine
 
 		void SetParent(Transform p)
 		{
-			if (ReferenceEquals(p, parentT)) return;
-			for (var t = p; !(t is null); t = t.parentT) if (ReferenceEquals(t, this)) return;   // would make a loop
+			if (ReferenceEquals(p, parentTransform)) return;
+			for (var t = p; !(t is null); t = t.parentTransform) if (ReferenceEquals(t, this)) return;   // would make a loop
 			bool was = go.live;
 			Vector3 pos = position, scl = lossyScale;
 			Quaternion rot = rotation;
@@ -64,7 +64,7 @@ namespace UnityEngine
 			position = pos;
 			rotation = rot;
 			var ps = p is null ? new Vector3(1f, 1f, 1f) : p.lossyScale;
-			localScl = new Vector3(Div(scl.x, ps.x), Div(scl.y, ps.y), Div(scl.z, ps.z));
+			localScaleValue = new Vector3(Div(scl.x, ps.x), Div(scl.y, ps.y), Div(scl.z, ps.z));
 			if (!(p is null) && p.go.isAsset != go.isAsset) Engine.SetAsset(go, p.go.isAsset);
 			Engine.ActiveChanged(go, was);
 		}
@@ -72,8 +72,8 @@ namespace UnityEngine
 		// Moves this transform under p without touching its local values.
 		internal void Link(Transform p)
 		{
-			parentT?.children.Remove(this);
-			parentT = p;
+			parentTransform?.children.Remove(this);
+			parentTransform = p;
 			p?.children.Add(this);
 		}
 
