@@ -240,7 +240,7 @@ public class PlayerTests : IDisposable
 		Box("Floor", "Terrain Solid", 0, -64, 400, 128);          // top at y=0
 		Box("Wall", "Terrain Solid", 150, 100, 20, 200);           // left face at x=140
 		Box("Platform", "Terrain Platform", -100, 60, 100, 16);    // one-way, top at y=68
-		var g = new GameObject("Body") { layer = 8 };
+		var g = new GameObject("Body") { layer = Scenes.TerrainLayer };
 		g.transform.position = new Vector3(x, y, 0);
 		var body = g.AddComponent<FPBase360>();
 		body.halfWidth = 12;
@@ -252,7 +252,7 @@ public class PlayerTests : IDisposable
 
 	static void Box(string name, string tag, float x, float y, float width, float height)
 	{
-		var g = new GameObject(name) { layer = 8, tag = tag };
+		var g = new GameObject(name) { layer = Scenes.TerrainLayer, tag = tag };
 		g.transform.position = new Vector3(x, y, 0);
 		g.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
 	}

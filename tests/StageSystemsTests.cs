@@ -29,7 +29,7 @@ public class StageSystemsTests
 			game.Run("90");
 			Assert.InRange(player.position.x, camera.left, camera.right);
 			Assert.InRange(player.position.y, camera.bottom, camera.top);
-			Assert.True(camera.left >= 0 && camera.right <= 4000 && camera.bottom >= -400 && camera.top <= 0,
+			Assert.True(camera.left >= 0 && camera.right <= Scenes.StageEnd && camera.bottom >= -Scenes.StageDepth && camera.top <= 0,
 				$"view {camera.left}..{camera.right} x {camera.bottom}..{camera.top} leaves the stage");
 			Assert.Equal(640, camera.right - camera.left, 3);
 		}

@@ -75,6 +75,6 @@ public class TraversalTests
 
 		Assert.True(game.Until(() => p.position.x < 580, 60, "LeftArrow"));
 		game.Run("1");
-		Assert.Equal((0f, 4000f, 0f, -Scenes.StageDepth), (camera.newXboundaryL, camera.newXboundaryR, camera.newYboundaryT, camera.newYboundaryB));
+		Assert.Equal((0f, Scenes.StageEnd, 0f, -Scenes.StageDepth), (camera.newXboundaryL, camera.newXboundaryR, camera.newYboundaryT, camera.newYboundaryB));
 	}
 }

@@ -8,7 +8,7 @@ using UnityEngine;
 static partial class Scenes
 {
 	public const float StageDepth = 400;
-	const int BackgroundLayer = 10, SkyLayer = 11;   // Unity layers of the two backdrop planes
+	public const int BackgroundLayer = 10, SkyLayer = 11;   // Unity layers of the two backdrop planes
 
 	// Call after Common (which makes the "Stage Camera").
 	static void StageCamera()

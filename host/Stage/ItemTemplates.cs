@@ -107,7 +107,7 @@ static partial class Templates
 			for (int i = 0; i < orbs; i++) s.childOrbs[i] = child;
 			s.orbSprites = Sprites("Speed Gate Orb", orbs);
 			s.flashSprite = Sprite("Speed Gate Orb Flash");
-			s.hbTouch = new FPHitBox { left = -16, top = 64, right = 16, bottom = -64, enabled = true, visible = true };
+			s.hbTouch = HitBox(-16, 64, 16, -64);
 			s.sfxGate = Clip("sfxSpeedGate");
 			s.bgmSpeedGate = Clip("bgmSpeedGate", 9);   // about as long as the bonus bar (500 frames)
 		});

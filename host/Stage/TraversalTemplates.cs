@@ -17,8 +17,6 @@ using static Build;
 
 static partial class Templates
 {
-	const int HillsLayer = 10, SkyLayer = 11;   // the Stage Camera's backdrop planes (host/Stage/Camera.cs)
-
 	static FPCamera StageCameraOf() => GameObject.Find("Stage Camera").GetComponent<FPCamera>();
 
 	// An object drawn as a mesh: a prefab holds a MeshFilter and a MeshRenderer instead of the SpriteRenderer.
@@ -157,7 +155,7 @@ static partial class Templates
 	static GameObject BackdropSprite(GameObject near, string name)
 	{
 		var b = SpriteObject(null, name, near.transform.position.x * 0.5f, -180);
-		b.layer = HillsLayer;
+		b.layer = Scenes.BackgroundLayer;
 		return b;
 	}
 
@@ -172,7 +170,7 @@ static partial class Templates
 	// A twinkling star of the sky plane.
 	static void BGStar(GameObject g)
 	{
-		g.layer = SkyLayer;
+		g.layer = Scenes.SkyLayer;
 		Add<global::BGStar>(g);
 	}
 
@@ -181,7 +179,7 @@ static partial class Templates
 	// gone past the view's right edge. Always active: it is off the stage plane's view.
 	static void BackgroundShip(GameObject g)
 	{
-		g.layer = HillsLayer;
+		g.layer = Scenes.BackgroundLayer;
 		Add<global::BackgroundShip>(g, s =>
 		{
 			s.targetCamera = StageCameraOf();
@@ -198,10 +196,10 @@ static partial class Templates
 	// the next colour of colorList each turn: a new pair of colours every 30 frames.
 	static void Background3D(GameObject g)
 	{
-		g.layer = SkyLayer;
+		g.layer = Scenes.SkyLayer;
 		g.GetComponent<SpriteRenderer>().enabled = false;
 		var model = Child(g, "Background3D Model");
-		model.layer = SkyLayer;
+		model.layer = Scenes.SkyLayer;
 		Add<MeshFilter>(model);
 		Add<MeshRenderer>(model, r => r.material = new Material { name = "Background3D" });
 		Add<global::Background3D>(model, b => b.colorList = new[]
