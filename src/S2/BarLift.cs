@@ -145,7 +145,7 @@ public class BarLift : FPBaseObject
                 {
                     if (player.position.x > position.x + barDimensions.right || player.position.x < position.x + barDimensions.left)
                     {
-                        player.state = player.State_Hanging;
+                        player.state = player.State_InAir;
                         player.genericTimer = 0;
                     }
                 }

@@ -101,7 +101,7 @@ public class DrawbridgeLever : FPBaseObject {
 				} else if (currentPlayer.state == new FPObjectState (currentPlayer.State_Hanging)) {
 					// If player cannot grab the bar right now, but is hanging...
 					if (currentPlayer.position.x > this.position.x + barDimensions.right || currentPlayer.position.x < this.position.x + barDimensions.left) {
-						currentPlayer.state = new FPObjectState (currentPlayer.State_Hanging);
+						currentPlayer.state = new FPObjectState (currentPlayer.State_InAir);
 						currentPlayer.genericTimer = 0.0f;
 					}
 				}

@@ -104,7 +104,7 @@ public class FPBarTrigger : FPBaseObject
 				{
 					if (pPlayer.position.x > position.x + barDimensions.right || pPlayer.position.x < position.x + barDimensions.left)
 					{
-						pPlayer.state = pPlayer.State_Hanging;
+						pPlayer.state = pPlayer.State_InAir;
 						pPlayer.genericTimer = 0;
 					}
 				}
